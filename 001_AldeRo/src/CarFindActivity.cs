@@ -69,7 +69,7 @@ namespace AldeRo
 
             FindViewById<TextView>(Resource.Id.CarFindTitle).Text = showTitleStr;
 
-            cwCode = Application.Context.Resources.GetString(Resource.String.cwCode);
+            cwCode = Application.Context.Resources.GetString(Resource.String.cw_code);
 
             CuiActivityLoad();
         }
@@ -250,7 +250,7 @@ namespace AldeRo
         //toolbar加载menu的layout资源
         public override bool OnCreateOptionsMenu(IMenu menu)
         {
-            MenuInflater.Inflate(Resource.Menu.menu_carfind, menu);
+            MenuInflater.Inflate(Resource.Menu.toolbar_carfind, menu);
             return true;
         }
 

@@ -81,7 +81,7 @@ namespace AldeRo
 
             FindViewById<TextView>(Resource.Id.CarFindMsgTitle).Text = showTitleStr;
 
-            cwCode = Application.Context.Resources.GetString(Resource.String.cwCode);
+            cwCode = Application.Context.Resources.GetString(Resource.String.cw_code);
 
             CuiActivityLoad();
         }

@@ -45,7 +45,7 @@ namespace AldeRo
             // activity.
             Platform.Init(this, savedInstanceState);
 
-            SetContentView(Resource.Layout.carfindorderlayout);
+            SetContentView(Resource.Layout.activity_carfindorder);
             AndroidX.AppCompat.Widget.Toolbar toolbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.carfindordertoolbar);
             toolbar.Title = "";
             toolbar.Subtitle = "";
@@ -73,7 +73,7 @@ namespace AldeRo
             FindViewById<TextView>(Resource.Id.tvcarfindordertoolbarname).Text = bs;
 
             // The cwCode resource is sent as the first parameter of every order request below.
-            cwCode = Resources.GetString(Resource.String.cwCode);
+            cwCode = Resources.GetString(Resource.String.cw_code);
 
             CuiActivityLoad();
         }
@@ -362,7 +362,7 @@ namespace AldeRo
 
         public override bool OnCreateOptionsMenu(IMenu menu)
         {
-            MenuInflater.Inflate(Resource.Menu.carfindordermenu, menu);
+            MenuInflater.Inflate(Resource.Menu.toolbar_carfindorder, menu);
             return true;
         }
         

@@ -53,7 +53,7 @@ namespace AldeRo
             base.OnCreate(savedInstanceState);
 
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
-            SetContentView(Resource.Layout.activity_web_view);
+            SetContentView(Resource.Layout.activity_carfindpublish);
 
             //显示标题信息
             AndroidX.AppCompat.Widget.Toolbar xToolbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.cuitoolbar);

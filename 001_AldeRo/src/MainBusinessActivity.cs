@@ -33,7 +33,7 @@ namespace AldeRo
             // Xamarin.Essentials needs this call before any of its APIs are used in this activity.
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
 
-            SetContentView(Resource.Layout.activity_mainb);
+            SetContentView(Resource.Layout.activity_mainbusiness);
 
             this.wvMainBusiness = FindViewById<WebView>(Resource.Id.wvMainB);
             string cuiUserType = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserType", "");

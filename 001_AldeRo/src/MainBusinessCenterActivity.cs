@@ -41,7 +41,7 @@ namespace AldeRo
             systemSet.CreatSetMain(this);
             base.OnCreate(savedInstanceState);
             Platform.Init(this, savedInstanceState);
-            SetContentView(Resource.Layout.cuimainbusinesscenteractivity);
+            SetContentView(Resource.Layout.activity_mainbusinesscenter);
             //标题栏
             var cuiToolBar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.cuiToolBar);
             cuiToolBar.Title = "";

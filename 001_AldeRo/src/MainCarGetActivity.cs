@@ -53,7 +53,7 @@ namespace AldeRo
             wvMainCarGet.AddJavascriptInterface(this, "cui");
 
             //得到码值
-            cwCode = Resources.GetString(Resource.String.cuifam_code);//得到应用码值
+            cwCode = Resources.GetString(Resource.String.cw_code);//得到应用码值
 
 
             //Activity页面初始化数据加载

@@ -52,7 +52,7 @@ namespace AldeRo
             systemSet.CreatSetMain(this);//系统属性
             base.OnCreate(savedInstanceState);
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
-            SetContentView(Resource.Layout.activity_mainlistcenter);
+            SetContentView(Resource.Layout.activity_maincarlistcenter);
             AndroidX.AppCompat.Widget.Toolbar toolbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.toolbar);
             toolbar.Title = "";
             toolbar.Subtitle = "";

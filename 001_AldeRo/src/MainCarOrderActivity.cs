@@ -36,7 +36,7 @@ namespace AldeRo
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
             // Platform.Init must run before any Xamarin.Essentials call in this activity, so it
             // comes right after the base call and before the layout is loaded.
-            SetContentView(Resource.Layout.maincarorder);  //加载指定布局文件
+            SetContentView(Resource.Layout.activity_maincarorder);  //加载指定布局文件
 
             //获取布局中的控件
             wvMainCarOrder = FindViewById<WebView>(Resource.Id.wvMainCarOrder);
@@ -48,7 +48,7 @@ namespace AldeRo
             wvMainCarOrder.AddJavascriptInterface(this, "cui");
             // cwCode is sent first in every request array below, so it must be read here before
             // the page can call back.
-            cwCode = Resources.GetString(Resource.String.cwCode);
+            cwCode = Resources.GetString(Resource.String.cw_code);
 
             //调用Activity加载方法
             CuiActivityLoad();

@@ -39,7 +39,7 @@ namespace AldeRo
             base.OnCreate(savedInstanceState);
 
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
-            SetContentView(Resource.Layout.mainchat);  //加载指定布局文件
+            SetContentView(Resource.Layout.activity_mainchat);  //加载指定布局文件
 
             //获取布局中的控件
             wvMainChat = FindViewById<WebView>(Resource.Id.wvMainChat);
@@ -50,7 +50,7 @@ namespace AldeRo
             thisWebViewState = "0";
             cuiWebView.SetWebView(this, wvMainChat, url);
             wvMainChat.AddJavascriptInterface(this, "cui");
-            cwCode = Resources.GetString(Resource.String.cwCode);
+            cwCode = Resources.GetString(Resource.String.cw_code);
 
             //调用Activity加载方法
             CuiActivityLoad();

@@ -52,7 +52,7 @@ namespace AldeRo
             systemSet.CreatSetMain(this);
             base.OnCreate(savedInstanceState);
             Platform.Init(this, savedInstanceState);
-            SetContentView(Resource.Layout.MainChatCenterActivity);
+            SetContentView(Resource.Layout.activity_mainchatcenter);
             // 设置Toolbar
             AndroidX.AppCompat.Widget.Toolbar toolbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.mainchatcenter_toolbar);
             toolbar.Title = "";
@@ -85,7 +85,7 @@ namespace AldeRo
             FindViewById<TextView>(Resource.Id.tv_mainchatcenter_title).Text = MainTitle;
 
             // 获取安全码
-            cwCode = Resources.GetString(Resource.String.cui_cw_code);
+            cwCode = Resources.GetString(Resource.String.cw_code);
 
             // Must run after cwCode is read, because both the read-mark request and the first poll
             // send it.
@@ -393,7 +393,7 @@ namespace AldeRo
 
         public override bool OnCreateOptionsMenu(IMenu menu)
         {
-            MenuInflater.Inflate(Resource.Menu.chatactivity_menu, menu);
+            MenuInflater.Inflate(Resource.Menu.toolbar_mainchatcenter, menu);
             return true;
         }
 

@@ -38,7 +38,7 @@ namespace AldeRo
             systemSet.CreatSetMain(this);
             base.OnCreate(savedInstanceState);
             Platform.Init(this, savedInstanceState);
-            SetContentView(Resource.Layout.MainChatCenterUserActivity);
+            SetContentView(Resource.Layout.activity_mainchatcenteruser);
             // 设置Toolbar
             AndroidX.AppCompat.Widget.Toolbar toolbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.mainchatcenteruser_toolbar);
             toolbar.Title = "";
@@ -68,7 +68,7 @@ namespace AldeRo
             FindViewById<TextView>(Resource.Id.tv_mainchatcenteruser_title).Text = MainTitle;
 
             // 获取安全码
-            cwCode = Resources.GetString(Resource.String.cui_cw_code);
+            cwCode = Resources.GetString(Resource.String.cw_code);
 
             CuiActivityLoad();
         }

@@ -36,7 +36,7 @@ namespace AldeRo
             systemSet.CreatSetMain(this);
             base.OnCreate(savedInstanceState);
             Platform.Init(this, savedInstanceState);
-            SetContentView(Resource.Layout.MainChatOfficialActivity);
+            SetContentView(Resource.Layout.activity_mainchatofficial);
             // 设置Toolbar
             AndroidX.AppCompat.Widget.Toolbar toolbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.mainchatofficial_toolbar);
             toolbar.Title = "";
@@ -58,7 +58,7 @@ namespace AldeRo
             FindViewById<TextView>(Resource.Id.tv_mainchatofficial_title).Text = MainTitle;
 
             // 获取安全码
-            cwCode = Resources.GetString(Resource.String.cui_cw_code);
+            cwCode = Resources.GetString(Resource.String.cw_code);
 
             CuiActivityLoad();
         }

@@ -31,7 +31,7 @@ namespace AldeRo
             base.OnCreate(savedInstanceState);
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
             // Create your application here
-            SetContentView(Resource.Layout.mainfactory);
+            SetContentView(Resource.Layout.activity_mainfactory);
 
             wvMainFactory = FindViewById<WebView>(Resource.Id.wvMainFactory);
 

@@ -50,7 +50,7 @@ namespace AldeRo
             base.OnCreate(savedInstanceState);
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
             // Create your application here
-            SetContentView(Resource.Layout.mainfactorycenter);
+            SetContentView(Resource.Layout.activity_mainfactorycenter);
 
             var toolbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.tool_bar);
             toolbar.Title = "";

@@ -66,7 +66,7 @@ namespace AldeRo
             // Platform.Init must run before any Xamarin.Essentials call and before permission
             // results are forwarded to it.
             Platform.Init(this, savedInstanceState);
-            SetContentView(Resource.Layout.mainmaterialcenterpublish);
+            SetContentView(Resource.Layout.activity_mainmaterialcenterpublish);
             //工具条
             var cuiMainMaterialCenterPublishToolBar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.cuiMainMaterialCenterPublishToolBar);
             cuiMainMaterialCenterPublishToolBar.Title = "";

@@ -35,7 +35,7 @@ namespace AldeRo
             systemSet.CreatSetMain(this);
             base.OnCreate(savedInstanceState);
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
-            SetContentView(Resource.Layout.MainMineAccountLayout);
+            SetContentView(Resource.Layout.activity_mainmineaccount);
             AndroidX.AppCompat.Widget.Toolbar toolbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.toolbar);
             toolbar.Title = "";
             toolbar.Subtitle = "";
@@ -102,7 +102,7 @@ namespace AldeRo
             FindViewById<TextView>(Resource.Id.mainMineAccountTitle).Text = cuiDoType;
             // cwCode must be set before the page can call back, because CheckMoney sends it with
             // every balance query.
-            cwCode = Resources.GetString(Resource.String.cuiWeiCode);
+            cwCode = Resources.GetString(Resource.String.cw_code);
             CuiActivityLoad();
         }
         private void CuiActivityLoad()

@@ -35,7 +35,7 @@ namespace AldeRo
             systemSet.CreatSetMain(this);
             base.OnCreate(savedInstanceState);
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
-            SetContentView(Resource.Layout.MainMineAccountCashLayout);
+            SetContentView(Resource.Layout.activity_mainmineaccountcash);
             AndroidX.AppCompat.Widget.Toolbar toolbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.toolbar);
             toolbar.Title = "";
             toolbar.Subtitle = "";
@@ -51,7 +51,7 @@ namespace AldeRo
             string cuiUrl = "file:///android_asset/mainmineaccountcash.html";
             cuiWebView.SetWebView(this, wvMainMineAccountCash, cuiUrl);
             wvMainMineAccountCash.AddJavascriptInterface(this, "cui");
-            cwCode = Resources.GetString(Resource.String.cuiWeiCode);
+            cwCode = Resources.GetString(Resource.String.cw_code);
             CuiActivityLoad();
         }
         private void CuiActivityLoad()

@@ -35,7 +35,7 @@ namespace AldeRo
         {
             base.OnCreate(savedInstanceState);
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
-            SetContentView(Resource.Layout.MainMineLayout);
+            SetContentView(Resource.Layout.activity_mainmine);
             
             wvMainMine = FindViewById<WebView>(Resource.Id.wvMainMine);
             // An unknown or empty user type falls back to the type "0" page.
@@ -59,7 +59,7 @@ namespace AldeRo
             }
             cuiWebView.SetWebView(this, wvMainMine, cuiUrl);
             wvMainMine.AddJavascriptInterface(this, "cui");
-            cwCode = Resources.GetString(Resource.String.cuiWeiCode);
+            cwCode = Resources.GetString(Resource.String.cw_code);
             CuiActivityLoad();
         }
         private void CuiActivityLoad()

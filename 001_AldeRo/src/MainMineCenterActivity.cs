@@ -43,7 +43,7 @@ namespace AldeRo
             systemSet.CreatSetMain(this);
             base.OnCreate(savedInstanceState);
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
-            SetContentView(Resource.Layout.activity_mainmineCenter);
+            SetContentView(Resource.Layout.activity_mainminecenter);
             var toolbar = FindViewById<Toolbar>(Resource.Id.toolbarCuiMainMineCenter);
             toolbar.Title = "";
             toolbar.Subtitle = "";
@@ -286,7 +286,7 @@ namespace AldeRo
             wvMainMineCenter.AddJavascriptInterface(this, "cui");
             FindViewById<Android.Widget.TextView>(Resource.Id.tV_cuiMainMineCenter).Text = cuiMainMineCenterTitle;
 
-            cwCode = Resources.GetString(Resource.String.cuiEnterpriseCode);
+            cwCode = Resources.GetString(Resource.String.cw_code);
             CuiActivityLoad();
         }
         private void CuiActivityLoad()
@@ -1252,8 +1252,8 @@ namespace AldeRo
                 var cuiNowVersionName = cuiMyClassPrefer.GetString("cuiNowVersionName", "");
                 var cuiNowVersion = cuiMyClassPrefer.GetString("cuiNowVersion", "");
 
-                var cuiVersionName = Resources.GetString(Resource.String.cuiVersionName);
-                var cuiVersion = Resources.GetString(Resource.String.cuiVersion);
+                var cuiVersionName = Resources.GetString(Resource.String.my_versionname);
+                var cuiVersion = Resources.GetString(Resource.String.my_version);
 
                 var cuiUpdateType = "0";
                 if (Convert.ToInt32(cuiNowVersion) > Convert.ToInt32(cuiVersion))
@@ -1281,8 +1281,8 @@ namespace AldeRo
                     var cuiNowVersionName = cuiMsg[0]["NowVersionName"].ToString().Trim();
                     var cuiNowVersion = cuiMsg[0]["NowVersion"].ToString().Trim();
 
-                    var cuiVersionName = Resources.GetString(Resource.String.cuiVersionName);
-                    var cuiVersion = Resources.GetString(Resource.String.cuiVersion);
+                    var cuiVersionName = Resources.GetString(Resource.String.my_versionname);
+                    var cuiVersion = Resources.GetString(Resource.String.my_version);
 
                     var cuiUpdateType = "0";
                     if (Convert.ToInt32(cuiNowVersion) > Convert.ToInt32(cuiVersion))
@@ -1321,12 +1321,12 @@ namespace AldeRo
                     var cuiDownloadUrl = cuiMyClassPrefer.GetString("cuiDownloadUrl", "");
                     if (string.IsNullOrWhiteSpace(cuiDownloadUrl))
                     {
-                        cuiDownloadUrl = Resources.GetString(Resource.String.cuiInternetUrl);
+                        cuiDownloadUrl = Resources.GetString(Resource.String.my_url);
                     }
                     var cuiType = returnMsg.Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
                     if (cuiType == "0")
                     {
-                        var cuiPackageName = Resources.GetString(Resource.String.cuiAppId);
+                        var cuiPackageName = Resources.GetString(Resource.String.my_package);
                         DoMarketUpdateFile(cuiPackageName, cuiDownloadUrl);
                     }
                     else if (cuiType == "1")
@@ -1398,7 +1398,7 @@ namespace AldeRo
                     }
                     else
                     {
-                        DoBrowserUpdateFile(Resources.GetString(Resource.String.cuiInternetUrl));
+                        DoBrowserUpdateFile(Resources.GetString(Resource.String.my_url));
                     }
                 });
             })).Start();
@@ -1498,7 +1498,7 @@ namespace AldeRo
                     }
                     else
                     {
-                        DoBrowserUpdateFile(Resources.GetString(Resource.String.cuiInternetUrl));
+                        DoBrowserUpdateFile(Resources.GetString(Resource.String.my_url));
                     }
                 });
             })).Start();

@@ -36,7 +36,7 @@ namespace AldeRo
             systemSet.CreatSetMain(this);
             base.OnCreate(savedInstanceState);
             Platform.Init(this, savedInstanceState);
-            SetContentView(Resource.Layout.mainmypage);
+            SetContentView(Resource.Layout.activity_mainmypage);
             global::AndroidX.AppCompat.Widget.Toolbar toolbar = FindViewById<global::AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.toolbar);
             toolbar.Title = "";
             toolbar.Subtitle = "";
@@ -55,7 +55,7 @@ namespace AldeRo
             // [Export] and [JavascriptInterface] can be called from the page.
             wvMainMyPage.AddJavascriptInterface(this, "cui");
             FindViewById<global::Android.Widget.TextView>(Resource.Id.title).Text = "用户主页";
-            cwCode = Resources.GetString(Resource.String.cui_code);
+            cwCode = Resources.GetString(Resource.String.cw_code);
             CuiActivityLoad();
         }
 

@@ -37,7 +37,7 @@ namespace AldeRo
             systemSet.CreatSetMain(this);
             base.OnCreate(savedInstanceState);
             Platform.Init(this, savedInstanceState);
-            SetContentView(Resource.Layout.mainmypagecenter);
+            SetContentView(Resource.Layout.activity_mainmypagecenter);
             global::AndroidX.AppCompat.Widget.Toolbar toolbar = FindViewById<global::AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.toolbar);
             toolbar.Title = "";
             toolbar.Subtitle = "";
@@ -72,7 +72,7 @@ namespace AldeRo
             cuiWebView.SetWebView(this, wvMainMyPageCenter, cuiIndexUrl);
             wvMainMyPageCenter.AddJavascriptInterface(this, "cui");
             FindViewById<global::Android.Widget.TextView>(Resource.Id.title).Text = cuiActivityTitle;
-            cwCode = Resources.GetString(Resource.String.cui_code);
+            cwCode = Resources.GetString(Resource.String.cw_code);
             CuiActivityLoad();
         }
 

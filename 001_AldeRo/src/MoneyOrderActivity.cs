@@ -32,7 +32,7 @@ namespace AldeRo
             systemSet.CreatSetMain(this);
             base.OnCreate(savedInstanceState);
             Platform.Init(this, savedInstanceState);
-            SetContentView(Resource.Layout.moneyorder);
+            SetContentView(Resource.Layout.activity_moneyorder);
             global::AndroidX.AppCompat.Widget.Toolbar toolbar = FindViewById<global::AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.toolbar);
             toolbar.Title = "";
             toolbar.Subtitle = "";
@@ -45,7 +45,7 @@ namespace AldeRo
             cuiWebView.SetWebView(this, wvMoneyOrder, cuiIndexUrl);
             wvMoneyOrder.AddJavascriptInterface(this, "cui");
             FindViewById<global::Android.Widget.TextView>(Resource.Id.title).Text = cuiActivityTitle;
-            cwCode = Resources.GetString(Resource.String.cui_code);
+            cwCode = Resources.GetString(Resource.String.cw_code);
             CuiActivityLoad();
         }
 
@@ -180,7 +180,7 @@ namespace AldeRo
         //创建菜单选项
         public override bool OnCreateOptionsMenu(IMenu menu)
         {
-            MenuInflater.Inflate(Resource.Menu.serchmenu, menu);
+            MenuInflater.Inflate(Resource.Menu.toolbar_carmain, menu);
             return true;
         }
 

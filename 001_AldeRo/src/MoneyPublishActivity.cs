@@ -67,7 +67,7 @@ namespace AldeRo
             base.OnCreate(savedInstanceState);
             // Create your application here
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
-            SetContentView(Resource.Layout.moneypublish);
+            SetContentView(Resource.Layout.activity_moneypublish);
             Toolbar toolBarMoneyPublish = FindViewById<Toolbar>(Resource.Id.toolBarMoneyPublish);
             toolBarMoneyPublish.Title = "";
             toolBarMoneyPublish.Subtitle = "";
@@ -95,7 +95,7 @@ namespace AldeRo
             FindViewById<TextView>(Resource.Id.tvMoneyPublishName).Text = thisPageName;
 
             // cwCode is sent along with the user name whenever the saved bank details are fetched.
-            cwCode = Resources.GetString(Resource.String.LoginCode);
+            cwCode = Resources.GetString(Resource.String.cw_code);
 
             CuiActivityLoad();
         }

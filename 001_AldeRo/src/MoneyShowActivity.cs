@@ -53,7 +53,7 @@ namespace AldeRo
             base.OnCreate(savedInstanceState);
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
             // Set our view from the "main" layout resource
-            SetContentView(Resource.Layout.activity_moneyqueryshow);
+            SetContentView(Resource.Layout.activity_moneyshow);
 
 
             //自定义标题栏
@@ -82,7 +82,7 @@ namespace AldeRo
 
             FindViewById<TextView>(Resource.Id.moneyshow_toolbar_title).Text = title;
 
-            cwCode = Resources.GetString(Resource.String.cw);
+            cwCode = Resources.GetString(Resource.String.cw_code);
 
             //此句必须放到最后
             CuiActivityLoad();

@@ -35,7 +35,7 @@ namespace AldeRo
             // Xamarin.Essentials needs this Init so it can forward the permission results handled
             // below.
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
-            SetContentView(Resource.Layout.CuiNoHeadLayout);
+            SetContentView(Resource.Layout.activity_moneyshowpublish);
 
             AndroidX.AppCompat.Widget.Toolbar toolbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.toolbar);
             toolbar.Title = "";
@@ -61,7 +61,7 @@ namespace AldeRo
             FindViewById<TextView>(Resource.Id.tv_no_head_title).Text = titleStr;
 
 
-            cwCode = Resources.GetString(Resource.String.cuiCwCode);
+            cwCode = Resources.GetString(Resource.String.cw_code);
 
             CuiActivityLoad();
         }

@@ -67,7 +67,7 @@ namespace AldeRo
             wxApi = WXAPIFactory.CreateWXAPI(this, APP_ID);
             wxApi.HandleIntent(this.Intent, this);
             wxApi.RegisterApp(APP_ID);
-            cwCode = Resources.GetString(Resource.String.cuiCode);
+            cwCode = Resources.GetString(Resource.String.cw_code);
             CuiActivityLoad();
         }
         /// <summary>
@@ -340,7 +340,7 @@ namespace AldeRo
         /// <returns></returns>
         public override bool OnCreateOptionsMenu(IMenu menu)
         {
-            MenuInflater.Inflate(Resource.Menu.msg_match_show_menu, menu);
+            MenuInflater.Inflate(Resource.Menu.toolbar_openvip, menu);
             return true;
         }
         /// <summary>

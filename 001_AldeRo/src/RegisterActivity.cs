@@ -61,7 +61,7 @@ namespace AldeRo
             var cuiPath = "file:///android_asset/register.html";
             cuiWebView.SetWebView(this, wvRegister, cuiPath);
             wvRegister.AddJavascriptInterface(this, "cui");
-            cwCode = Resources.GetString(Resource.String.cuiCode);
+            cwCode = Resources.GetString(Resource.String.cw_code);
             CuiActivityLoad();
         }
         /// <summary>

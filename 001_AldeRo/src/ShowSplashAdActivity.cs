@@ -13,7 +13,7 @@ using AndroidX.AppCompat.Widget;
 
 using System;
 using System.Threading;
-using AldeRo.EvsanoClass;
+using AldeRo.CuiClass;
 
 namespace AldeRo
 {
@@ -28,7 +28,7 @@ namespace AldeRo
         /// so it must exist at construction.
         /// </summary>
         readonly SystemSet systemSet = new SystemSet();
-        readonly EvsanoWebView evsanoWebView = new EvsanoWebView();
+        readonly CuiWebView evsanoWebView = new CuiWebView();
         private WebView wvShowSplashAd;
         /// <summary>
         /// Starts empty so the browser menu action does nothing until OnCreate has read the URL
@@ -45,7 +45,7 @@ namespace AldeRo
             // settings apply before the activity window is set up.
             base.OnCreate(savedInstanceState);
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
-            SetContentView(Resource.Layout.ShowEvsanoSplashAd);
+            SetContentView(Resource.Layout.activity_showsplashad);
 
             //Toolbar设置为ActionBar
             var toolbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.evsanoToolbar);
@@ -58,7 +58,7 @@ namespace AldeRo
             toolbar.SetNavigationOnClickListener(this);
 
             //接受启动广告参数
-            var evsanoSplashAdMsg = Intent.GetStringExtra("evsanoSplashAdMsg");
+            var evsanoSplashAdMsg = Intent.GetStringExtra("cuiSplashAdMsg");
             var evsanoSplashAdNum = evsanoSplashAdMsg.Split(',')[0];
             evsanoSplashAdUrl = evsanoSplashAdMsg.Split(',')[1];
 
@@ -95,7 +95,7 @@ namespace AldeRo
         //菜单加载
         public override bool OnCreateOptionsMenu(IMenu menu)
         {
-            MenuInflater.Inflate(Resource.Menu.menuShowHomeAndOpen, menu);
+            MenuInflater.Inflate(Resource.Menu.toolbar_ad, menu);
             return true;
         }
 
@@ -177,9 +177,9 @@ namespace AldeRo
             // These keys are written by the launch screen and the login flow; a missing key reads
             // as "".
             var sharedPref = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private);
-            string evsanoUserName = sharedPref.GetString("evsanoUserName", "");
-            string evsanoShortTime = sharedPref.GetString("evsanoShortTime", "");
-            string evsanoUserNewLoginTime = sharedPref.GetString("evsanoUserNewLoginTime", "");
+            string evsanoUserName = sharedPref.GetString("cuiUserName", "");
+            string evsanoShortTime = sharedPref.GetString("cuiShortTime", "");
+            string evsanoUserNewLoginTime = sharedPref.GetString("cuiUserNewLoginTime", "");
 
             // A missing user name or last-login time sends the user to login without parsing any
             // dates.

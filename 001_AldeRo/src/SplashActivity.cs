@@ -8,7 +8,7 @@ using Android.Widget;
 using Newtonsoft.Json.Linq;
 using AndroidX.AppCompat.App;
 
-using AldeRo.EvsanoClass;
+using AldeRo.CuiClass;
 using AldeRo.WeiSystem;
 using AldeRo.WeiUser;
 
@@ -71,8 +71,8 @@ namespace AldeRo
                 var evsanoNetWorkType = evsanoInitNetWork.CheckNetWorkAndType(this);
                 var sharedPref = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private);
                 var evsanoInfoEdit = sharedPref.Edit();
-                EvsanoUser evsanoUser = new EvsanoUser();
-                string evsanoUserName = sharedPref.GetString("evsanoUserName", "");
+                CuiUser evsanoUser = new CuiUser();
+                string evsanoUserName = sharedPref.GetString("cuiUserName", "");
 
                 //无线wifi
                 if (evsanoNetWorkType == "4" || evsanoNetWorkType == "3")
@@ -81,12 +81,12 @@ namespace AldeRo
                     InitWebService evsanoInitWebService = new InitWebService();
                     // This call's result is read back from the "aldeRoSystem" preference, so the
                     // check below must come after it.
-                    evsanoInitWebService.DoInitEvsanoSystem(this, Resources.GetString(Resource.String.evsano_service_default_url));
+                    evsanoInitWebService.DoInitEvsanoSystem(this, Resources.GetString(Resource.String.my_weburl));
 
                     //returnResult
                     if (sharedPref.GetString("aldeRoSystem", "") == "cuiok")
                     {
-                        EvsanoSystem evsanoSystem = new EvsanoSystem();
+                        CuiSystem evsanoSystem = new CuiSystem();
                         var arrData = new[] { cwCode };
                         // The service reports failure as the strings "cuinothing" and "cuierror";
                         // any other non-blank text is treated as JSON and parsed.
@@ -114,13 +114,13 @@ namespace AldeRo
                                     evsanoUser.UpdateNewUsedTime(evsanoUserName);
 
                                     //添加log
-                                    var evsanoPhoneCode = sharedPref.GetString("evsanoPhoneCode", "");
+                                    var evsanoPhoneCode = sharedPref.GetString("cuiPhoneCode", "");
                                     // "0" is sent as the logged-in flag for this startup visit
                                     // log.
                                     var evsanoInLogged = "0";
-                                    var evsanoShowGuide = Resources.GetString(Resource.String.evsano_show_guide);
-                                    var evsanoAndroidVersion = sharedPref.GetString("evsanoAndroidVersion", "");
-                                    var evsanoScreen = sharedPref.GetString("evsanoScreen", "");
+                                    var evsanoShowGuide = Resources.GetString(Resource.String.my_guidetext);
+                                    var evsanoAndroidVersion = sharedPref.GetString("cuiAndroidVersion", "");
+                                    var evsanoScreen = sharedPref.GetString("cuiScreen", "");
 
                                     // The field order in this array is the argument order
                                     // InsertLogUsed receives; keep it when adding fields.
@@ -132,8 +132,8 @@ namespace AldeRo
                             // The connected flag and network type are written only after the
                             // settings succeed, and Apply is called before DoSplash, which reads
                             // the same preferences.
-                            evsanoInfoEdit.PutString("evsanoIsConnected", "isok");
-                            evsanoInfoEdit.PutString("evsanoNetWorkType", evsanoNetWorkType);
+                            evsanoInfoEdit.PutString("cuiIsConnected", "isok");
+                            evsanoInfoEdit.PutString("cuiNetWorkType", evsanoNetWorkType);
                             evsanoInfoEdit.Apply();
                             DoSplash();
                         }
@@ -142,8 +142,8 @@ namespace AldeRo
                             //toast
                             Toast.MakeText(ApplicationContext, "当前网络不稳定，请重试...", ToastLength.Short).Show();
 
-                            evsanoInfoEdit.PutString("evsanoIsConnected", "iserror");
-                            evsanoInfoEdit.PutString("evsanoNetWorkType", evsanoNetWorkType);
+                            evsanoInfoEdit.PutString("cuiIsConnected", "iserror");
+                            evsanoInfoEdit.PutString("cuiNetWorkType", evsanoNetWorkType);
                             evsanoInfoEdit.Apply();
                             DoFinish();
                         }
@@ -166,8 +166,8 @@ namespace AldeRo
                             //toast
                             Toast.MakeText(ApplicationContext, "当前网络不稳定，请重试...", ToastLength.Short).Show();
 
-                            evsanoInfoEdit.PutString("evsanoIsConnected", "iserror");
-                            evsanoInfoEdit.PutString("evsanoNetWorkType", evsanoNetWorkType);
+                            evsanoInfoEdit.PutString("cuiIsConnected", "iserror");
+                            evsanoInfoEdit.PutString("cuiNetWorkType", evsanoNetWorkType);
                             evsanoInfoEdit.Apply();
                             DoFinish();
                         }
@@ -179,8 +179,8 @@ namespace AldeRo
                     // delay.
                     Toast.MakeText(ApplicationContext, "手机网络为关闭状态，请启动后使用...", ToastLength.Short).Show();
 
-                    evsanoInfoEdit.PutString("evsanoIsConnected", "iserror");
-                    evsanoInfoEdit.PutString("evsanoNetWorkType", evsanoNetWorkType);
+                    evsanoInfoEdit.PutString("cuiIsConnected", "iserror");
+                    evsanoInfoEdit.PutString("cuiNetWorkType", evsanoNetWorkType);
                     evsanoInfoEdit.Apply();
                     DoFinish();
                 }
@@ -190,12 +190,12 @@ namespace AldeRo
                     InitWebService evsanoInitWebService = new InitWebService();
                     // This branch mirrors the first one, but on success it stores "iserror" as the
                     // network type instead of the measured code.
-                    evsanoInitWebService.DoInitEvsanoSystem(this, Resources.GetString(Resource.String.evsano_service_default_url));
+                    evsanoInitWebService.DoInitEvsanoSystem(this, Resources.GetString(Resource.String.my_weburl));
 
                     //returnResult
                     if (sharedPref.GetString("aldeRoSystem", "") == "cuiok")
                     {
-                        EvsanoSystem evsanoSystem = new EvsanoSystem();
+                        CuiSystem evsanoSystem = new CuiSystem();
                         var arrData = new[] { cwCode };
                         var aldeRoSystem = evsanoSystem.GetSystemSet(arrData);
 
@@ -216,21 +216,21 @@ namespace AldeRo
                                     evsanoUser.UpdateNewUsedTime(evsanoUserName);
 
                                     //添加log
-                                    var evsanoPhoneCode = sharedPref.GetString("evsanoPhoneCode", "");
+                                    var evsanoPhoneCode = sharedPref.GetString("cuiPhoneCode", "");
                                     var evsanoInLogged = "0";
-                                    var evsanoShowGuide = Resources.GetString(Resource.String.evsano_show_guide);
-                                    var evsanoAndroidVersion = sharedPref.GetString("evsanoAndroidVersion", "");
-                                    var evsanoScreen = sharedPref.GetString("evsanoScreen", "");
+                                    var evsanoShowGuide = Resources.GetString(Resource.String.my_guidetext);
+                                    var evsanoAndroidVersion = sharedPref.GetString("cuiAndroidVersion", "");
+                                    var evsanoScreen = sharedPref.GetString("cuiScreen", "");
 
                                     var arrLogData = new[] { evsanoUserName, evsanoPhoneCode, evsanoInLogged, evsanoShowGuide, evsanoAndroidVersion, evsanoScreen };
                                     evsanoUser.InsertLogUsed(arrLogData);
                                 }
                             }
 
-                            evsanoInfoEdit.PutString("evsanoIsConnected", "isok");
+                            evsanoInfoEdit.PutString("cuiIsConnected", "isok");
                             // Stored differently from the first branch: on success here the
                             // network type is "iserror", not the code.
-                            evsanoInfoEdit.PutString("evsanoNetWorkType", "iserror");
+                            evsanoInfoEdit.PutString("cuiNetWorkType", "iserror");
                             evsanoInfoEdit.Apply();
                             DoSplash();
                         }
@@ -238,8 +238,8 @@ namespace AldeRo
                         {
                             Toast.MakeText(ApplicationContext, "当前网络不稳定，请重试...", ToastLength.Short).Show();
 
-                            evsanoInfoEdit.PutString("evsanoIsConnected", "iserror");
-                            evsanoInfoEdit.PutString("evsanoNetWorkType", evsanoNetWorkType);
+                            evsanoInfoEdit.PutString("cuiIsConnected", "iserror");
+                            evsanoInfoEdit.PutString("cuiNetWorkType", evsanoNetWorkType);
                             evsanoInfoEdit.Apply();
                             DoFinish();
                         }
@@ -259,10 +259,10 @@ namespace AldeRo
                         {
                             Toast.MakeText(ApplicationContext, "当前网络不稳定，请重试...", ToastLength.Short).Show();
 
-                            evsanoInfoEdit.PutString("evsanoIsConnected", "iserror");
+                            evsanoInfoEdit.PutString("cuiIsConnected", "iserror");
                             // Unlike the first branch's final failure, this one stores "iserror"
                             // as the type.
-                            evsanoInfoEdit.PutString("evsanoNetWorkType", "iserror");
+                            evsanoInfoEdit.PutString("cuiNetWorkType", "iserror");
                             evsanoInfoEdit.Apply();
                             DoFinish();
                         }
@@ -280,38 +280,39 @@ namespace AldeRo
             // exist: a missing key makes ToString throw on null, and a non-array fails the cast.
             JArray evsanoArray = (JArray)Newtonsoft.Json.JsonConvert.DeserializeObject(aldeRoSystemJson);
 
-            evsanoInfoEdit.PutString("evsanoServerUrl", evsanoArray[0]["ServerUrl"].ToString().Trim());         //接口路径base title
+            evsanoInfoEdit.PutString("cuiServerUrl", evsanoArray[0]["ServerUrl"].ToString().Trim());         //接口路径base title
 
-            evsanoInfoEdit.PutString("evsanoNowVersionName", evsanoArray[0]["NowVersionName"].ToString().Trim());  //当前系统版本号name
-            evsanoInfoEdit.PutString("evsanoNowVersion", evsanoArray[0]["NowVersion"].ToString().Trim());  //当前系统版本号 
-            evsanoInfoEdit.PutString("evsanoUsedVersion", evsanoArray[0]["UsedVersion"].ToString().Trim());   //当前支持的最低版本号
-            evsanoInfoEdit.PutString("evsanoVersionTips", evsanoArray[0]["VersionTips"].ToString().Trim());   //当前最低版本提示
-            evsanoInfoEdit.PutString("evsanoNeedLogin", evsanoArray[0]["NeedLogin"].ToString().Trim());      //需要登陆
+            evsanoInfoEdit.PutString("cuiNowVersionName", evsanoArray[0]["NowVersionName"].ToString().Trim());  //当前系统版本号name
+            evsanoInfoEdit.PutString("cuiNowVersion", evsanoArray[0]["NowVersion"].ToString().Trim());  //当前系统版本号 
+            evsanoInfoEdit.PutString("cuiUsedVersion", evsanoArray[0]["UsedVersion"].ToString().Trim());   //当前支持的最低版本号
+            evsanoInfoEdit.PutString("cuiVersionTips", evsanoArray[0]["VersionTips"].ToString().Trim());   //当前最低版本提示
+            evsanoInfoEdit.PutString("cuiNeedLogin", evsanoArray[0]["NeedLogin"].ToString().Trim());      //需要登陆
+            evsanoInfoEdit.PutString("cuiShortTime", evsanoArray[0]["ShortTime"].ToString().Trim());      //服务器当前日期
 
-            evsanoInfoEdit.PutString("evsanoTempSMS", evsanoArray[0]["TempSMS"].ToString().Trim());      //短信模板
-            evsanoInfoEdit.PutString("evsanoServerMaintain", evsanoArray[0]["ServerMaintain"].ToString().Trim());    //系统是否维护
-            evsanoInfoEdit.PutString("evsanoMaintainEndTime", evsanoArray[0]["MaintainEndTime"].ToString().Trim());  //系统维护结束时间
-            evsanoInfoEdit.PutString("evsanoDownloadUrl", evsanoArray[0]["DownloadUrl"].ToString().Trim()); //下载链接
-            evsanoInfoEdit.PutString("evsanoAccountPrice", evsanoArray[0]["AccountPrice"].ToString().Trim());   //当前账号广告的价格
-            evsanoInfoEdit.PutString("evsanoAccountSuperPrice", evsanoArray[0]["AccountSuperPrice"].ToString().Trim()); //当前账号超级广告的价格
-            evsanoInfoEdit.PutString("evsanoAccountPriceHalf", evsanoArray[0]["AccountPriceHalf"].ToString().Trim());   //账号广告的20%价格
-            evsanoInfoEdit.PutString("evsanoAccountSuperPriceHalf", evsanoArray[0]["AccountSuperPriceHalf"].ToString().Trim()); //账号超级广告的20%价格
+            evsanoInfoEdit.PutString("cuiTempSMS", evsanoArray[0]["TempSMS"].ToString().Trim());      //短信模板
+            evsanoInfoEdit.PutString("cuiServerMaintain", evsanoArray[0]["ServerMaintain"].ToString().Trim());    //系统是否维护
+            evsanoInfoEdit.PutString("cuiMaintainEndTime", evsanoArray[0]["MaintainEndTime"].ToString().Trim());  //系统维护结束时间
+            evsanoInfoEdit.PutString("cuiDownloadUrl", evsanoArray[0]["DownloadUrl"].ToString().Trim()); //下载链接
+            evsanoInfoEdit.PutString("cuiAccountPrice", evsanoArray[0]["AccountPrice"].ToString().Trim());   //当前账号广告的价格
+            evsanoInfoEdit.PutString("cuiAccountSuperPrice", evsanoArray[0]["AccountSuperPrice"].ToString().Trim()); //当前账号超级广告的价格
+            evsanoInfoEdit.PutString("cuiAccountPriceHalf", evsanoArray[0]["AccountPriceHalf"].ToString().Trim());   //账号广告的20%价格
+            evsanoInfoEdit.PutString("cuiAccountSuperPriceHalf", evsanoArray[0]["AccountSuperPriceHalf"].ToString().Trim()); //账号超级广告的20%价格
 
-            evsanoInfoEdit.PutString("evsanoCarPrice", evsanoArray[0]["CarPrice"].ToString().Trim());   //运输价格
-            evsanoInfoEdit.PutString("evsanoSalemanInfo", evsanoArray[0]["SalemanInfo"].ToString().Trim());   //销售人员串
-            evsanoInfoEdit.PutString("evsanoShareDay", evsanoArray[0]["ShareDay"].ToString().Trim());   //当前系统所需广告天数
+            evsanoInfoEdit.PutString("cuiCarPrice", evsanoArray[0]["CarPrice"].ToString().Trim());   //运输价格
+            evsanoInfoEdit.PutString("cuiSalemanInfo", evsanoArray[0]["SalemanInfo"].ToString().Trim());   //销售人员串
+            evsanoInfoEdit.PutString("cuiShareDay", evsanoArray[0]["ShareDay"].ToString().Trim());   //当前系统所需广告天数
 
-            evsanoInfoEdit.PutString("evsanoEnterpriseTel", evsanoArray[0]["EnterpriseTel"].ToString().Trim());   //当前企业电话
-            evsanoInfoEdit.PutString("evsanoEnterpriseWeChat", evsanoArray[0]["EnterpriseWeChat"].ToString().Trim());   //平台微信
-            evsanoInfoEdit.PutString("evsanoEnterpriseQQ", evsanoArray[0]["EnterpriseQQ"].ToString().Trim());   //平台QQ
+            evsanoInfoEdit.PutString("cuiEnterpriseTel", evsanoArray[0]["EnterpriseTel"].ToString().Trim());   //当前企业电话
+            evsanoInfoEdit.PutString("cuiEnterpriseWeChat", evsanoArray[0]["EnterpriseWeChat"].ToString().Trim());   //平台微信
+            evsanoInfoEdit.PutString("cuiEnterpriseQQ", evsanoArray[0]["EnterpriseQQ"].ToString().Trim());   //平台QQ
 
-            evsanoInfoEdit.PutString("evsanoSplashAdNumNew", evsanoArray[0]["SplashAdNum"].ToString().Trim());   //最新启动广告称呼
-            evsanoInfoEdit.PutString("evsanoSplashAdTitleNew", evsanoArray[0]["SplashAdTitle"].ToString().Trim());   //最新启动广告标题
-            evsanoInfoEdit.PutString("evsanoSplashAdShowNew", evsanoArray[0]["SplashAdShow"].ToString().Trim());   //最新启动广告是否展示
-            evsanoInfoEdit.PutString("evsanoSplashAdUrlNew", evsanoArray[0]["SplashAdUrl"].ToString().Trim());   //最新启动广告链接
+            evsanoInfoEdit.PutString("cuiSplashAdNumNew", evsanoArray[0]["SplashAdNum"].ToString().Trim());   //最新启动广告称呼
+            evsanoInfoEdit.PutString("cuiSplashAdTitleNew", evsanoArray[0]["SplashAdTitle"].ToString().Trim());   //最新启动广告标题
+            evsanoInfoEdit.PutString("cuiSplashAdShowNew", evsanoArray[0]["SplashAdShow"].ToString().Trim());   //最新启动广告是否展示
+            evsanoInfoEdit.PutString("cuiSplashAdUrlNew", evsanoArray[0]["SplashAdUrl"].ToString().Trim());   //最新启动广告链接
 
             // Always reset to "0" here, so each launch starts as "no new version".
-            evsanoInfoEdit.PutString("evsanoIsNewVersion", "0");   //是否有了新版本 1有版本 0无版本
+            evsanoInfoEdit.PutString("cuiIsNewVersion", "0");   //是否有了新版本 1有版本 0无版本
 
             evsanoInfoEdit.Apply();
         }
@@ -325,32 +326,32 @@ namespace AldeRo
             // Same shape rule as the system settings: a JSON array whose first object has every
             // key read below.
             JArray evsanoArray = (JArray)Newtonsoft.Json.JsonConvert.DeserializeObject(evsanoUserInfoJson);
-            evsanoInfoEdit.PutString("evsanoOldUserName", evsanoArray[0]["UserName"].ToString().Trim());
+            evsanoInfoEdit.PutString("cuiOldUserName", evsanoArray[0]["UserName"].ToString().Trim());
             // The old and current user name are both set from the server value, so they match
             // after each launch.
-            evsanoInfoEdit.PutString("evsanoUserName", evsanoArray[0]["UserName"].ToString().Trim());
-            evsanoInfoEdit.PutString("evsanoUserNickName", evsanoArray[0]["NickName"].ToString().Trim());
-            evsanoInfoEdit.PutString("evsanoUserAvatar", evsanoArray[0]["Avatar"].ToString().Trim());
+            evsanoInfoEdit.PutString("cuiUserName", evsanoArray[0]["UserName"].ToString().Trim());
+            evsanoInfoEdit.PutString("cuiUserNickName", evsanoArray[0]["NickName"].ToString().Trim());
+            evsanoInfoEdit.PutString("cuiUserAvatar", evsanoArray[0]["Avatar"].ToString().Trim());
 
-            evsanoInfoEdit.PutString("evsanoUserCallPhone", evsanoArray[0]["CallPhone"].ToString().Trim());
-            evsanoInfoEdit.PutString("evsanoUserType", evsanoArray[0]["UserType"].ToString().Trim());
-            evsanoInfoEdit.PutString("evsanoUserNoticeKind", evsanoArray[0]["UserNoticeKind"].ToString().Trim());
-            evsanoInfoEdit.PutString("evsanoUserState", evsanoArray[0]["State"].ToString().Trim());
-            evsanoInfoEdit.PutString("evsanoUserMyMoney", evsanoArray[0]["MyMoney"].ToString().Trim());
+            evsanoInfoEdit.PutString("cuiUserCallPhone", evsanoArray[0]["CallPhone"].ToString().Trim());
+            evsanoInfoEdit.PutString("cuiUserType", evsanoArray[0]["UserType"].ToString().Trim());
+            evsanoInfoEdit.PutString("cuiUserNoticeKind", evsanoArray[0]["UserNoticeKind"].ToString().Trim());
+            evsanoInfoEdit.PutString("cuiUserState", evsanoArray[0]["State"].ToString().Trim());
+            evsanoInfoEdit.PutString("cuiUserMyMoney", evsanoArray[0]["MyMoney"].ToString().Trim());
 
-            evsanoInfoEdit.PutString("evsanoUserProbationTime", evsanoArray[0]["ProbationTime"].ToString().Trim());
-            evsanoInfoEdit.PutString("evsanoUserVipTime", evsanoArray[0]["VipTime"].ToString().Trim());
-            evsanoInfoEdit.PutString("evsanoUserVipType", evsanoArray[0]["VipType"].ToString().Trim());
-            evsanoInfoEdit.PutString("evsanoUserPhoneLBS", evsanoArray[0]["PhoneLBS"].ToString().Trim());
-            evsanoInfoEdit.PutString("evsanoUserControlArea", evsanoArray[0]["ControlArea"].ToString().Trim());
+            evsanoInfoEdit.PutString("cuiUserProbationTime", evsanoArray[0]["ProbationTime"].ToString().Trim());
+            evsanoInfoEdit.PutString("cuiUserVipTime", evsanoArray[0]["VipTime"].ToString().Trim());
+            evsanoInfoEdit.PutString("cuiUserVipType", evsanoArray[0]["VipType"].ToString().Trim());
+            evsanoInfoEdit.PutString("cuiUserPhoneLBS", evsanoArray[0]["PhoneLBS"].ToString().Trim());
+            evsanoInfoEdit.PutString("cuiUserControlArea", evsanoArray[0]["ControlArea"].ToString().Trim());
 
             // DoFinish in the ad screen counts days from this value, so its format must parse with
             // Convert.ToDateTime.
-            evsanoInfoEdit.PutString("evsanoUserNewLoginTime", evsanoArray[0]["NewLoginTime"].ToString().Trim());
-            evsanoInfoEdit.PutString("evsanoUserTime", evsanoArray[0]["UserTime"].ToString().Trim());
+            evsanoInfoEdit.PutString("cuiUserNewLoginTime", evsanoArray[0]["NewLoginTime"].ToString().Trim());
+            evsanoInfoEdit.PutString("cuiUserTime", evsanoArray[0]["UserTime"].ToString().Trim());
 
-            evsanoInfoEdit.PutString("evsanoIsAccount", "0");
-            evsanoInfoEdit.PutString("evsanoAccountTypePrice", "0");
+            evsanoInfoEdit.PutString("cuiIsAccount", "0");
+            evsanoInfoEdit.PutString("cuiAccountTypePrice", "0");
 
             evsanoInfoEdit.Apply();
         }
@@ -360,11 +361,11 @@ namespace AldeRo
         {
             //连接成功 进入主页
             var sharedPref = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private);
-            string evsanoShowGuide = sharedPref.GetString("evsanoShowGuide", "");
+            string evsanoShowGuide = sharedPref.GetString("cuiShowGuide", "");
 
             // The guide is skipped only when the stored marker equals the current guide resource
             // value. Changing that resource shows the guide again to every user.
-            if (!string.IsNullOrWhiteSpace(evsanoShowGuide) && evsanoShowGuide == Resources.GetString(Resource.String.evsano_show_guide))
+            if (!string.IsNullOrWhiteSpace(evsanoShowGuide) && evsanoShowGuide == Resources.GetString(Resource.String.my_guidetext))
             {
                 new Thread((new ThreadStart(DoStartSystem))).Start();
             }

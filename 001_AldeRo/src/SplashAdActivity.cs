@@ -434,7 +434,7 @@ namespace AldeRo
                 {
                     try
                     {
-                        var cuiVersion = Application.Context.Resources.GetString(Resource.String.app_version);//当前版本
+                        var cuiVersion = Application.Context.Resources.GetString(Resource.String.my_version);//当前版本
                         ISharedPreferences cuiApp = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private);
                         var cuiNowVersion = cuiApp.GetString("cuiNowVersion", "");
                         var cuiUsedVersion = cuiApp.GetString("cuiUsedVersion", "");//不用的老版本

@@ -54,11 +54,11 @@ namespace AldeRo
                     string cuiDownloadUrl = sharedPreferences.GetString("cuiDownloadUrl", "");
                     if (string.IsNullOrWhiteSpace(cuiDownloadUrl))
                     {
-                        cuiDownloadUrl = this.Resources.GetString(Resource.String.app_download_address);
+                        cuiDownloadUrl = this.Resources.GetString(Resource.String.my_url);
                     }
                     if (returnMsg.Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "") == "0")
                     {
-                        string packageName = this.Resources.GetString(Resource.String.app_Package_name);
+                        string packageName = this.Resources.GetString(Resource.String.my_package);
                         DoMarketUpdateFile(packageName, cuiDownloadUrl);
                     }
                     else if (returnMsg.Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "") == "1")
@@ -91,7 +91,7 @@ namespace AldeRo
                 {
                     if (string.IsNullOrWhiteSpace(packageName))
                     {
-                        DoBrowserUpdateFile(this.Resources.GetString(Resource.String.app_download_address));                        
+                        DoBrowserUpdateFile(this.Resources.GetString(Resource.String.my_url));                        
                     }
                     else
                     {
@@ -205,7 +205,7 @@ namespace AldeRo
                 {
                     if (string.IsNullOrWhiteSpace(openUrl))
                     {
-                        DoBrowserUpdateFile(this.Resources.GetString(Resource.String.app_download_address));
+                        DoBrowserUpdateFile(this.Resources.GetString(Resource.String.my_url));
                     }
                     else
                     {

@@ -49,7 +49,7 @@ namespace AldeRo
             base.OnCreate(savedInstanceState);
 
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
-            SetContentView(Resource.Layout.ac_wxpayentry);
+            SetContentView(Resource.Layout.activity_wxpayentry);
 
             // 创建微信自定义Toolbar
             AndroidX.AppCompat.Widget.Toolbar toolbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.cuitoolbar);
@@ -74,7 +74,7 @@ namespace AldeRo
             wxApi.RegisterApp(APP_ID);
 
 
-            cwCode = this.Resources.GetString(Resource.String.app_register_code);
+            cwCode = this.Resources.GetString(Resource.String.cw_code);
 
             CuiActivityLoad();
         }
@@ -106,7 +106,7 @@ namespace AldeRo
         {
             this.RunOnUiThread(() =>
             {
-                cwCode = this.Resources.GetString(Resource.String.app_register_code);
+                cwCode = this.Resources.GetString(Resource.String.cw_code);
                 if (p0.Type == 5)
                 {
                     string out_trade_no = "";

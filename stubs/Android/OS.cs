@@ -1,0 +1,114 @@
+// 安卓宿主的替身: Android.OS (主线程队列 Looper/Handler, Bundle, Build, Environment, Process)
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+
+namespace Android.OS
+{
+    /// <summary>主线程队列; 延时按虚拟时钟计算, 宿主或测试来运行它, 不必真的等待</summary>
+    public class Looper
+    {
+        public static Looper MainLooper { get; } = new Looper();
+        public static Looper MyLooper() => MainLooper.IsUiThread ? MainLooper : null;
+
+        readonly object gate = new object();
+        readonly List<(long due, long seq, Action action)> queue = new List<(long, long, Action)>();
+        long seq;
+        Thread uiThread;
+        public long Now { get; private set; }
+
+        internal void Reset()
+        {
+            lock (gate) { queue.Clear(); Now = 0; uiThread = Thread.CurrentThread; }
+        }
+
+        public bool IsUiThread => Thread.CurrentThread == uiThread;
+
+        public void Post(Action action, long delayMillis = 0)
+        {
+            lock (gate)
+            {
+                queue.Add((Now + Math.Max(0, delayMillis), seq++, action));
+                Monitor.PulseAll(gate);
+            }
+        }
+
+        /// <summary>运行队列直到空闲, 虚拟时间最多前进 maxMillis</summary>
+        public void RunUntilIdle(long maxMillis = 20000)
+        {
+            uiThread = Thread.CurrentThread;
+            long limit = Now + maxMillis;
+            while (!Runtime.AndroidHost.Exited)
+            {
+                Action next = null;
+                lock (gate)
+                {
+                    var ready = queue.Where(q => q.due <= Now).OrderBy(q => q.due).ThenBy(q => q.seq).FirstOrDefault();
+                    if (ready.action == null)
+                    {
+                        // 给后台线程一点时间把工作交回主线程
+                        Monitor.Wait(gate, 40);
+                        ready = queue.Where(q => q.due <= Now).OrderBy(q => q.due).ThenBy(q => q.seq).FirstOrDefault();
+                    }
+                    if (ready.action == null)
+                    {
+                        if (queue.Count == 0) return;
+                        long due = queue.Min(q => q.due);
+                        if (due > limit) { Now = limit; return; }
+                        Now = due;
+                        continue;
+                    }
+                    queue.Remove(ready);
+                    next = ready.action;
+                }
+                next();
+            }
+        }
+    }
+
+    public class Handler
+    {
+        public Handler() { }
+        public Handler(Looper looper) { }
+        public bool Post(Action action) { Looper.MainLooper.Post(action); return true; }
+        public bool PostDelayed(Action action, long delayMillis) { Looper.MainLooper.Post(action, delayMillis); return true; }
+    }
+
+    public class Bundle
+    {
+        readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        public void PutString(string key, string value) => values[key] = value;
+        public string GetString(string key) => values.TryGetValue(key, out var v) ? v as string : null;
+    }
+
+    public enum BuildVersionCodes { Eclair = 5, Froyo = 8, Gingerbread = 9, Honeycomb = 11, Lollipop = 21, M = 23, N = 24, O = 26, P = 28, Q = 29, R = 30 }
+
+    public static class Build
+    {
+        public static string Model => "Host";
+        public static class VERSION
+        {
+            public static BuildVersionCodes SdkInt => BuildVersionCodes.R;
+            public static string Release => "11";
+        }
+    }
+
+    public static class Environment
+    {
+        public static Java.IO.File ExternalStorageDirectory
+        {
+            get { var f = new Java.IO.File(System.IO.Path.Combine(Runtime.AndroidHost.FilesDir, "sdcard")); f.Mkdirs(); return f; }
+        }
+        public static string DirectoryDownloads => "Download";
+        public static string DirectoryPictures => "Pictures";
+        public static string ExternalStorageState => "mounted";
+        public static string MediaMounted => "mounted";
+    }
+
+    public static class Process
+    {
+        public static int MyPid() => System.Environment.ProcessId;
+        public static void KillProcess(int pid) => Runtime.AndroidHost.Exit();
+    }
+}

@@ -1,0 +1,65 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Android.Runtime;
+using Xunit;
+
+namespace AldeRo.Tests
+{
+    public class LaunchTests : IAsyncLifetime
+    {
+        readonly AppHost host = new AppHost();
+        public System.Threading.Tasks.Task InitializeAsync() => host.InitializeAsync();
+        public System.Threading.Tasks.Task DisposeAsync() => host.DisposeAsync();
+
+        [Fact]
+        public void FirstLaunchGoesThroughGuideAndSplashAdToLogin()
+        {
+            host.Launch();
+            Assert.Equal("GuideActivity", host.Screen);
+            // 服务的设置写入 cui 键
+            Assert.Equal("0", host.Pref("cuiServerMaintain"));
+            Assert.Equal("10", host.Pref("cuiNowVersion"));
+            Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), host.Pref("cuiShortTime"));
+            Assert.Equal("isok", host.Pref("cuiIsConnected"));
+
+            host.Call("cuiGuideToSystem");
+            Assert.Equal("guide1", host.Pref("cuiShowGuide"));
+            Assert.Contains("screen: SplashAdActivity", AndroidHost.Events);
+            Assert.Equal("LoginActivity", host.Screen);
+            Assert.Contains("page: file:///android_asset/login.html", AndroidHost.Events);
+        }
+
+        [Fact]
+        public void SecondLaunchSkipsTheGuide()
+        {
+            host.Launch();
+            host.Call("cuiGuideToSystem");
+            host.Boot();
+            host.Launch();
+            Assert.DoesNotContain("screen: GuideActivity", AndroidHost.Events);
+            Assert.Equal("LoginActivity", host.Screen);
+        }
+
+        [Fact]
+        public void WithTheServerDownTheLaunchSaysSoAndCloses()
+        {
+            // 启动失败会结束进程 (Environment.Exit), 所以在子进程里运行启动命令
+            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "example.dll"))
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+            };
+            start.Environment["ANDROID_STRING_my_weburl"] = "http://127.0.0.1:9/";
+            start.Environment["ANDROID_FILES_DIR"] = Path.Combine(Path.GetTempPath(), "aldero-test-" + Guid.NewGuid().ToString("N"));
+            using var process = Process.Start(start);
+            process.StandardInput.WriteLine("wait 10000");
+            var output = process.StandardOutput.ReadToEnd();
+            Assert.True(process.WaitForExit(60000));
+            Assert.Contains("toast: 当前网络不稳定，请重试...", output);
+            Assert.Contains("finish: SplashActivity", output);
+            Assert.DoesNotContain("GuideActivity", output);
+        }
+    }
+}
