@@ -19,34 +19,45 @@ namespace AldeRo.Example
             AndroidHost.OnEvent += line => Console.WriteLine("> " + line);
             AndroidHost.Init(typeof(SplashActivity).Assembly, filesDir);
             Console.WriteLine(Help);
-            AndroidHost.Launch();
+            // 启动只运行 2 秒 (虚拟时间): 开屏广告还在, 可以点它或等待
+            Run(() => AndroidHost.Launch(2000));
             string line;
             while (!AndroidHost.Exited && (line = Console.ReadLine()) != null)
             {
                 var parts = line.Trim().Split(' ', 2);
                 var arg = parts.Length > 1 ? parts[1] : null;
-                try
+                Run(() =>
                 {
                     switch (parts[0])
                     {
-                        case "": continue;
-                        case "quit": return 0;
+                        case "": return;
+                        case "quit": System.Environment.Exit(0); return;
                         case "call": Call(arg); break;
                         case "tap": Tap(arg); break;
                         case "menu": AndroidHost.Current.SelectMenuItem(arg); break;
                         case "back": AndroidHost.Current.OnKeyDown(Keycode.Back, new KeyEvent(KeyEventActions.Down, Keycode.Back)); break;
                         case "wait": Looper.MainLooper.RunUntilIdle(long.Parse(arg ?? "1000")); break;
-                        case "screen": Console.WriteLine("screen: " + string.Join(" / ", AndroidHost.Stack.Select(a => a.GetType().Name))); continue;
-                        default: Console.WriteLine(Help); continue;
+                        case "screen": Console.WriteLine("screen: " + string.Join(" / ", AndroidHost.Stack.Select(a => a.GetType().Name))); return;
+                        default: Console.WriteLine(Help); return;
                     }
                     Looper.MainLooper.RunUntilIdle();
-                }
-                catch (Exception e)
-                {
-                    Console.WriteLine("error: " + (e.InnerException ?? e).Message);
-                }
+                });
             }
             return 0;
+        }
+
+        /// <summary>出错时打印并继续 (EXAMPLE_TRACE 打印堆栈)</summary>
+        static void Run(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("error: " + (e.InnerException ?? e).Message);
+                if (System.Environment.GetEnvironmentVariable("EXAMPLE_TRACE") != null) Console.WriteLine(e);
+            }
         }
 
         static void Call(string text)

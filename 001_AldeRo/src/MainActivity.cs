@@ -63,6 +63,13 @@ namespace AldeRo
             };
         }
 
+        //主页结束时停止消息页的刷新循环
+        protected override void OnDestroy()
+        {
+            StaticClass.isDoMainChatWhile = false;
+            base.OnDestroy();
+        }
+
         //子页通过 Parent 启动的返回结果, 转给每个标签页
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {

@@ -48,6 +48,9 @@ namespace AndroidX.ViewPager.Widget
         public ViewPager(Context context) { Context = context; }
         public int CurrentItem { get; private set; }
         public event EventHandler<int> PageSelected;
+        /// <summary>当前页在前</summary>
+        public override IEnumerable<View> Descendants() =>
+            new View[] { this }.Concat(Children.Skip(CurrentItem).Concat(Children.Take(CurrentItem)).SelectMany(c => c.Descendants()));
         public void SetCurrentItem(int item, bool smoothScroll)
         {
             CurrentItem = item;

@@ -47,11 +47,11 @@ namespace Android.App
     internal static class ActivityManagerHost
     {
         /// <summary>App 内的活动: 建立、设置 Intent、运行 OnCreate; 其他 Intent 记为"在 App 外启动"</summary>
-        public static void Start(Intent intent, Activity resultTo, int requestCode)
+        public static void Start(Intent intent, Activity resultTo, int requestCode, int generation)
         {
             if (intent.ComponentType == null)
             {
-                Looper.MainLooper.Post(() => StartOutside(intent, resultTo, requestCode));
+                Looper.MainLooper.Post(() => StartOutside(intent, resultTo, requestCode), 0, generation);
                 return;
             }
             Looper.MainLooper.Post(() =>
@@ -63,7 +63,7 @@ namespace Android.App
                 AndroidHost.Stack.Add(activity);
                 AndroidHost.Report("screen: " + activity.GetType().Name);
                 activity.PerformCreate();
-            });
+            }, 0, generation);
         }
 
         static void StartOutside(Intent intent, Activity resultTo, int requestCode)
@@ -137,18 +137,20 @@ namespace Android.App
 
         public void RunOnUiThread(Action action)
         {
-            if (Looper.MainLooper.IsUiThread) action();
-            else Looper.MainLooper.Post(action);
+            if (Looper.MainLooper.IsUiThread && Generation == Looper.MainLooper.Generation) action();
+            else Looper.MainLooper.Post(action, 0, Generation);
         }
 
-        public override void StartActivity(Intent intent) => ActivityManagerHost.Start(intent, null, -1);
-        public virtual void StartActivityForResult(Intent intent, int requestCode) => ActivityManagerHost.Start(intent, this, requestCode);
+        public override void StartActivity(Intent intent) => ActivityManagerHost.Start(intent, null, -1, Generation);
+        public virtual void StartActivityForResult(Intent intent, int requestCode) => ActivityManagerHost.Start(intent, this, requestCode, Generation);
 
         public void SetResult(Result resultCode) { this.resultCode = resultCode; }
         public void SetResult(Result resultCode, Intent data) { this.resultCode = resultCode; resultData = data; }
 
         public virtual void Finish()
         {
+            // 子活动结束时, 它的父活动也结束 (finishFromChild)
+            if (Parent != null) { Parent.Finish(); return; }
             if (IsFinishing) return;
             IsFinishing = true;
             AndroidHost.Stack.Remove(this);
@@ -159,7 +161,7 @@ namespace Android.App
                 OnPause(); OnStop(); IsDestroyed = true; OnDestroy();
                 if (to != null && !to.IsDestroyed)
                     to.OnActivityResult(RequestCode, resultCode, resultData);
-            });
+            }, 0, Generation);
         }
 
         public void OverridePendingTransition(int enterAnim, int exitAnim) { }
@@ -231,16 +233,20 @@ namespace Android.App
             }
         }
 
+        /// <summary>下载在主线程队列里稍后进行, 完成后广播 (像设备上那样在登记接收者之后)</summary>
         public long Enqueue(Request request)
         {
             long id = nextId++;
             var dest = request.Destination ?? Path.Combine(AndroidHost.FilesDir, "external", "Download", Path.GetFileName(request.Uri.Path));
-            Directory.CreateDirectory(Path.GetDirectoryName(dest));
-            using (var http = new HttpClient())
-                File.WriteAllBytes(dest, http.GetByteArrayAsync(request.Uri.ToString()).Result);
-            Files[id] = dest;
-            AndroidHost.Report("download: " + request.Uri + " -> " + dest);
-            Application.Context.SendBroadcast(new Intent(ActionDownloadComplete).PutExtra(ExtraDownloadId, id));
+            Looper.MainLooper.Post(() =>
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(dest));
+                using (var http = new HttpClient())
+                    File.WriteAllBytes(dest, http.GetByteArrayAsync(request.Uri.ToString()).Result);
+                Files[id] = dest;
+                AndroidHost.Report("download: " + request.Uri + " -> " + dest);
+                Application.Context.SendBroadcast(new Intent(ActionDownloadComplete).PutExtra(ExtraDownloadId, id));
+            }, 100);
             return id;
         }
 

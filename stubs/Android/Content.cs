@@ -21,6 +21,8 @@ namespace Android.Content
         public const string TelephonyService = "phone";
         public const string InputMethodService = "input_method";
 
+        /// <summary>建立时的启动代 (见 Looper.Generation)</summary>
+        internal readonly int Generation = OS.Looper.MainLooper.Generation;
         public virtual Context ApplicationContext => Application.Context;
         public virtual Content.Res.Resources Resources { get; } = new Content.Res.Resources();
         public virtual string PackageName => "com.aldero.app";
@@ -30,7 +32,7 @@ namespace Android.Content
 
         public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => SharedPreferencesStore.Get(name);
 
-        public virtual void StartActivity(Intent intent) => ActivityManagerHost.Start(intent, null, -1);
+        public virtual void StartActivity(Intent intent) => ActivityManagerHost.Start(intent, null, -1, Generation);
 
         public virtual Java.Lang.Object GetSystemService(string name) => name switch
         {

@@ -47,13 +47,13 @@ namespace Android.Runtime
                     StringOverrides[e.Key.ToString().Substring(15)] = e.Value.ToString();
         }
 
-        /// <summary>启动标记 MainLauncher 的活动</summary>
-        public static Activity Launch()
+        /// <summary>启动标记 MainLauncher 的活动, 运行主线程队列 (虚拟时间最多 maxMillis)</summary>
+        public static Activity Launch(long maxMillis = 20000)
         {
             var type = AppAssembly.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             var intent = new Intent(Application.Context, type);
             Application.Context.StartActivity(intent);
-            OS.Looper.MainLooper.RunUntilIdle();
+            OS.Looper.MainLooper.RunUntilIdle(maxMillis);
             return Current;
         }
 
@@ -73,8 +73,8 @@ namespace Android.Runtime
         /// <summary>按页面脚本的方式调用当前页面的 [Export] 方法 (在非主线程)</summary>
         public static object CallBridge(string method, string arg = null)
         {
-            var wv = Current?.AllViews().OfType<Webkit.WebView>().FirstOrDefault(w => w.Bridge != null)
-                ?? throw new InvalidOperationException("当前页面没有 cui 桥");
+            var wv = Current?.AllViews().OfType<Webkit.WebView>().FirstOrDefault(w => w.HasBridgeMethod(method))
+                ?? throw new InvalidOperationException("当前页面的桥没有方法 " + method);
             return wv.CallBridge(method, arg);
         }
 

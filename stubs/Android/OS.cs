@@ -13,23 +13,28 @@ namespace Android.OS
         public static Looper MyLooper() => MainLooper.IsUiThread ? MainLooper : null;
 
         readonly object gate = new object();
-        readonly List<(long due, long seq, Action action)> queue = new List<(long, long, Action)>();
+        readonly List<(long due, long seq, Action action, int generation)> queue = new List<(long, long, Action, int)>();
         long seq;
         Thread uiThread;
         public long Now { get; private set; }
+        /// <summary>每次启动 (进程) 一代; 旧一代的线程交来的工作被丢弃, 像进程被结束了一样</summary>
+        public int Generation { get; private set; }
 
         internal void Reset()
         {
-            lock (gate) { queue.Clear(); Now = 0; uiThread = Thread.CurrentThread; }
+            lock (gate) { queue.Clear(); Now = 0; Generation++; uiThread = Thread.CurrentThread; }
         }
 
         public bool IsUiThread => Thread.CurrentThread == uiThread;
 
-        public void Post(Action action, long delayMillis = 0)
+        public void Post(Action action, long delayMillis = 0) => Post(action, delayMillis, Generation);
+
+        public void Post(Action action, long delayMillis, int generation)
         {
             lock (gate)
             {
-                queue.Add((Now + Math.Max(0, delayMillis), seq++, action));
+                if (generation != Generation) return;
+                queue.Add((Now + Math.Max(0, delayMillis), seq++, action, generation));
                 Monitor.PulseAll(gate);
             }
         }
@@ -48,7 +53,7 @@ namespace Android.OS
                     if (ready.action == null)
                     {
                         // 给后台线程一点时间把工作交回主线程
-                        Monitor.Wait(gate, 40);
+                        Monitor.Wait(gate, 60);
                         ready = queue.Where(q => q.due <= Now).OrderBy(q => q.due).ThenBy(q => q.seq).FirstOrDefault();
                     }
                     if (ready.action == null)
@@ -69,10 +74,11 @@ namespace Android.OS
 
     public class Handler
     {
+        readonly int generation = Looper.MainLooper.Generation;
         public Handler() { }
         public Handler(Looper looper) { }
-        public bool Post(Action action) { Looper.MainLooper.Post(action); return true; }
-        public bool PostDelayed(Action action, long delayMillis) { Looper.MainLooper.Post(action, delayMillis); return true; }
+        public bool Post(Action action) { Looper.MainLooper.Post(action, 0, generation); return true; }
+        public bool PostDelayed(Action action, long delayMillis) { Looper.MainLooper.Post(action, delayMillis, generation); return true; }
     }
 
     public class Bundle

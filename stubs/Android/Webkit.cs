@@ -57,7 +57,7 @@ namespace Android.Webkit
         public void LoadUrl(string url)
         {
             history.Add(url);
-            OS.Looper.MainLooper.Post(() => Load(url));
+            OS.Looper.MainLooper.Post(() => Load(url), 0, Context.Generation);
         }
 
         void Load(string url)
@@ -85,20 +85,26 @@ namespace Android.Webkit
             foreach (Match m in Regex.Matches(html, @"function\s+([A-Za-z_$][\w$]*)\s*\("))
                 Functions.Add(m.Groups[1].Value);
             AndroidHost.Report("page: " + url);
-            var onload = Regex.Match(html, "<body[^>]*onload=\"(\\w+)\\.(\\w+)\\(\\)\"");
+            var onload = Regex.Match(html, "<body[^>]*onload=\"(\\w+)\\.(\\w+)\\(('([^']*)')?\\)\"");
             if (onload.Success && onload.Groups[1].Value == BridgeName)
-                CallBridge(onload.Groups[2].Value, null);
+                CallBridge(onload.Groups[2].Value, onload.Groups[3].Success ? onload.Groups[4].Value : null);
         }
+
+        public bool HasBridgeMethod(string method) => ExportMethod(method) != null;
+        MethodInfo ExportMethod(string method) =>
+            Bridge?.GetType().GetMethods().FirstOrDefault(x => x.Name == method && x.GetCustomAttribute<Java.Interop.ExportAttribute>() != null);
 
         /// <summary>像页面脚本那样在 JavaBridge 线程上调用 [Export] 方法</summary>
         public object CallBridge(string method, string arg)
         {
-            var m = Bridge?.GetType().GetMethods().FirstOrDefault(x => x.Name == method && x.GetCustomAttribute<Java.Interop.ExportAttribute>() != null)
-                ?? throw new MissingMethodException("页面桥没有方法 " + method);
+            var m = ExportMethod(method) ?? throw new MissingMethodException("页面桥没有方法 " + method);
             AndroidHost.Report("bridge: " + method + (arg != null ? "(" + arg + ")" : "()"));
             object result = null;
             Exception error = null;
-            var args = m.GetParameters().Length == 0 ? new object[0] : new object[] { arg };
+            // 多个参数的方法: 参数以逗号分开, 最后一个取余下的全部
+            int count = m.GetParameters().Length;
+            var parts = (arg ?? "").Split(',', Math.Max(1, count));
+            var args = Enumerable.Range(0, count).Select(i => (object)(count == 1 ? arg : i < parts.Length ? parts[i] : "")).ToArray();
             var t = new Thread(() => { try { result = m.Invoke(Bridge, args); } catch (TargetInvocationException e) { error = e.InnerException; } });
             t.Start();
             t.Join();

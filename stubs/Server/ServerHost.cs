@@ -25,6 +25,10 @@ namespace AldeRo.Server
                     ? Results.Text("<html><body>" + service + " web service</body></html>", "text/html")
                     : Results.NotFound());
 
+            // 设置中 DownloadUrl 指向的安装包
+            app.MapGet("/download/{name}", (string name) =>
+                Results.File(System.Text.Encoding.UTF8.GetBytes("apk " + name), "application/vnd.android.package-archive", name));
+
             // .asmx 的 HTTP POST: 表单字段 values, 回答 <string>
             app.MapPost("/{service}.asmx/{method}", async (string service, string method, HttpRequest request) =>
             {

@@ -36,7 +36,7 @@ namespace AldeRo.Tests
             AndroidHost.StringOverrides["my_weburl"] = Url;
         }
 
-        public Android.App.Activity Launch() => AndroidHost.Launch();
+        public Android.App.Activity Launch(long maxMillis = 20000) => AndroidHost.Launch(maxMillis);
 
         public string Pref(string key) =>
             Android.Content.SharedPreferencesStore.Get("AldeRoInfo").GetString(key, null);
@@ -49,8 +49,45 @@ namespace AldeRo.Tests
 
         public string Screen => AndroidHost.Current?.GetType().Name;
 
-        public void RegisterUser(string phone, string password, string userType = "0") =>
+        public System.Text.Json.Nodes.JsonObject RegisterUser(string phone, string password, string userType = "0") =>
             Store.AddUser("aldero", phone, password, userType, "");
+
+        public System.Text.Json.Nodes.JsonObject Settings => Store.SystemSets[0];
+
+        /// <summary>像看过引导、保存了账号的手机那样 (phone 为 null: 只看过引导)</summary>
+        public void SavedUser(string phone)
+        {
+            var edit = Android.Content.SharedPreferencesStore.Get("AldeRoInfo").Edit();
+            edit.PutString("cuiShowGuide", "guide1");
+            if (phone != null) edit.PutString("cuiUserName", phone);
+            edit.Apply();
+        }
+
+        public void Tap(string idName) =>
+            AndroidHost.Current.AllViews().First(v => v.IdName == idName).PerformClick();
+
+        public void Back()
+        {
+            AndroidHost.Current.OnKeyDown(Android.Views.Keycode.Back, new Android.Views.KeyEvent(Android.Views.KeyEventActions.Down, Android.Views.Keycode.Back));
+            Looper.MainLooper.RunUntilIdle();
+        }
+
+        /// <summary>在子进程里运行启动命令 (App 以 Environment.Exit 结束时用), 返回它打印的内容</summary>
+        public string RunExample(string input, string serviceUrl = null)
+        {
+            var start = new System.Diagnostics.ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "example.dll"))
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+            };
+            start.Environment["ANDROID_STRING_my_weburl"] = serviceUrl ?? Url;
+            start.Environment["ANDROID_FILES_DIR"] = FilesDir + "-example";
+            using var process = System.Diagnostics.Process.Start(start);
+            process.StandardInput.Write(input);
+            var output = process.StandardOutput.ReadToEndAsync();
+            Assert.True(process.WaitForExit(60000));
+            return output.Result;
+        }
 
         public async Task DisposeAsync()
         {

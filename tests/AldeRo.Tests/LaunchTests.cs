@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using Android.Runtime;
 using Xunit;
@@ -46,17 +44,7 @@ namespace AldeRo.Tests
         public void WithTheServerDownTheLaunchSaysSoAndCloses()
         {
             // 启动失败会结束进程 (Environment.Exit), 所以在子进程里运行启动命令
-            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "example.dll"))
-            {
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-            };
-            start.Environment["ANDROID_STRING_my_weburl"] = "http://127.0.0.1:9/";
-            start.Environment["ANDROID_FILES_DIR"] = Path.Combine(Path.GetTempPath(), "aldero-test-" + Guid.NewGuid().ToString("N"));
-            using var process = Process.Start(start);
-            process.StandardInput.WriteLine("wait 10000");
-            var output = process.StandardOutput.ReadToEnd();
-            Assert.True(process.WaitForExit(60000));
+            var output = host.RunExample("wait 10000\n", "http://127.0.0.1:9/");
             Assert.Contains("toast: 当前网络不稳定，请重试...", output);
             Assert.Contains("finish: SplashActivity", output);
             Assert.DoesNotContain("GuideActivity", output);
