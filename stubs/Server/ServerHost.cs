@@ -29,6 +29,9 @@ namespace AldeRo.Server
             app.MapGet("/download/{name}", (string name) =>
                 Results.File(System.Text.Encoding.UTF8.GetBytes("apk " + name), "application/vnd.android.package-archive", name));
 
+            // 号码归属地接口的替身: 运营商按号段, 城市取自种子数据的号段表, 没有则 status 1
+            app.MapGet("/phoneinfo", (string mobile) => Results.Json(store.PhoneInfo(mobile ?? "")));
+
             // .asmx 的 HTTP POST: 表单字段 values, 回答 <string>
             app.MapPost("/{service}.asmx/{method}", async (string service, string method, HttpRequest request) =>
             {

@@ -85,12 +85,12 @@ namespace AldeRo.Server
             return "cuiok";
         }
 
-        //[手机号, 密码, 微信, 用户类型, 城市, 运营商] → "cuiok"; 已存在 "cuino"
+        //[手机号, 密码, 微信, 定位标记, 城市, 运营商] → "cuiok" (新用户类型 "0"); 已存在 "cuino"
         string Register(string[] v)
         {
-            if (v.Length < 6 || !IsPhone(v[0]) || v[1].Length < 6) return "cuivalueerror";
+            if (v.Length < 6 || !IsPhone(v[0]) || v[1].Length < 6 || v[1].Length > 18) return "cuivalueerror";
             if (store.User(v[0]) != null) return "cuino";
-            store.AddUser(store.SystemSets[0]["CwCode"].ToString(), v[0], v[1], string.IsNullOrEmpty(v[3]) ? "0" : v[3], (v[4] + " " + v[5]).Trim());
+            store.AddUser(store.SystemSets[0]["CwCode"].ToString(), v[0], v[1], "0", (v[4] + " " + v[5]).Trim());
             return "cuiok";
         }
     }

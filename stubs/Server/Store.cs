@@ -17,6 +17,7 @@ namespace AldeRo.Server
         public List<JsonObject> UsedLogs { get; } = new List<JsonObject>();
         public JsonArray OfficialMessages { get; private set; } = new JsonArray();
         public JsonArray Kinds { get; private set; } = new JsonArray();
+        public JsonObject PhoneSegments { get; private set; } = new JsonObject();
 
         public static Store Load(string seedPath)
         {
@@ -25,6 +26,7 @@ namespace AldeRo.Server
             store.SystemSets.AddRange(seed["systemSets"].AsArray().Select(n => n.AsObject()));
             store.OfficialMessages = seed["officialMessages"].AsArray();
             store.Kinds = seed["kinds"].AsArray();
+            store.PhoneSegments = seed["phoneSegments"].AsObject();
             return store;
         }
 
@@ -32,6 +34,16 @@ namespace AldeRo.Server
 
         public static string Hash(string password) =>
             Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(password)));
+
+        /// <summary>号码归属地: 前 7 位查号段表 ("省份,城市"), 前 3 位定运营商</summary>
+        public JsonObject PhoneInfo(string mobile)
+        {
+            var isp = mobile.Length < 3 ? "" : "134 135 136 137 138 139 147 150 151 152 157 158 159 178 182 183 184 187 188 198".Contains(mobile[..3]) ? "中国移动"
+                : "130 131 132 145 155 156 166 175 176 185 186".Contains(mobile[..3]) ? "中国联通" : "中国电信";
+            var segment = mobile.Length >= 7 ? (string)PhoneSegments[mobile[..7]] : null;
+            if (segment == null) return new JsonObject { ["status"] = "1", ["province"] = "", ["city"] = "", ["isp"] = isp };
+            return new JsonObject { ["status"] = "0", ["province"] = segment.Split(',')[0], ["city"] = segment.Split(',')[1], ["isp"] = isp };
+        }
 
         public JsonObject SystemSet(string cwCode) => SystemSets.FirstOrDefault(s => (string)s["CwCode"] == cwCode);
 

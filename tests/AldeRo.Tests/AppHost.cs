@@ -16,6 +16,10 @@ namespace AldeRo.Tests
     public sealed class AppHost : IAsyncLifetime
     {
         public Store Store { get; private set; }
+        public string Outbox => Path.Combine(FilesDir, "sms-outbox.txt");
+
+        /// <summary>阿里云替身发件箱里最后一条短信的验证码</summary>
+        public string LastSmsCode => File.ReadAllLines(Outbox).Last().Split('\t')[3];
         public string Url { get; private set; }
         public string FilesDir { get; } = Path.Combine(Path.GetTempPath(), "aldero-test-" + Guid.NewGuid().ToString("N"));
         WebApplication server;
@@ -33,7 +37,10 @@ namespace AldeRo.Tests
         public void Boot()
         {
             AndroidHost.Init(typeof(SplashActivity).Assembly, FilesDir);
+            AndroidHost.StringOverrides.Clear();
             AndroidHost.StringOverrides["my_weburl"] = Url;
+            AndroidHost.StringOverrides["phone_info_url"] = Url + "phoneinfo";
+            System.Environment.SetEnvironmentVariable("ALIYUN_SMS_OUTBOX", Outbox);
         }
 
         public Android.App.Activity Launch(long maxMillis = 20000) => AndroidHost.Launch(maxMillis);
