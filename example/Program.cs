@@ -10,7 +10,7 @@ namespace AldeRo.Example
 {
     public static class Program
     {
-        const string Help = "commands: call <method> [arg] | tap <id> | menu <id> | back | wait <ms> | screen | quit";
+        const string Help = "commands: call <method> [arg] | tap <id> | menu <id> | pick <file> | back | wait <ms> | screen | quit";
 
         public static int Main(string[] args)
         {
@@ -35,6 +35,7 @@ namespace AldeRo.Example
                         case "call": Call(arg); break;
                         case "tap": Tap(arg); break;
                         case "menu": AndroidHost.Current.SelectMenuItem(arg); break;
+                        case "pick": AndroidHost.ChooseFile(arg); break;
                         case "back": AndroidHost.Current.OnKeyDown(Keycode.Back, new KeyEvent(KeyEventActions.Down, Keycode.Back)); break;
                         case "wait": Looper.MainLooper.RunUntilIdle(long.Parse(arg ?? "1000")); break;
                         case "screen": Console.WriteLine("screen: " + string.Join(" / ", AndroidHost.Stack.Select(a => a.GetType().Name))); return;

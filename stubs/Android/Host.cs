@@ -78,6 +78,16 @@ namespace Android.Runtime
             return wv.CallBridge(method, arg);
         }
 
+        /// <summary>在当前页面的文件输入框选一个文件 (文件选择器以它回答; null: 取消)</summary>
+        public static void ChooseFile(string path)
+        {
+            PickedFile = path;
+            var wv = Current?.AllViews().OfType<Webkit.WebView>().FirstOrDefault(w => w.Functions.Count > 0 || w.Bridge != null)
+                ?? throw new InvalidOperationException("当前页面没有网页");
+            wv.ClickFileInput();
+            OS.Looper.MainLooper.RunUntilIdle();
+        }
+
         internal static Type ResourceClass(string kind)
         {
             var res = AppAssembly?.GetTypes().FirstOrDefault(t => t.Name == "Resource" && t.DeclaringType == null);

@@ -50,7 +50,21 @@ namespace Android.Webkit
         readonly List<string> history = new List<string>();
 
         public void SetWebViewClient(WebViewClient client) { }
-        public void SetWebChromeClient(WebChromeClient client) { }
+        public WebChromeClient ChromeClient { get; private set; }
+        public void SetWebChromeClient(WebChromeClient client) => ChromeClient = client;
+
+        /// <summary>宿主: 点页面的文件输入框; 页面得到的文件被记录</summary>
+        public void ClickFileInput()
+        {
+            if (ChromeClient?.OnShowFileChooser(this, new PageFileCallback(), new WebChromeClient.FileChooserParams()) != true)
+                AndroidHost.Report("page file: (no chooser)");
+        }
+
+        class PageFileCallback : Java.Lang.Object, IValueCallback
+        {
+            public void OnReceiveValue(Java.Lang.Object value) =>
+                AndroidHost.Report("page file: " + (value is Java.Lang.JavaArray a ? string.Join(" ", a.Items.Select(i => i?.ToString())) : value?.ToString() ?? "(none)"));
+        }
         public void AddJavascriptInterface(Java.Lang.Object obj, string name) { Bridge = obj; BridgeName = name; }
         public void RemoveJavascriptInterface(string name) { Bridge = null; }
 

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.Encodings.Web;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 
@@ -8,7 +11,7 @@ namespace AldeRo.Server
     /// <summary>
     /// .asmx 方法: 键是 "类.方法", 参数是表单的 values 字段; 回答是 App 检查的代码或 JSON 数组
     /// </summary>
-    public class Services
+    public partial class Services
     {
         readonly Store store;
         public Dictionary<string, Func<string[], string>> Methods { get; } = new Dictionary<string, Func<string[], string>>();
@@ -25,7 +28,23 @@ namespace AldeRo.Server
             Methods["CuiUser.InsertLogUsed"] = InsertLogUsed;
             Methods["CuiUser.UserLogin"] = UserLogin;
             Methods["CuiUser.Register"] = Register;
+            RegisterCar();
         }
+
+        /// <summary>记录列表的回答: JSON 数组, 空则 "cuinothing"</summary>
+        static string List(IEnumerable<JsonObject> rows)
+        {
+            var array = new JsonArray(rows.Select(r => (JsonNode)r.DeepClone()).ToArray());
+            return array.Count == 0 ? "cuinothing" : Json(array);
+        }
+
+        static readonly JsonSerializerOptions plain = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
+        /// <summary>中文原样输出 (不转成 \u 序列)</summary>
+        static string Json(JsonNode node) => node.ToJsonString(plain);
+
+        /// <summary>[企业代码, 手机号, …]: 第二个值是已注册的用户</summary>
+        bool KnownUser(string[] v, int count) => v.Length >= count && store.User(v[1]) != null;
 
         //[企业代码] → 设置 (加服务器当前日期 ShortTime)
         string GetSystemSet(string[] v)
@@ -35,7 +54,7 @@ namespace AldeRo.Server
             if (set == null) return "cuinothing";
             var copy = set.DeepClone().AsObject();
             copy["ShortTime"] = DateTime.Now.ToString("yyyy-MM-dd");
-            return new JsonArray(copy).ToJsonString();
+            return Json(new JsonArray(copy));
         }
 
         //手机号 → "cuiokuser" 存在且可用, "cuinouser" 不存在, "cuivalueerror" 号码不合法
@@ -50,7 +69,7 @@ namespace AldeRo.Server
         {
             if (v.Length < 2 || !IsPhone(v[1])) return "cuivalueerror";
             var user = store.User(v[1]);
-            return user == null ? "cuinothing" : new JsonArray(Store.Public(user)).ToJsonString();
+            return user == null ? "cuinothing" : Json(new JsonArray(Store.Public(user)));
         }
 
         //手机号 → 更新最近使用时间

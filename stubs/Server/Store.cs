@@ -15,6 +15,11 @@ namespace AldeRo.Server
         public List<JsonObject> SystemSets { get; } = new List<JsonObject>();
         public List<JsonObject> Users { get; } = new List<JsonObject>();
         public List<JsonObject> UsedLogs { get; } = new List<JsonObject>();
+        readonly Dictionary<string, List<JsonObject>> tables = new Dictionary<string, List<JsonObject>>();
+
+        /// <summary>一张表 (货单, 车单, …), 第一次用到时建立</summary>
+        public List<JsonObject> Table(string name) =>
+            tables.TryGetValue(name, out var table) ? table : tables[name] = new List<JsonObject>();
         public JsonArray OfficialMessages { get; private set; } = new JsonArray();
         public JsonArray Kinds { get; private set; } = new JsonArray();
         public JsonObject PhoneSegments { get; private set; } = new JsonObject();

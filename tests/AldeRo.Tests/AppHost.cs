@@ -98,8 +98,11 @@ namespace AldeRo.Tests
 
         public async Task DisposeAsync()
         {
+            // 每个页面都有 App 调用的函数, 每个加载的页面都存在
+            var errors = AndroidHost.Events.Where(e => e.StartsWith("js error") || e.StartsWith("page error")).ToList();
             await server.StopAsync();
             try { Directory.Delete(FilesDir, true); } catch (IOException) { }
+            Assert.Empty(errors);
         }
     }
 }

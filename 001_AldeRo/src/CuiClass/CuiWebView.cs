@@ -1,4 +1,5 @@
 using Android.App;
+using Android.Content;
 using Android.Webkit;
 
 namespace AldeRo.CuiClass
@@ -16,8 +17,27 @@ namespace AldeRo.CuiClass
             webView.Settings.AllowFileAccess = true;
             webView.Settings.DefaultTextEncodingName = "utf-8";
             webView.SetWebViewClient(new WebViewClient());
-            webView.SetWebChromeClient(new WebChromeClient());
+            webView.SetWebChromeClient(new CuiWebChromeClient(activity));
             webView.LoadUrl(url);
+        }
+
+        //页面选择文件: 保存回调, 打开文件选择器, 结果在活动的 OnActivityResult 中交回页面
+        private class CuiWebChromeClient : WebChromeClient
+        {
+            private readonly Activity activity;
+
+            public CuiWebChromeClient(Activity activity)
+            {
+                this.activity = activity;
+            }
+
+            public override bool OnShowFileChooser(WebView webView, IValueCallback filePathCallback, FileChooserParams fileChooserParams)
+            {
+                StaticClass.systemChooseFileNew?.OnReceiveValue(null);
+                StaticClass.systemChooseFileNew = filePathCallback;
+                activity.StartActivityForResult(Intent.CreateChooser(fileChooserParams.CreateIntent(), "选择图片"), StaticClass.systemChooseFileResultCode);
+                return true;
+            }
         }
     }
 }
