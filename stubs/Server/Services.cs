@@ -29,6 +29,7 @@ namespace AldeRo.Server
             Methods["CuiUser.UserLogin"] = UserLogin;
             Methods["CuiUser.Register"] = Register;
             RegisterCar();
+            RegisterSupply();
         }
 
         /// <summary>记录列表的回答: JSON 数组, 空则 "cuinothing"</summary>

@@ -23,6 +23,7 @@ namespace AldeRo.Server
         public JsonArray OfficialMessages { get; private set; } = new JsonArray();
         public JsonArray Kinds { get; private set; } = new JsonArray();
         public JsonObject PhoneSegments { get; private set; } = new JsonObject();
+        public List<JsonObject> Factories { get; } = new List<JsonObject>();
 
         public static Store Load(string seedPath)
         {
@@ -32,6 +33,7 @@ namespace AldeRo.Server
             store.OfficialMessages = seed["officialMessages"].AsArray();
             store.Kinds = seed["kinds"].AsArray();
             store.PhoneSegments = seed["phoneSegments"].AsObject();
+            store.Factories.AddRange(seed["factories"].AsArray().Select(n => n.AsObject()));
             return store;
         }
 
