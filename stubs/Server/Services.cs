@@ -30,6 +30,7 @@ namespace AldeRo.Server
             Methods["CuiUser.Register"] = Register;
             RegisterCar();
             RegisterSupply();
+            RegisterChat();
         }
 
         /// <summary>记录列表的回答: JSON 数组, 空则 "cuinothing"</summary>

@@ -21,7 +21,6 @@ namespace AldeRo.Server
         public List<JsonObject> Table(string name) =>
             tables.TryGetValue(name, out var table) ? table : tables[name] = new List<JsonObject>();
         public JsonArray OfficialMessages { get; private set; } = new JsonArray();
-        public JsonArray Kinds { get; private set; } = new JsonArray();
         public JsonObject PhoneSegments { get; private set; } = new JsonObject();
         public List<JsonObject> Factories { get; } = new List<JsonObject>();
 
@@ -31,7 +30,6 @@ namespace AldeRo.Server
             var store = new Store();
             store.SystemSets.AddRange(seed["systemSets"].AsArray().Select(n => n.AsObject()));
             store.OfficialMessages = seed["officialMessages"].AsArray();
-            store.Kinds = seed["kinds"].AsArray();
             store.PhoneSegments = seed["phoneSegments"].AsObject();
             store.Factories.AddRange(seed["factories"].AsArray().Select(n => n.AsObject()));
             return store;

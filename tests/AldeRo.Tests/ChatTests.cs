@@ -1,0 +1,146 @@
+using System.Linq;
+using AldeRo.WeiChat;
+using AldeRo.WeiUserSupplier;
+using Android.Runtime;
+using Xunit;
+
+namespace AldeRo.Tests
+{
+    /// <summary>聊天: 群聊列表, 会话, 群友, 官方消息; 用户页</summary>
+    public class ChatTests : IAsyncLifetime
+    {
+        const string Buyer = "13800000001", Agent = "13800000005";
+        readonly AppHost host = new AppHost();
+        public System.Threading.Tasks.Task InitializeAsync() => host.InitializeAsync();
+        public System.Threading.Tasks.Task DisposeAsync() => host.DisposeAsync();
+
+        void LogIn(string phone)
+        {
+            host.Boot();
+            host.SavedUser(phone);
+            host.Launch();
+            Assert.Equal("MainActivity", host.Screen);
+        }
+
+        string LastJs(string function) => AndroidHost.Events.Last(e => e.StartsWith("js: " + function + "("));
+
+        /// <summary>买家关注了户头在日照钢铁的圈</summary>
+        void BuyerFollowsAgent()
+        {
+            host.RegisterUser(Buyer, "secret1", "0");
+            host.RegisterUser(Agent, "secret1", "1");
+            LogIn(Buyer);
+            Assert.Equal("cuiok", new CuiChat().DoLikeUser(new[] { Buyer, Agent, "日照钢铁" }));
+        }
+
+        [Fact]
+        public void AMessageSentByOneUserShowsInTheOthersListAndConversationUntilRead()
+        {
+            BuyerFollowsAgent();
+            host.Call("cuiMainChatLoadHtml");
+            Assert.Contains("日照钢铁", LastJs("showMainChatMsg"));
+            host.Call("mainChatQuan", Agent + ",日照钢铁");
+            Assert.Equal("MainChatCenterActivity", host.Screen);
+            host.Call("mainchatMsgSend", "今天螺纹钢什么价");
+            Assert.Contains("js: showEndSend()", AndroidHost.Events);
+            host.Back();
+
+            LogIn(Agent);
+            host.Call("cuiMainChatLoadHtml");
+            var list = LastJs("showMainChatMsg");
+            Assert.Contains("今天螺纹钢什么价", list);
+            Assert.Contains("\"NoLook\":\"1\"", list.Replace("\\", ""));
+            host.Call("mainChatQuan", Agent + ",日照钢铁");
+            Assert.Contains("今天螺纹钢什么价", LastJs("showMainCenterMsg"));
+            host.Back();
+            host.Call("cuiMainChatLoadHtml");
+            Assert.Contains("\"NoLook\":\"0\"", LastJs("showMainChatMsg").Replace("\\", ""));
+        }
+
+        [Fact]
+        public void AQuotePublishedInTheCircleShowsInTheConversationAndOpensItsRecord()
+        {
+            BuyerFollowsAgent();
+            Assert.Equal("cuiok", new CuiUserSupplier().InsertBusiness(new[] { Buyer, "1", "求购螺纹钢", "螺纹钢", "山东", "临沂", "", "山东-临沂", "临沂", "临沂" }));
+            Assert.Equal("cuiok", new CuiUserSupplier().InsertChatBusinessMsg(Buyer));
+            host.Call("mainChatQuan", Agent + ",日照钢铁");
+            Assert.Contains("business", LastJs("showMainCenterMsg"));
+            var guid = (string)host.Store.Table("Businesses").Single()["Guid"];
+            Assert.Contains("求购螺纹钢", (string)AndroidHost.CallBridge("cuiDoChatGetBusinessInfo", guid));
+            Assert.Equal("cuierror", (string)AndroidHost.CallBridge("cuiDoChatGetBusinessInfo", ""));
+        }
+
+        [Fact]
+        public void TheConversationMenuOpensTheContactPageWhereAMemberLeavesButTheOwnerCannot()
+        {
+            BuyerFollowsAgent();
+            host.Call("mainChatQuan", Agent + ",日照钢铁");
+            AndroidHost.Current.SelectMenuItem("chatactivity_menu_message_set");
+            Android.OS.Looper.MainLooper.RunUntilIdle();
+            Assert.Equal("MainChatCenterUserActivity", host.Screen);
+            Assert.Contains(Buyer, LastJs("showMainChatCenterUserMsg"));
+            host.Call("cuiMainChatUserExit");
+            Assert.Equal("您已退出“日照钢铁”群聊！", AndroidHost.Toasts.Last());
+            Assert.Empty(host.Store.Table("Follows"));
+
+            Assert.Equal("cuiok", new CuiChat().DoLikeUser(new[] { Buyer, Agent, "日照钢铁" }));
+            LogIn(Agent);
+            host.Call("mainChatQuan", Agent + ",日照钢铁");
+            AndroidHost.Current.SelectMenuItem("chatactivity_menu_message_set");
+            Android.OS.Looper.MainLooper.RunUntilIdle();
+            host.Call("cuiToMainMyPage", Buyer);
+            Assert.Equal("1", (string)host.Store.Table("Follows").Single()["IsCall"]);
+            Assert.Equal("MainMyPageActivity", host.Screen);
+            host.Back();
+            host.Call("cuiMainChatUserExit");
+            Assert.Equal("您是本圈群主，禁止退出本群聊", AndroidHost.Toasts.Last());
+        }
+
+        [Fact]
+        public void OfficialMessagesAreTheSeedsForTheUsersType()
+        {
+            host.RegisterUser(Agent, "secret1", "1");
+            LogIn(Agent);
+            host.Call("mainChatOfficial");
+            Assert.Equal("MainChatOfficialActivity", host.Screen);
+            var shown = LastJs("showMainOfficialMsg");
+            Assert.Contains("户头须知", shown);
+            Assert.DoesNotContain("车主须知", shown);
+        }
+
+        [Fact]
+        public void AUsersPageRecordsTheVisitShowsTheProfileAndListsTheirQuotesToLike()
+        {
+            BuyerFollowsAgent();
+            Assert.Equal("cuiok", new CuiUserSupplier().InsertBusiness(new[] { Buyer, "1", "求购螺纹钢", "螺纹钢", "山东", "临沂", "", "山东-临沂", "临沂", "临沂" }));
+            LogIn(Agent);
+            host.Call("cuiToMainMyPage", Buyer);
+            Assert.Equal("MainMyPageActivity", host.Screen);
+            Assert.Equal(Buyer, (string)host.Store.Table("ShowUsers").Single()["ShowUserName"]);
+            Assert.Contains("用户0001", LastJs("showMainMyPageMsg"));
+
+            host.Call("toMainMyPageCenter");
+            Assert.Equal("MainMyPageCenterActivity", host.Screen);
+            Assert.Contains("求购螺纹钢", System.Text.RegularExpressions.Regex.Unescape(LastJs("showMainMyPageCenterAMsg")));
+            host.Call("cuiUpdateBusinessLike", (string)host.Store.Table("Businesses").Single()["Guid"]);
+            Assert.Equal("1", (string)host.Store.Table("Businesses").Single()["Like"]);
+        }
+
+        [Fact]
+        public void CallingFromAUsersPageNeedsACallLeftOfTheDay()
+        {
+            BuyerFollowsAgent();
+            host.Call("cuiToMainMyPage", Agent);
+            host.Call("cuiMainMyPageCallPhone");
+            Assert.StartsWith("今日联系次数已用完", AndroidHost.Toasts.Last());
+            Assert.Empty(AndroidHost.OutsideIntents);
+
+            var edit = Android.Content.SharedPreferencesStore.Get("AldeRoInfo").Edit();
+            edit.PutString("cuiCallPhoneCount", "1");
+            edit.Apply();
+            host.Call("cuiMainMyPageCallPhone");
+            Assert.Equal("android.intent.action.DIAL tel:" + Agent, AndroidHost.OutsideIntents.Last().ToString());
+            Assert.Equal("0", host.Pref("cuiCallPhoneCount"));
+        }
+    }
+}
