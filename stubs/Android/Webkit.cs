@@ -104,14 +104,17 @@ namespace Android.Webkit
                 CallBridge(onload.Groups[2].Value, onload.Groups[3].Success ? onload.Groups[4].Value : null);
         }
 
-        public bool HasBridgeMethod(string method) => ExportMethod(method) != null;
-        MethodInfo ExportMethod(string method) =>
-            Bridge?.GetType().GetMethods().FirstOrDefault(x => x.Name == method && x.GetCustomAttribute<Java.Interop.ExportAttribute>() != null);
+        public bool HasBridgeMethod(string method) => ExportMethod(method, null) != null;
+
+        /// <summary>按名称找 [Export] 方法; 有重载时, 没有参数的调用取无参数的那个</summary>
+        MethodInfo ExportMethod(string method, string arg) =>
+            Bridge?.GetType().GetMethods().Where(x => x.Name == method && x.GetCustomAttribute<Java.Interop.ExportAttribute>() != null)
+                .OrderBy(x => (x.GetParameters().Length == 0) == (arg == null) ? 0 : 1).FirstOrDefault();
 
         /// <summary>像页面脚本那样在 JavaBridge 线程上调用 [Export] 方法</summary>
         public object CallBridge(string method, string arg)
         {
-            var m = ExportMethod(method) ?? throw new MissingMethodException("页面桥没有方法 " + method);
+            var m = ExportMethod(method, arg) ?? throw new MissingMethodException("页面桥没有方法 " + method);
             AndroidHost.Report("bridge: " + method + (arg != null ? "(" + arg + ")" : "()"));
             object result = null;
             Exception error = null;

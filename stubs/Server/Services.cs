@@ -31,6 +31,7 @@ namespace AldeRo.Server
             RegisterCar();
             RegisterSupply();
             RegisterChat();
+            RegisterMine();
         }
 
         /// <summary>记录列表的回答: JSON 数组, 空则 "cuinothing"</summary>

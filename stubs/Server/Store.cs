@@ -78,6 +78,9 @@ namespace AldeRo.Server
                 ["NewLoginTime"] = Now(),
                 ["NewUsedTime"] = Now(),
                 ["UserTime"] = Now(),
+                ["Inviter"] = "",
+                ["Saleman"] = "",
+                ["SalemanName"] = "",
             };
             Users.Add(user);
             return user;
