@@ -32,6 +32,16 @@ namespace AldeRo.Server
             // 号码归属地接口的替身: 运营商按号段, 城市取自种子数据的号段表, 没有则 status 1
             app.MapGet("/phoneinfo", (string mobile) => Results.Json(store.PhoneInfo(mobile ?? "")));
 
+            // 微信支付接口的替身
+            var wechatPay = new WechatPayStandIn(store);
+            app.MapPost("/wechatpay/pay/{action}", async (string action, HttpRequest request) =>
+            {
+                var body = await new StreamReader(request.Body).ReadToEndAsync();
+                string answer;
+                lock (store.Gate) answer = action == "unifiedorder" ? wechatPay.UnifiedOrder(body) : action == "orderquery" ? wechatPay.OrderQuery(body) : null;
+                return answer == null ? Results.NotFound() : Results.Text(answer, "text/xml");
+            });
+
             // .asmx 的 HTTP POST: 表单字段 values, 回答 <string>
             app.MapPost("/{service}.asmx/{method}", async (string service, string method, HttpRequest request) =>
             {

@@ -32,6 +32,7 @@ namespace AldeRo.Server
             RegisterSupply();
             RegisterChat();
             RegisterMine();
+            RegisterMoney();
         }
 
         /// <summary>记录列表的回答: JSON 数组, 空则 "cuinothing"</summary>

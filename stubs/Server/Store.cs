@@ -23,6 +23,14 @@ namespace AldeRo.Server
         public JsonArray OfficialMessages { get; private set; } = new JsonArray();
         public JsonObject PhoneSegments { get; private set; } = new JsonObject();
         public List<JsonObject> Factories { get; } = new List<JsonObject>();
+        /// <summary>微信支付替身的订单, 商户号和密钥 (种子数据)</summary>
+        public List<JsonObject> PayOrders { get; } = new List<JsonObject>();
+        public string WechatPayMchId { get; private set; }
+        public string WechatPayKey { get; private set; }
+
+        /// <summary>只供测试自己调用: 把一笔微信支付订单记为已支付</summary>
+        public void MarkPaid(string outTradeNo) =>
+            PayOrders.Single(o => (string)o["out_trade_no"] == outTradeNo)["trade_state"] = "SUCCESS";
 
         public static Store Load(string seedPath)
         {
@@ -32,6 +40,8 @@ namespace AldeRo.Server
             store.OfficialMessages = seed["officialMessages"].AsArray();
             store.PhoneSegments = seed["phoneSegments"].AsObject();
             store.Factories.AddRange(seed["factories"].AsArray().Select(n => n.AsObject()));
+            store.WechatPayMchId = (string)seed["wechatPay"]["MchId"];
+            store.WechatPayKey = (string)seed["wechatPay"]["Key"];
             return store;
         }
 

@@ -40,6 +40,7 @@ namespace AldeRo.Tests
             AndroidHost.StringOverrides.Clear();
             AndroidHost.StringOverrides["my_weburl"] = Url;
             AndroidHost.StringOverrides["phone_info_url"] = Url + "phoneinfo";
+            AndroidHost.StringOverrides["wechatpay_url"] = Url + "wechatpay";
             System.Environment.SetEnvironmentVariable("ALIYUN_SMS_OUTBOX", Outbox);
         }
 
