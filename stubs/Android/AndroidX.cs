@@ -13,10 +13,6 @@ namespace AndroidX.AppCompat.App
     public class ActionBar : Java.Lang.Object
     {
         public string Title { get; set; }
-        public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) { }
-        public void SetDisplayShowTitleEnabled(bool showTitle) { }
-        public void SetHomeButtonEnabled(bool enabled) { }
-        public void Hide() { }
     }
 
     public class AppCompatActivity : Activity

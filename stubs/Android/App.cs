@@ -20,21 +20,10 @@ namespace Android.App
         public string Label { get; set; }
         public string Theme { get; set; }
         public bool MainLauncher { get; set; }
-        public string Icon { get; set; }
         public string Name { get; set; }
         public bool Exported { get; set; }
         public Content.PM.ConfigChanges ConfigurationChanges { get; set; }
         public Content.PM.LaunchMode LaunchMode { get; set; }
-        public Content.PM.ScreenOrientation ScreenOrientation { get; set; }
-        public Views.SoftInput WindowSoftInputMode { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class IntentFilterAttribute : Attribute
-    {
-        public IntentFilterAttribute(string[] actions) { }
-        public string[] Categories { get; set; }
-        public string DataScheme { get; set; }
     }
 
     public class Application : ContextWrapper
@@ -72,7 +61,7 @@ namespace Android.App
             AndroidHost.Report("outside: " + intent);
             // 文件选择器: 宿主以选中的文件回答
             var target = intent.Action == Intent.ActionChooser ? intent.GetExtra(Intent.ExtraIntent) as Intent : intent;
-            if (resultTo != null && target != null && (target.Action == Intent.ActionGetContent || target.Action == Intent.ActionPick))
+            if (resultTo != null && target != null && target.Action == Intent.ActionGetContent)
             {
                 var picked = AndroidHost.PickedFile;
                 var data = picked == null ? null : new Intent().SetData(Net.Uri.FromFile(new Java.IO.File(picked)));

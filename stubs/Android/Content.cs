@@ -11,24 +11,20 @@ namespace Android.Content
     public enum FileCreationMode { Private = 0 }
 
     [Flags]
-    public enum ActivityFlags { NewTask = 0x10000000, ClearTop = 0x4000000, GrantReadUriPermission = 1, GrantWriteUriPermission = 2, ClearTask = 0x8000 }
+    public enum ActivityFlags { NewTask = 0x10000000, GrantReadUriPermission = 1 }
 
     public abstract class Context : Java.Lang.Object
     {
         public const string ConnectivityService = "connectivity";
         public const string DownloadService = "download";
-        public const string ClipboardService = "clipboard";
-        public const string TelephonyService = "phone";
-        public const string InputMethodService = "input_method";
 
         /// <summary>建立时的启动代 (见 Looper.Generation)</summary>
         internal readonly int Generation = OS.Looper.MainLooper.Generation;
         public virtual Context ApplicationContext => Application.Context;
         public virtual Content.Res.Resources Resources { get; } = new Content.Res.Resources();
-        public virtual string PackageName => "com.aldero.app";
+        public virtual string PackageName => AndroidHost.PackageName;
         public virtual PM.PackageManager PackageManager { get; } = new PM.PackageManager();
         public virtual Java.IO.File FilesDir => new Java.IO.File(AndroidHost.FilesDir);
-        public virtual Java.IO.File CacheDir => new Java.IO.File(Path.Combine(AndroidHost.FilesDir, "cache"));
 
         public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => SharedPreferencesStore.Get(name);
 
@@ -59,19 +55,10 @@ namespace Android.Content
     {
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionDial = "android.intent.action.DIAL";
-        public const string ActionCall = "android.intent.action.CALL";
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
-        public const string ActionPick = "android.intent.action.PICK";
         public const string ActionChooser = "android.intent.action.CHOOSER";
-        public const string ActionSend = "android.intent.action.SEND";
-        public const string ActionMain = "android.intent.action.MAIN";
-        public const string CategoryOpenable = "android.intent.category.OPENABLE";
-        public const string CategoryHome = "android.intent.category.HOME";
         public const string ExtraIntent = "android.intent.extra.INTENT";
-        public const string ExtraText = "android.intent.extra.TEXT";
         public const string ExtraTitle = "android.intent.extra.TITLE";
-        public const string ExtraInitialIntents = "android.intent.extra.INITIAL_INTENTS";
-        public const string ExtraAllowMultiple = "android.intent.extra.ALLOW_MULTIPLE";
 
         readonly Dictionary<string, object> extras = new Dictionary<string, object>();
         public Type ComponentType { get; set; }
@@ -80,7 +67,6 @@ namespace Android.Content
         public string Type { get; set; }
         public string Package { get; set; }
         public ActivityFlags Flags { get; set; }
-        public List<string> Categories { get; } = new List<string>();
         public ClipData ClipData { get; set; }
 
         public Intent() { }
@@ -93,12 +79,9 @@ namespace Android.Content
         public Intent PutExtra(string name, long value) { extras[name] = value; return this; }
         public Intent PutExtra(string name, bool value) { extras[name] = value; return this; }
         public Intent PutExtra(string name, Java.Lang.Object value) { extras[name] = value; return this; }
-        public Intent PutExtra(string name, IParcelable value) { extras[name] = value; return this; }
-        public Intent PutExtra(string name, IParcelable[] value) { extras[name] = value; return this; }
         public string GetStringExtra(string name) => extras.TryGetValue(name, out var v) ? v?.ToString() : null;
         public int GetIntExtra(string name, int def) => extras.TryGetValue(name, out var v) && v is int i ? i : def;
         public long GetLongExtra(string name, long def) => extras.TryGetValue(name, out var v) && v is long l ? l : def;
-        public bool GetBooleanExtra(string name, bool def) => extras.TryGetValue(name, out var v) && v is bool b ? b : def;
         public object GetExtra(string name) => extras.TryGetValue(name, out var v) ? v : null;
         public Intent SetAction(string action) { Action = action; return this; }
         public Intent SetData(Net.Uri uri) { Data = uri; return this; }
@@ -107,11 +90,9 @@ namespace Android.Content
         public Intent SetPackage(string package) { Package = package; return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
-        public Intent AddCategory(string category) { Categories.Add(category); return this; }
         public string DataString => Data?.ToString();
         public string ClassName { get; private set; }
         public Intent SetClassName(string packageName, string className) { Package = packageName; ClassName = className; return this; }
-        public Intent SetClass(Context context, Type type) { ComponentType = type; return this; }
 
         public static Intent CreateChooser(Intent target, string title) =>
             new Intent(ActionChooser).PutExtra(ExtraIntent, target).PutExtra(ExtraTitle, title);
@@ -119,8 +100,6 @@ namespace Android.Content
         public override string ToString() =>
             ComponentType != null ? ComponentType.Name : $"{Action} {Data}{(Type != null ? " " + Type : "")}".Trim();
     }
-
-    public interface IParcelable { }
 
     public class ClipData : Java.Lang.Object
     {
@@ -153,8 +132,6 @@ namespace Android.Content
     public interface ISharedPreferences
     {
         string GetString(string key, string defValue);
-        int GetInt(string key, int defValue);
-        bool GetBoolean(string key, bool defValue);
         bool Contains(string key);
         ISharedPreferencesEditor Edit();
     }
@@ -162,12 +139,9 @@ namespace Android.Content
     public interface ISharedPreferencesEditor
     {
         ISharedPreferencesEditor PutString(string key, string value);
-        ISharedPreferencesEditor PutInt(string key, int value);
-        ISharedPreferencesEditor PutBoolean(string key, bool value);
         ISharedPreferencesEditor Remove(string key);
         ISharedPreferencesEditor Clear();
         void Apply();
-        bool Commit();
     }
 
     /// <summary>按名称保存在内存里, 并写入 App 文件夹, 下次启动可见</summary>
@@ -192,8 +166,6 @@ namespace Android.Content
         }
 
         public string GetString(string key, string defValue) { lock (Values) return Values.TryGetValue(key, out var v) && v is string s ? s : defValue; }
-        public int GetInt(string key, int defValue) { lock (Values) return Values.TryGetValue(key, out var v) && v is long or int ? Convert.ToInt32(v) : defValue; }
-        public bool GetBoolean(string key, bool defValue) { lock (Values) return Values.TryGetValue(key, out var v) && v is bool b ? b : defValue; }
         public bool Contains(string key) { lock (Values) return Values.ContainsKey(key); }
         public ISharedPreferencesEditor Edit() => new Editor(this);
 
@@ -209,17 +181,13 @@ namespace Android.Content
             readonly List<Action<Dictionary<string, object>>> changes = new List<Action<Dictionary<string, object>>>();
             public Editor(SharedPreferencesStore store) { this.store = store; }
             public ISharedPreferencesEditor PutString(string key, string value) { changes.Add(d => d[key] = value); return this; }
-            public ISharedPreferencesEditor PutInt(string key, int value) { changes.Add(d => d[key] = value); return this; }
-            public ISharedPreferencesEditor PutBoolean(string key, bool value) { changes.Add(d => d[key] = value); return this; }
             public ISharedPreferencesEditor Remove(string key) { changes.Add(d => d.Remove(key)); return this; }
             public ISharedPreferencesEditor Clear() { changes.Insert(0, d => d.Clear()); return this; }
-            public void Apply() => Commit();
-            public bool Commit()
+            public void Apply()
             {
                 lock (store.Values) foreach (var c in changes) c(store.Values);
                 changes.Clear();
                 store.Save();
-                return true;
             }
         }
     }
@@ -231,18 +199,15 @@ namespace Android.Content.Res
     {
         public class NotFoundException : Exception { public NotFoundException(string message) : base(message) { } }
         public string GetString(int id) => AndroidHost.GetString(id);
-        public DisplayMetricsHolder DisplayMetrics { get; } = new DisplayMetricsHolder();
-        public class DisplayMetricsHolder { public int WidthPixels = 1080, HeightPixels = 1920; public float Density = 3; }
     }
 }
 
 namespace Android.Content.PM
 {
     [Flags]
-    public enum ConfigChanges { Orientation = 0x80, KeyboardHidden = 0x20, Keyboard = 0x10, ScreenSize = 0x400, SmallestScreenSize = 0x800, HardKeyboardHidden = 0x20, Density = 0x1000, ScreenLayout = 0x100, UiMode = 0x200 }
+    public enum ConfigChanges { Orientation = 0x80, KeyboardHidden = 0x20, Keyboard = 0x10, ScreenSize = 0x400, SmallestScreenSize = 0x800, HardKeyboardHidden = 0x20, Density = 0x1000 }
     public enum Permission { Granted = 0, Denied = -1 }
     public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
-    public enum ScreenOrientation { Unspecified = -1, Portrait = 1 }
 
     public class PackageManager : Java.Lang.Object
     {

@@ -18,6 +18,8 @@ namespace Android.Runtime
         public static Assembly AppAssembly { get; private set; }
         public static string AppDir { get; private set; }
         public static string FilesDir { get; private set; }
+        /// <summary>Properties/AndroidManifest.xml 的 package</summary>
+        public static string PackageName { get; private set; }
         public static readonly List<Activity> Stack = new List<Activity>();
         public static readonly List<string> Toasts = new List<string>();
         public static readonly List<Intent> OutsideIntents = new List<Intent>();
@@ -36,6 +38,7 @@ namespace Android.Runtime
             AppDir = Path.GetDirectoryName(app.Location);
             FilesDir = filesDir ?? Path.Combine(Path.GetTempPath(), "android-host-files");
             Directory.CreateDirectory(FilesDir);
+            PackageName = (string)XDocument.Load(Path.Combine(AppDir, "Properties", "AndroidManifest.xml")).Root.Attribute("package");
             Stack.Clear(); Toasts.Clear(); OutsideIntents.Clear(); Events.Clear();
             Exited = false;
             OS.Looper.MainLooper.Reset();

@@ -69,14 +69,12 @@ namespace Java.IO
         public long Length() => IsFile ? new FileInfo(Path).Length : 0;
         public bool Exists() => System.IO.File.Exists(Path) || Directory.Exists(Path);
         public bool Mkdirs() { if (Exists()) return false; Directory.CreateDirectory(Path); return true; }
-        public bool Mkdir() => Mkdirs();
         public bool Delete()
         {
             if (System.IO.File.Exists(Path)) { System.IO.File.Delete(Path); return true; }
             if (Directory.Exists(Path) && !Directory.EnumerateFileSystemEntries(Path).Any()) { Directory.Delete(Path); return true; }
             return false;
         }
-        public bool CreateNewFile() { if (Exists()) return false; System.IO.File.WriteAllBytes(Path, new byte[0]); return true; }
         public File[] ListFiles() => IsDirectory ? Directory.EnumerateFileSystemEntries(Path).Select(p => new File(p)).ToArray() : null;
         public override string ToString() => Path;
     }
@@ -91,8 +89,6 @@ namespace Android
             public const string ReadExternalStorage = "android.permission.READ_EXTERNAL_STORAGE";
             public const string WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE";
             public const string Camera = "android.permission.CAMERA";
-            public const string CallPhone = "android.permission.CALL_PHONE";
-            public const string ReadPhoneState = "android.permission.READ_PHONE_STATE";
         }
     }
 
@@ -119,9 +115,7 @@ namespace Android.Net
     public class NetworkInfo : Java.Lang.Object
     {
         public bool IsConnected => ConnectivityState.WifiOn;
-        public bool IsAvailable => ConnectivityState.WifiOn;
         public ConnectivityType Type => ConnectivityType.Wifi;
-        public string TypeName => "WIFI";
     }
 
     public class ConnectivityManager : Java.Lang.Object
@@ -147,10 +141,7 @@ namespace Android.Graphics
     public struct Color
     {
         public int Value;
-        public static Color Transparent => new Color();
         public static Color White => new Color { Value = -1 };
-        public static Color Black => new Color { Value = unchecked((int)0xff000000) };
-        public static Color ParseColor(string colorString) => new Color { Value = Convert.ToInt32(colorString.TrimStart('#'), 16) };
     }
 
     /// <summary>位图: 保存原始字节和尺寸 (PNG/JPEG 头里读出)</summary>
@@ -160,8 +151,6 @@ namespace Android.Graphics
         internal byte[] Bytes;
         public int Width { get; internal set; }
         public int Height { get; internal set; }
-        public bool IsRecycled { get; private set; }
-        public void Recycle() => IsRecycled = true;
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {
             stream.Write(Bytes, 0, Bytes.Length);
@@ -222,7 +211,6 @@ namespace Android.Graphics
 namespace Android.Graphics.Drawables
 {
     public class Drawable : Java.Lang.Object { }
-    public class ColorDrawable : Drawable { public ColorDrawable(Color color) { } }
 }
 
 namespace Android.Text

@@ -1,12 +1,8 @@
 // 安卓宿主的替身: 其他被调用的类型 (Android.Util, Android.Text.Style, Java.Net, Java.Util, Org.Json)
 namespace Android.Util
 {
-    public static class Log
-    {
-        public static int Debug(string tag, string msg) { System.Console.Error.WriteLine(tag + ": " + msg); return 0; }
-        public static int Error(string tag, string msg) { System.Console.Error.WriteLine(tag + ": " + msg); return 0; }
-        public static int Info(string tag, string msg) { System.Console.Error.WriteLine(tag + ": " + msg); return 0; }
-    }
+    // 只被 using 引用
+    public static class Log { }
 }
 // 以下命名空间只被 using 引用; 各放一个类型, 让 using 可以编译
 namespace Android.Text.Style { public class CharacterStyle : Java.Lang.Object { } }

@@ -10,7 +10,6 @@ namespace Android.OS
     public class Looper
     {
         public static Looper MainLooper { get; } = new Looper();
-        public static Looper MyLooper() => MainLooper.IsUiThread ? MainLooper : null;
 
         readonly object gate = new object();
         readonly List<(long due, long seq, Action action, int generation)> queue = new List<(long, long, Action, int)>();
@@ -92,11 +91,9 @@ namespace Android.OS
 
     public static class Build
     {
-        public static string Model => "Host";
         public static class VERSION
         {
             public static BuildVersionCodes SdkInt => BuildVersionCodes.R;
-            public static string Release => "11";
         }
     }
 
@@ -107,9 +104,6 @@ namespace Android.OS
             get { var f = new Java.IO.File(System.IO.Path.Combine(Runtime.AndroidHost.FilesDir, "sdcard")); f.Mkdirs(); return f; }
         }
         public static string DirectoryDownloads => "Download";
-        public static string DirectoryPictures => "Pictures";
-        public static string ExternalStorageState => "mounted";
-        public static string MediaMounted => "mounted";
     }
 
     public static class Process

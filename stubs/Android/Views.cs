@@ -11,10 +11,7 @@ namespace Android.Views
 {
     public enum Keycode { Back = 4, Menu = 82, Home = 3 }
     public enum KeyEventActions { Down = 0, Up = 1 }
-    [Flags] public enum SoftInput { AdjustResize = 0x10, AdjustPan = 0x20, StateHidden = 0x2, AdjustUnspecified = 0 }
-    [Flags] public enum WindowManagerFlags { Fullscreen = 0x400, TranslucentStatus = 0x4000000, TranslucentNavigation = 0x8000000, DrawsSystemBarBackgrounds = unchecked((int)0x80000000), KeepScreenOn = 0x80, ForceNotFullscreen = 0x800 }
-    [Flags] public enum SystemUiFlags { Visible = 0, LayoutFullscreen = 0x400, LayoutStable = 0x100, LightStatusBar = 0x2000, Fullscreen = 0x4, HideNavigation = 0x2, ImmersiveSticky = 0x1000 }
-    public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
+    [Flags] public enum WindowManagerFlags { Fullscreen = 0x400, TranslucentStatus = 0x4000000, DrawsSystemBarBackgrounds = unchecked((int)0x80000000) }
 
     public class KeyEvent : Java.Lang.Object
     {
@@ -29,7 +26,6 @@ namespace Android.Views
         public int Id { get; set; }
         public string IdName { get; internal set; }
         public ViewGroup ParentView { get; internal set; }
-        public ViewStates Visibility { get; set; }
         public Context Context { get; internal set; }
         public event EventHandler Click;
         IOnClickListener clickListener;
@@ -42,8 +38,6 @@ namespace Android.Views
         }
         public virtual View FindViewById(int id) => Id == id ? this : null;
         public virtual IEnumerable<View> Descendants() { yield return this; }
-        public void SetBackgroundColor(Graphics.Color color) { }
-        public SystemUiFlags SystemUiVisibility { get; set; }
     }
 
     public class ViewGroup : View
@@ -51,7 +45,6 @@ namespace Android.Views
         public List<View> Children { get; } = new List<View>();
         public void AddView(View child) { Children.Add(child); child.ParentView = this; }
         public void RemoveAllViews() => Children.Clear();
-        public void RemoveView(View child) => Children.Remove(child);
         public override View FindViewById(int id) => id == Id ? this : Children.Select(c => c.FindViewById(id)).FirstOrDefault(v => v != null);
         public override IEnumerable<View> Descendants() => new View[] { this }.Concat(Children.SelectMany(c => c.Descendants()));
     }
@@ -61,12 +54,8 @@ namespace Android.Views
         public ViewGroup DecorView { get; } = new ViewGroup();
         public WindowManagerFlags Flags { get; private set; }
         public Graphics.Color StatusBarColor { get; set; }
-        public Graphics.Color NavigationBarColor { get; set; }
         public void AddFlags(WindowManagerFlags flags) => Flags |= flags;
         public void ClearFlags(WindowManagerFlags flags) => Flags &= ~flags;
-        public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) => Flags = (Flags & ~mask) | (flags & mask);
-        public void SetSoftInputMode(SoftInput mode) { }
-        public bool RequestFeature(WindowFeatures feature) => true;
 
         /// <summary>读 Resources/layout/&lt;名称&gt;.xml, 为每个元素建立视图</summary>
         internal void SetContentView(Activity activity, int layoutId)
@@ -104,23 +93,16 @@ namespace Android.Views
         }
     }
 
-    public enum WindowFeatures { NoTitle = 1 }
-
     public interface IMenuItem
     {
         int ItemId { get; }
         string IdName { get; }
         string TitleFormatted { get; }
-        bool IsChecked { get; }
-        IMenuItem SetChecked(bool check);
     }
 
     public interface IMenu
     {
         List<IMenuItem> Items { get; }
-        IMenuItem FindItem(int id);
-        IMenuItem GetItem(int index);
-        int Size();
     }
 
     public class MenuItem : Java.Lang.Object, IMenuItem
@@ -128,16 +110,11 @@ namespace Android.Views
         public int ItemId { get; set; }
         public string IdName { get; set; }
         public string TitleFormatted { get; set; }
-        public bool IsChecked { get; set; }
-        public IMenuItem SetChecked(bool check) { IsChecked = check; return this; }
     }
 
     public class Menu : Java.Lang.Object, IMenu
     {
         public List<IMenuItem> Items { get; } = new List<IMenuItem>();
-        public IMenuItem FindItem(int id) => Items.FirstOrDefault(i => i.ItemId == id);
-        public IMenuItem GetItem(int index) => Items[index];
-        public int Size() => Items.Count;
     }
 
     public class MenuInflater : Java.Lang.Object
@@ -180,8 +157,6 @@ namespace Android.Widget
     {
         public TextView(Context context) { Context = context; }
         public string Text { get; set; } = "";
-        public void SetText(string text, BufferType type) => Text = text;
-        public enum BufferType { Normal = 0 }
     }
 
     public class ImageView : Views.View

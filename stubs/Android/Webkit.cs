@@ -21,13 +21,7 @@ namespace Android.Webkit
         public bool JavaScriptEnabled { get; set; }
         public bool DomStorageEnabled { get; set; }
         public bool AllowFileAccess { get; set; }
-        public bool UseWideViewPort { get; set; }
-        public bool LoadWithOverviewMode { get; set; }
-        public bool JavaScriptCanOpenWindowsAutomatically { get; set; }
         public string DefaultTextEncodingName { get; set; }
-        public CacheModes CacheMode { get; set; }
-        public enum CacheModes { Default = -1, NoCache = 2 }
-        public void SetSupportZoom(bool support) { }
     }
 
     public class WebViewClient : Java.Lang.Object { }
@@ -66,7 +60,6 @@ namespace Android.Webkit
                 AndroidHost.Report("page file: " + (value is Java.Lang.JavaArray a ? string.Join(" ", a.Items.Select(i => i?.ToString())) : value?.ToString() ?? "(none)"));
         }
         public void AddJavascriptInterface(Java.Lang.Object obj, string name) { Bridge = obj; BridgeName = name; }
-        public void RemoveJavascriptInterface(string name) { Bridge = null; }
 
         public void LoadUrl(string url)
         {
@@ -142,7 +135,6 @@ namespace Android.Webkit
         public void GoBack() { if (CanGoBack()) { history.RemoveAt(history.Count - 1); LoadUrl(history[^1]); history.RemoveAt(history.Count - 1); } }
         public void StopLoading() { }
         public void ClearHistory() => history.Clear();
-        public void ClearCache(bool includeDiskFiles) { }
         public void Destroy() { Bridge = null; }
     }
 }

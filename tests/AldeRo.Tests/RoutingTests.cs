@@ -23,7 +23,7 @@ namespace AldeRo.Tests
             Assert.Equal("1", host.Pref("cuiIsNewVersion"));
 
             host.Call("cuiUpdate", "0");
-            Assert.Equal("android.intent.action.VIEW market://details?id=com.aldero.app", AndroidHost.OutsideIntents.Last().ToString());
+            Assert.Equal("android.intent.action.VIEW market://details?id=com.gangshanghao.aldero", AndroidHost.OutsideIntents.Last().ToString());
 
             host.Call("cuiUpdate", "2");
             Assert.Equal("android.intent.action.VIEW " + host.Settings["DownloadUrl"], AndroidHost.OutsideIntents.Last().ToString());
