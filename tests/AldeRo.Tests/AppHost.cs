@@ -62,6 +62,19 @@ namespace AldeRo.Tests
 
         public System.Text.Json.Nodes.JsonObject Settings => Store.SystemSets[0];
 
+        /// <summary>用户 (没有就注册) 登录后停在主页</summary>
+        public void LogIn(string phone, string userType = "0")
+        {
+            if (Store.User(phone) == null) RegisterUser(phone, "secret1", userType);
+            Boot();
+            SavedUser(phone);
+            Launch();
+            Assert.Equal("MainActivity", Screen);
+        }
+
+        /// <summary>App 最后一次交给页面这个函数的脚本</summary>
+        public static string LastJs(string function) => AndroidHost.Events.Last(e => e.StartsWith("js: " + function + "("));
+
         /// <summary>像看过引导、保存了账号的手机那样 (phone 为 null: 只看过引导)</summary>
         public void SavedUser(string phone)
         {

@@ -14,22 +14,12 @@ namespace AldeRo.Tests
         public System.Threading.Tasks.Task InitializeAsync() => host.InitializeAsync();
         public System.Threading.Tasks.Task DisposeAsync() => host.DisposeAsync();
 
-        void LogIn(string phone)
-        {
-            host.Boot();
-            host.SavedUser(phone);
-            host.Launch();
-            Assert.Equal("MainActivity", host.Screen);
-        }
-
-        string LastJs(string function) => AndroidHost.Events.Last(e => e.StartsWith("js: " + function + "("));
-
         /// <summary>买家关注了户头在日照钢铁的圈</summary>
         void BuyerFollowsAgent()
         {
             host.RegisterUser(Buyer, "secret1", "0");
             host.RegisterUser(Agent, "secret1", "1");
-            LogIn(Buyer);
+            host.LogIn(Buyer);
             Assert.Equal("cuiok", new CuiChat().DoLikeUser(new[] { Buyer, Agent, "日照钢铁" }));
         }
 
@@ -38,23 +28,23 @@ namespace AldeRo.Tests
         {
             BuyerFollowsAgent();
             host.Call("cuiMainChatLoadHtml");
-            Assert.Contains("日照钢铁", LastJs("showMainChatMsg"));
+            Assert.Contains("日照钢铁", AppHost.LastJs("showMainChatMsg"));
             host.Call("mainChatQuan", Agent + ",日照钢铁");
             Assert.Equal("MainChatCenterActivity", host.Screen);
             host.Call("mainchatMsgSend", "今天螺纹钢什么价");
             Assert.Contains("js: showEndSend()", AndroidHost.Events);
             host.Back();
 
-            LogIn(Agent);
+            host.LogIn(Agent);
             host.Call("cuiMainChatLoadHtml");
-            var list = LastJs("showMainChatMsg");
+            var list = AppHost.LastJs("showMainChatMsg");
             Assert.Contains("今天螺纹钢什么价", list);
             Assert.Contains("\"NoLook\":\"1\"", list.Replace("\\", ""));
             host.Call("mainChatQuan", Agent + ",日照钢铁");
-            Assert.Contains("今天螺纹钢什么价", LastJs("showMainCenterMsg"));
+            Assert.Contains("今天螺纹钢什么价", AppHost.LastJs("showMainCenterMsg"));
             host.Back();
             host.Call("cuiMainChatLoadHtml");
-            Assert.Contains("\"NoLook\":\"0\"", LastJs("showMainChatMsg").Replace("\\", ""));
+            Assert.Contains("\"NoLook\":\"0\"", AppHost.LastJs("showMainChatMsg").Replace("\\", ""));
         }
 
         [Fact]
@@ -64,7 +54,7 @@ namespace AldeRo.Tests
             Assert.Equal("cuiok", new CuiUserSupplier().InsertBusiness(new[] { Buyer, "1", "求购螺纹钢", "螺纹钢", "山东", "临沂", "", "山东-临沂", "临沂", "临沂" }));
             Assert.Equal("cuiok", new CuiUserSupplier().InsertChatBusinessMsg(Buyer));
             host.Call("mainChatQuan", Agent + ",日照钢铁");
-            Assert.Contains("business", LastJs("showMainCenterMsg"));
+            Assert.Contains("business", AppHost.LastJs("showMainCenterMsg"));
             var guid = (string)host.Store.Table("Businesses").Single()["Guid"];
             Assert.Contains("求购螺纹钢", (string)AndroidHost.CallBridge("cuiDoChatGetBusinessInfo", guid));
             Assert.Equal("cuierror", (string)AndroidHost.CallBridge("cuiDoChatGetBusinessInfo", ""));
@@ -78,13 +68,13 @@ namespace AldeRo.Tests
             AndroidHost.Current.SelectMenuItem("chatactivity_menu_message_set");
             Android.OS.Looper.MainLooper.RunUntilIdle();
             Assert.Equal("MainChatCenterUserActivity", host.Screen);
-            Assert.Contains(Buyer, LastJs("showMainChatCenterUserMsg"));
+            Assert.Contains(Buyer, AppHost.LastJs("showMainChatCenterUserMsg"));
             host.Call("cuiMainChatUserExit");
             Assert.Equal("您已退出“日照钢铁”群聊！", AndroidHost.Toasts.Last());
             Assert.Empty(host.Store.Table("Follows"));
 
             Assert.Equal("cuiok", new CuiChat().DoLikeUser(new[] { Buyer, Agent, "日照钢铁" }));
-            LogIn(Agent);
+            host.LogIn(Agent);
             host.Call("mainChatQuan", Agent + ",日照钢铁");
             AndroidHost.Current.SelectMenuItem("chatactivity_menu_message_set");
             Android.OS.Looper.MainLooper.RunUntilIdle();
@@ -100,10 +90,10 @@ namespace AldeRo.Tests
         public void OfficialMessagesAreTheSeedsForTheUsersType()
         {
             host.RegisterUser(Agent, "secret1", "1");
-            LogIn(Agent);
+            host.LogIn(Agent);
             host.Call("mainChatOfficial");
             Assert.Equal("MainChatOfficialActivity", host.Screen);
-            var shown = LastJs("showMainOfficialMsg");
+            var shown = AppHost.LastJs("showMainOfficialMsg");
             Assert.Contains("户头须知", shown);
             Assert.DoesNotContain("车主须知", shown);
         }
@@ -113,15 +103,15 @@ namespace AldeRo.Tests
         {
             BuyerFollowsAgent();
             Assert.Equal("cuiok", new CuiUserSupplier().InsertBusiness(new[] { Buyer, "1", "求购螺纹钢", "螺纹钢", "山东", "临沂", "", "山东-临沂", "临沂", "临沂" }));
-            LogIn(Agent);
+            host.LogIn(Agent);
             host.Call("cuiToMainMyPage", Buyer);
             Assert.Equal("MainMyPageActivity", host.Screen);
             Assert.Equal(Buyer, (string)host.Store.Table("ShowUsers").Single()["ShowUserName"]);
-            Assert.Contains("用户0001", LastJs("showMainMyPageMsg"));
+            Assert.Contains("用户0001", AppHost.LastJs("showMainMyPageMsg"));
 
             host.Call("toMainMyPageCenter");
             Assert.Equal("MainMyPageCenterActivity", host.Screen);
-            Assert.Contains("求购螺纹钢", System.Text.RegularExpressions.Regex.Unescape(LastJs("showMainMyPageCenterAMsg")));
+            Assert.Contains("求购螺纹钢", System.Text.RegularExpressions.Regex.Unescape(AppHost.LastJs("showMainMyPageCenterAMsg")));
             host.Call("cuiUpdateBusinessLike", (string)host.Store.Table("Businesses").Single()["Guid"]);
             Assert.Equal("1", (string)host.Store.Table("Businesses").Single()["Like"]);
         }

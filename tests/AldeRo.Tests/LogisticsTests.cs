@@ -16,18 +16,6 @@ namespace AldeRo.Tests
         public System.Threading.Tasks.Task InitializeAsync() => host.InitializeAsync();
         public System.Threading.Tasks.Task DisposeAsync() => host.DisposeAsync();
 
-        /// <summary>用户登录后停在主页</summary>
-        void LogIn(string phone, string userType)
-        {
-            if (host.Store.User(phone) == null) host.RegisterUser(phone, "secret1", userType);
-            host.Boot();
-            host.SavedUser(phone);
-            host.Launch();
-            Assert.Equal("MainActivity", host.Screen);
-        }
-
-        string LastJs(string function) => AndroidHost.Events.Last(e => e.StartsWith("js: " + function + "("));
-
         /// <summary>货主发布一条 山东临沂 → 江苏南京 的货运 (经发布页)</summary>
         string PublishGoods(string count = "0")
         {
@@ -50,7 +38,7 @@ namespace AldeRo.Tests
         [Fact]
         public void PublishingGoodsAddsAsManyOrdersAsTheCountAndRefusesMissingFields()
         {
-            LogIn(Owner, "2");
+            host.LogIn(Owner, "2");
             host.Call("cuiCarFindPublish");
             host.Call("cuiDoCarFindPublish", "山东临沂&江苏南京&兰山区&螺纹钢&&10&张三&1&1&2&1&0&0&0");
             Assert.Equal("请补充发布的货运信息", AndroidHost.Toasts.Last());
@@ -60,14 +48,14 @@ namespace AldeRo.Tests
             Assert.Equal("发布货运信息3条成功，祝生意兴隆...", AndroidHost.Toasts.Last());
             Assert.Equal("MainActivity", host.Screen);
             // 返回的结果经主页到货单页, 货单页重新加载
-            Assert.Contains("螺纹钢", LastJs("showMainCarGetMsg"));
+            Assert.Contains("螺纹钢", AppHost.LastJs("showMainCarGetMsg"));
             Assert.Equal(3, host.Store.Table("GoodsOrders").Count);
         }
 
         [Fact]
         public void PickingAPhotoGoesThroughTheChooserAndThePageGetsTheShrunkFile()
         {
-            LogIn(Owner, "2");
+            host.LogIn(Owner, "2");
             host.Call("cuiCarFindPublish");
             var photo = Path.Combine(host.FilesDir, "photo.png");
             File.WriteAllBytes(photo, new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 0x0a, 0, 0, 0, 0x07, 0x80, 8, 2, 0, 0, 0 });
@@ -80,14 +68,14 @@ namespace AldeRo.Tests
         [Fact]
         public void OrderingATruckOnARouteWithGoodsTurnsThePagerToTheTruckOrders()
         {
-            LogIn(Owner, "2");
+            host.LogIn(Owner, "2");
             PublishGoods();
-            LogIn(Trucker, "2");
+            host.LogIn(Trucker, "2");
             OrderTruck(Truck);
             Assert.Equal("发布成功，祝生意兴隆...", AndroidHost.Toasts.Last());
             Assert.Equal("MainActivity", host.Screen);
             Assert.Equal(1, AndroidHost.Current.AllViews().OfType<ViewPager>().Single().CurrentItem);
-            Assert.Contains("鲁Q12345", LastJs("showMainCarOrderMsg"));
+            Assert.Contains("鲁Q12345", AppHost.LastJs("showMainCarOrderMsg"));
         }
 
         [Theory]
@@ -95,8 +83,8 @@ namespace AldeRo.Tests
         [InlineData(true, "李四&鲁Q1&重型货车&13800000002&1&2&13&3000&备注", "请补充提交的车辆信息")]
         public void ATruckOrderIsRefusedWithoutGoodsOnTheRouteOrWithABadField(bool goods, string truck, string message)
         {
-            if (goods) { LogIn(Owner, "2"); PublishGoods(); }
-            LogIn(Trucker, "2");
+            if (goods) { host.LogIn(Owner, "2"); PublishGoods(); }
+            host.LogIn(Trucker, "2");
             OrderTruck(truck);
             Assert.Equal(message, AndroidHost.Toasts.Last());
             Assert.Empty(host.Store.Table("CarOrders"));
@@ -105,36 +93,36 @@ namespace AldeRo.Tests
         [Fact]
         public void TheTruckerSeesTheGoodsOfAnOrderAndCanEndAndDeleteIt()
         {
-            LogIn(Owner, "2");
+            host.LogIn(Owner, "2");
             var goodsId = PublishGoods();
-            LogIn(Trucker, "2");
+            host.LogIn(Trucker, "2");
             OrderTruck(Truck);
             var carId = (string)host.Store.Table("CarOrders").Single()["CarOrderId"];
 
             host.Call("cuiShowGoodsList", carId);
-            Assert.Contains(goodsId, LastJs("shoGoodsListMsg"));
+            Assert.Contains(goodsId, AppHost.LastJs("shoGoodsListMsg"));
             host.Call("cuiOrderDoEnd", carId + "," + Trucker);
             Assert.Equal("2", (string)host.Store.Table("CarOrders").Single()["State"]);
             host.Call("cuiOrderDoDel", carId);
             Assert.Empty(host.Store.Table("CarOrders"));
-            Assert.Equal("js: showMainCarOrderMsg('暂无信息')", LastJs("showMainCarOrderMsg"));
+            Assert.Equal("js: showMainCarOrderMsg('暂无信息')", AppHost.LastJs("showMainCarOrderMsg"));
         }
 
         [Fact]
         public void TheOwnerSeesTheTrucksOfAGoodsOrderConfirmsOneOnceAndDeletesTheOrder()
         {
-            LogIn(Owner, "2");
+            host.LogIn(Owner, "2");
             var goodsId = PublishGoods();
-            LogIn(Trucker, "2");
+            host.LogIn(Trucker, "2");
             OrderTruck(Truck);
             var carId = (string)host.Store.Table("CarOrders").Single()["CarOrderId"];
-            LogIn(Owner, "2");
+            host.LogIn(Owner, "2");
 
             host.Call("cuiShowCarList", goodsId);
-            Assert.Contains(carId, LastJs("shoCarListMsg"));
+            Assert.Contains(carId, AppHost.LastJs("shoCarListMsg"));
             host.Call("cuiCarFindMsg", "0&" + goodsId + "&" + carId);
             Assert.Equal("CarFindMsgActivity", host.Screen);
-            Assert.Contains("鲁Q12345", LastJs("showCarFindMsgMsg"));
+            Assert.Contains("鲁Q12345", AppHost.LastJs("showCarFindMsgMsg"));
             host.Call("cuiCarFindCarSure", Trucker);
             Assert.Equal("MainActivity", host.Screen);
             Assert.Equal(carId, (string)host.Store.Table("GoodsOrders").Single()["CarOrderId"]);
@@ -153,46 +141,46 @@ namespace AldeRo.Tests
         public void TheTruckListSearchesAndPromptsSharingOnceADayAfterTheShareDays()
         {
             host.RegisterUser(Owner, "secret1", "2")["UserTime"] = DateTime.Now.AddDays(-10).ToString("yyyy-MM-dd HH:mm:ss");
-            LogIn(Owner, "2");
-            Assert.Equal("js: getMyUserNameMsg('1," + Owner + "')", LastJs("getMyUserNameMsg"));
+            host.LogIn(Owner, "2");
+            Assert.Equal("js: getMyUserNameMsg('1," + Owner + "')", AppHost.LastJs("getMyUserNameMsg"));
             PublishGoods();
-            LogIn(Trucker, "2");
+            host.LogIn(Trucker, "2");
             OrderTruck(Truck);
-            LogIn(Owner, "2");
-            Assert.Contains("鲁Q12345", LastJs("showMainCarListMsg"));
+            host.LogIn(Owner, "2");
+            Assert.Contains("鲁Q12345", AppHost.LastJs("showMainCarListMsg"));
 
             host.Call("cuiMainCarListSearch", "1,南京,,,,");
-            Assert.Contains("鲁Q12345", LastJs("showMainCarListMsg"));
+            Assert.Contains("鲁Q12345", AppHost.LastJs("showMainCarListMsg"));
             host.Call("cuiMainCarListSearch", "1,广州,,,,");
-            Assert.Equal("js: showMainCarListMsg('1&暂无信息')", LastJs("showMainCarListMsg"));
+            Assert.Equal("js: showMainCarListMsg('1&暂无信息')", AppHost.LastJs("showMainCarListMsg"));
             host.Call("cuiMainCarListLoadHtml");
-            Assert.Equal("js: getMyUserNameMsg('0," + Owner + "')", LastJs("getMyUserNameMsg"));
+            Assert.Equal("js: getMyUserNameMsg('0," + Owner + "')", AppHost.LastJs("getMyUserNameMsg"));
         }
 
         [Fact]
         public void FindingCarsFromTheSupplyTabsListsTrucksAndItsMenuLeadsToMyGoodsOrders()
         {
-            LogIn(Owner, "2");
+            host.LogIn(Owner, "2");
             var goodsId = PublishGoods();
-            LogIn(Trucker, "2");
+            host.LogIn(Trucker, "2");
             OrderTruck(Truck);
             host.Store.User(Owner)["UserType"] = "0";
-            LogIn(Owner, "0");
+            host.LogIn(Owner, "0");
 
             host.Call("mainBusinessB");
             Assert.Equal("CarFindActivity", host.Screen);
-            Assert.Contains("鲁Q12345", LastJs("showCarFindMsg"));
+            Assert.Contains("鲁Q12345", AppHost.LastJs("showCarFindMsg"));
             AndroidHost.Current.SelectMenuItem("action_carfind_to_order");
             Android.OS.Looper.MainLooper.RunUntilIdle();
             Assert.Equal("CarFindOrderActivity", host.Screen);
-            Assert.Contains(goodsId, LastJs("showCarFindOrderMsg"));
+            Assert.Contains(goodsId, AppHost.LastJs("showCarFindOrderMsg"));
             host.Call("cuiCarFindOrderCarUser");
             // 这个页面把字母数字以外的字符都写成 \u 序列
-            Assert.Contains("Q12345", LastJs("showCarFindOrderCarUser"));
+            Assert.Contains("Q12345", AppHost.LastJs("showCarFindOrderCarUser"));
             host.Call("cuiShowCarList", goodsId);
-            Assert.Contains("Q12345", LastJs("showCarListMsg"));
+            Assert.Contains("Q12345", AppHost.LastJs("showCarListMsg"));
             host.Call("cuiOrderDoDel", goodsId);
-            Assert.DoesNotContain(goodsId, LastJs("showCarFindOrderMsg"));
+            Assert.DoesNotContain(goodsId, AppHost.LastJs("showCarFindOrderMsg"));
         }
     }
 }

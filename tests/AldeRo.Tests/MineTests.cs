@@ -14,17 +14,6 @@ namespace AldeRo.Tests
         public System.Threading.Tasks.Task InitializeAsync() => host.InitializeAsync();
         public System.Threading.Tasks.Task DisposeAsync() => host.DisposeAsync();
 
-        void LogIn(string userType = "0")
-        {
-            if (host.Store.User(Me) == null) host.RegisterUser(Me, "secret1", userType);
-            host.Boot();
-            host.SavedUser(Me);
-            host.Launch();
-            Assert.Equal("MainActivity", host.Screen);
-        }
-
-        string LastJs(string function) => AndroidHost.Events.Last(e => e.StartsWith("js: " + function + "("));
-
         /// <summary>"我的" 打开中心的一页 (mainMineA 等的参数是页号)</summary>
         void Center(string page, string userType = "0")
         {
@@ -38,7 +27,7 @@ namespace AldeRo.Tests
         [InlineData("2", "9", "mainminepropose.html")]
         public void EachUserTypesPageNumberOpensItsCentrePage(string userType, string page, string html)
         {
-            LogIn(userType);
+            host.LogIn(Me, userType);
             Center(page, userType);
             Assert.Equal("page: file:///android_asset/" + html, AndroidHost.Events.Last(e => e.StartsWith("page: ")));
         }
@@ -48,8 +37,8 @@ namespace AldeRo.Tests
         {
             host.RegisterUser(Me, "secret1", "0")["Saleman"] = "13900000000";
             host.Store.User(Me)["SalemanName"] = "王经理";
-            LogIn();
-            Assert.Contains("13900000000,王经理", LastJs("showMainMineMsg"));
+            host.LogIn(Me);
+            Assert.Contains("13900000000,王经理", AppHost.LastJs("showMainMineMsg"));
             host.Call("loginOut");
             Assert.Equal("LoginActivity", host.Screen);
             Assert.Null(host.Pref("cuiUserName"));
@@ -59,7 +48,7 @@ namespace AldeRo.Tests
         public void ANicknameIsCheckedForUniquenessAndTheResultReloadsMine()
         {
             host.RegisterUser(Other, "secret1")["NickName"] = "钢铁侠";
-            LogIn();
+            host.LogIn(Me);
             Center("2");
             host.Call("cuiDoUpdateUserNickName", "钢铁侠");
             Assert.Equal("该昵称已被占用，请重新修改...", AndroidHost.Toasts.Last());
@@ -67,13 +56,13 @@ namespace AldeRo.Tests
             Assert.Equal("修改昵称成功", AndroidHost.Toasts.Last());
             Assert.Equal("临沂老王", (string)host.Store.User(Me)["NickName"]);
             Assert.Equal("MainActivity", host.Screen);
-            Assert.Contains("临沂老王", LastJs("showMainMineMsg"));
+            Assert.Contains("临沂老王", AppHost.LastJs("showMainMineMsg"));
         }
 
         [Fact]
         public void APasswordChangeNeedsTheSmsCodeThenTheNewPasswordLogsIn()
         {
-            LogIn();
+            host.LogIn(Me);
             Center("3");
             host.Call("cuiSendSMS");
             Assert.Contains("js: yanzhengmaroof()", AndroidHost.Events);
@@ -89,7 +78,7 @@ namespace AldeRo.Tests
         [Fact]
         public void AnAvatarPickedThroughTheChooserIsSaved()
         {
-            LogIn();
+            host.LogIn(Me);
             Center("4");
             var photo = Path.Combine(host.FilesDir, "me.png");
             File.WriteAllBytes(photo, new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 1, 0, 0, 0, 1, 0, 8, 2, 0, 0, 0 });
@@ -104,11 +93,11 @@ namespace AldeRo.Tests
         [Fact]
         public void MyPublishedQuotesAreListedRefreshedPricedAndDeleted()
         {
-            LogIn();
+            host.LogIn(Me);
             Assert.Equal("cuiok", new CuiUserSupplier().InsertBusiness(new[] { Me, "1", "求购螺纹钢", "螺纹钢", "山东", "临沂", "", "山东-临沂", "临沂", "临沂" }));
             var guid = (string)host.Store.Table("Businesses").Single()["Guid"];
             Center("6");
-            Assert.Contains("求购螺纹钢", LastJs("showMainMinePublishedAMsg"));
+            Assert.Contains("求购螺纹钢", AppHost.LastJs("showMainMinePublishedAMsg"));
             host.Call("cuiMainMinePublishedARef", guid);
             Assert.Contains("js: showRefEndAMsg(", AndroidHost.Events.Last());
             Assert.Equal("cuinothing", (string)AndroidHost.CallBridge("cuiDoBusinessGetPriceUserInfo", guid));
@@ -121,7 +110,7 @@ namespace AldeRo.Tests
         public void AReportNeedsAnotherExistingUserAndAFactoryIsSubmittedWithTheSimilarNameHint()
         {
             host.RegisterUser(Other, "secret1");
-            LogIn("1");
+            host.LogIn(Me, "1");
             Center("10", "1");
             host.Call("cuiDoReport", Me + "#1#虚假报价骗订金");
             Assert.Equal("请勿举报自己", AndroidHost.Toasts.Last());
@@ -141,9 +130,9 @@ namespace AldeRo.Tests
         public void SubordinatesAreTheUsersIInvitedAndAProposalIsRecorded()
         {
             host.RegisterUser(Other, "secret1")["Inviter"] = Me;
-            LogIn();
+            host.LogIn(Me);
             Center("8");
-            Assert.Contains(Other, LastJs("showSubordinateMsg"));
+            Assert.Contains(Other, AppHost.LastJs("showSubordinateMsg"));
             host.Back();
             Center("10");
             host.Call("cuiDoPropose", "希望增加线材分类#希望增加线材的报价分类");
@@ -154,7 +143,7 @@ namespace AldeRo.Tests
         [Fact]
         public void CheckingForUpdatesTakesTheServersVersionAndOffersTheDownload()
         {
-            LogIn();
+            host.LogIn(Me);
             Center("12");
             host.Call("cuiMainMineCheckUpdate");
             Assert.Equal("您安装的平台为最新版本", AndroidHost.Toasts.Last());
@@ -164,7 +153,7 @@ namespace AldeRo.Tests
             host.Settings["DownloadUrl"] = host.Url + "download/aldero.apk";
             Center("12");
             host.Call("cuiMainMineCheckUpdate");
-            Assert.Equal("js: showMainMineCheckUpdateMsg(\"1.0.0,1.1.0,1\")", LastJs("showMainMineCheckUpdateMsg"));
+            Assert.Equal("js: showMainMineCheckUpdateMsg(\"1.0.0,1.1.0,1\")", AppHost.LastJs("showMainMineCheckUpdateMsg"));
             Assert.Equal(host.Settings["DownloadUrl"].ToString(), host.Pref("cuiDownloadUrl"));
             host.Call("cuiUpdate", "2");
             Assert.Equal("android.intent.action.VIEW " + host.Settings["DownloadUrl"], AndroidHost.OutsideIntents.Last().ToString());
@@ -174,10 +163,10 @@ namespace AldeRo.Tests
         public void TheAccountShowsTheBalanceAndACashOutAboveItIsRefused()
         {
             host.RegisterUser(Me, "secret1")["MyMoney"] = "500";
-            LogIn();
+            host.LogIn(Me);
             host.Call("mainMineA", "1");
             Assert.Equal("MainMineAccountActivity", host.Screen);
-            Assert.EndsWith("?500')", LastJs("showMainMineAccountMsg"));
+            Assert.EndsWith("?500')", AppHost.LastJs("showMainMineAccountMsg"));
             host.Call("cuiToGetMoney", "500");
             Assert.Equal("MainMineAccountCashActivity", host.Screen);
             host.Call("cuiDoCashSure", "0&6");

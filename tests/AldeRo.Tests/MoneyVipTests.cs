@@ -19,22 +19,11 @@ namespace AldeRo.Tests
             return host.DisposeAsync();
         }
 
-        void LogIn(string phone)
-        {
-            if (host.Store.User(phone) == null) host.RegisterUser(phone, "secret1");
-            host.Boot();
-            host.SavedUser(phone);
-            host.Launch();
-            Assert.Equal("MainActivity", host.Screen);
-        }
-
-        string LastJs(string function) => AndroidHost.Events.Last(e => e.StartsWith("js: " + function + "("));
-
         /// <summary>我在对方的用户页发一张货款单 (第一步)</summary>
         string PublishOrder()
         {
             host.RegisterUser(Other, "secret1");
-            LogIn(Me);
+            host.LogIn(Me);
             host.Call("cuiToMainMyPage", Other);
             host.Call("cuiMainMyPageToMoneyPublish");
             Assert.Equal("MoneyPublishActivity", host.Screen);
@@ -51,19 +40,19 @@ namespace AldeRo.Tests
             var order = PublishOrder();
             host.Call("cuiToMainMyPage", Other);
             host.Call("cuiMainMyPageToMoneyPublish");
-            Assert.Contains("中国农业银行", LastJs("showMoneyPublishMsg"));
+            Assert.Contains("中国农业银行", AppHost.LastJs("showMoneyPublishMsg"));
 
-            LogIn(Other);
+            host.LogIn(Other);
             host.Call("mainChatMoneyOrder");
             Assert.Equal("MoneyOrderActivity", host.Screen);
-            Assert.Contains(order, LastJs("showMoneyOrderMsg"));
+            Assert.Contains(order, AppHost.LastJs("showMoneyOrderMsg"));
             int shown = AndroidHost.Events.Count(e => e.StartsWith("js: showMoneyOrderMsg("));
             AndroidHost.Current.SelectMenuItem("Refresh");
             Android.OS.Looper.MainLooper.RunUntilIdle();
             Assert.True(AndroidHost.Events.Count(e => e.StartsWith("js: showMoneyOrderMsg(")) > shown);
             host.Call("cuiToMoneyShow", order + "," + Me + "," + Other);
             Assert.Equal("MoneyShowActivity", host.Screen);
-            Assert.Contains("张师傅", LastJs("showMoneyShowMsg"));
+            Assert.Contains("张师傅", AppHost.LastJs("showMoneyShowMsg"));
             host.Call("cuiToMoneyShowPublish");
             Assert.Equal("MoneyShowPublishActivity", host.Screen);
             host.Call("cuiDoMoneyShowPublish", "30&2&&");
@@ -90,7 +79,7 @@ namespace AldeRo.Tests
         public void VipPricesComeFromTheServiceAndAnUnpaidPayRequestGrantsNothing()
         {
             host.Settings["AccountPrice"] = "30000";
-            LogIn(Me);
+            host.LogIn(Me);
             host.Call("cuiOpenVip");
             Assert.Equal("OpenVipActivity", host.Screen);
             Assert.Equal("30000", host.Pref("cuiAccountPrice"));
@@ -109,7 +98,7 @@ namespace AldeRo.Tests
         {
             host.RegisterUser(Other, "secret1");
             host.RegisterUser(Me, "secret1")["Inviter"] = Other;
-            LogIn(Me);
+            host.LogIn(Me);
             host.Call("cuiOpenVip");
             // 微信说支付了, 但支付接口的订单没有支付: 不开通
             WXAPIFactory.PayResultForTest = 0;

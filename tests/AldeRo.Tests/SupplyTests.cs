@@ -15,22 +15,11 @@ namespace AldeRo.Tests
         public System.Threading.Tasks.Task InitializeAsync() => host.InitializeAsync();
         public System.Threading.Tasks.Task DisposeAsync() => host.DisposeAsync();
 
-        void LogIn(string phone, string userType)
-        {
-            if (host.Store.User(phone) == null) host.RegisterUser(phone, "secret1", userType);
-            host.Boot();
-            host.SavedUser(phone);
-            host.Launch();
-            Assert.Equal("MainActivity", host.Screen);
-        }
-
-        string LastJs(string function) => AndroidHost.Events.Last(e => e.StartsWith("js: " + function + "("));
-
         /// <summary>户头维护了日照钢铁的两个料型, 发布了一条螺纹钢材料 (经服务)</summary>
         (string kindGuid, string materialGuid) AgentWithMaterial()
         {
             host.RegisterUser(Agent, "secret1", "1");
-            LogIn(Buyer, "0");
+            host.LogIn(Buyer, "0");
             Assert.Equal("cuiok", new CuiUserAgent().DoFactoryCenterB(new[] { Agent, "日照钢铁", "2026-12-14", Kinds, "0", "1" }));
             var kindGuid = (string)host.Store.Table("AgentKinds").First()["Guid"];
             Assert.Equal("cuiok", new CuiMaterial().InsertMaterial(new[] { Agent, kindGuid, "日照钢铁", "HRB400现货二十吨", "10", "临沂仓" }));
@@ -40,7 +29,7 @@ namespace AldeRo.Tests
         [Fact]
         public void AQuoteIsPublishedWithItsChatMessageThenLikedPricedAndItsPriceUsersShown()
         {
-            LogIn(Buyer, "0");
+            host.LogIn(Buyer, "0");
             host.Call("mainBusinessA");
             Assert.Equal("MainBusinessCenterActivity", host.Screen);
             host.Call("cuiDoMainBusinessCentera", "7&求购螺纹钢&螺纹钢&山东&临沂&兰山区&临沂市兰山区&兰山");
@@ -61,19 +50,19 @@ namespace AldeRo.Tests
         [Fact]
         public void AnAgentMaintainsAFactorysKindsWhichMarksItUpdatedAndCanDeleteOnlyAnUncertifiedOne()
         {
-            LogIn(Agent, "1");
+            host.LogIn(Agent, "1");
             host.Call("mainFactoryMine");
             Assert.Equal("MainFactoryMineActivity", host.Screen);
             host.Call("cuiSearchFactory", "日照");
-            Assert.Contains("日照钢铁", LastJs("showSearchFactoryMsg"));
+            Assert.Contains("日照钢铁", AppHost.LastJs("showSearchFactoryMsg"));
 
             host.Call("mainFactoryMine", "0,日照钢铁");
             Assert.Equal("MainFactoryCenterActivity", host.Screen);
-            Assert.Contains("暂无维护料型", LastJs("showMainFactoryCenterBMsg"));
+            Assert.Contains("暂无维护料型", AppHost.LastJs("showMainFactoryCenterBMsg"));
             host.Call("cuiMainFactoryCenterB", "0,,日照钢铁,2026年12月14日," + Kinds);
             Assert.Equal("发布成功，您可发布该钢厂物料的料型信息", AndroidHost.Toasts.Last());
             Assert.Equal("MainFactoryMineActivity", host.Screen);
-            Assert.Contains("\"IsUpdate\":\"1\"", LastJs("showMainFactoryMineMsg").Split('#').Last());
+            Assert.Contains("\"IsUpdate\":\"1\"", AppHost.LastJs("showMainFactoryMineMsg").Split('#').Last());
 
             // 料型 B 列表: 删除一行
             host.Call("mainFactoryMine", "0,日照钢铁");
@@ -95,13 +84,13 @@ namespace AldeRo.Tests
         public void AnAgentPublishesMaterialOfAMaintainedKindWithItsChatMessageAfterTheChecks()
         {
             host.RegisterUser(Agent, "secret1", "1");
-            LogIn(Agent, "1");
+            host.LogIn(Agent, "1");
             Assert.Equal("cuiok", new CuiUserAgent().DoFactoryCenterB(new[] { Agent, "日照钢铁", "2026-12-14", Kinds, "0", "1" }));
             host.Call("mainMaterialB");
             Assert.Equal("MainMaterialCenterActivity", host.Screen);
-            Assert.Contains("日照钢铁", LastJs("showMainMaterialBMsg"));
+            Assert.Contains("日照钢铁", AppHost.LastJs("showMainMaterialBMsg"));
             host.Call("cuiGetAgentKind", "x,日照钢铁");
-            Assert.Contains("盘螺", LastJs("showAgentKindMsg"));
+            Assert.Contains("盘螺", AppHost.LastJs("showAgentKindMsg"));
 
             var kindGuid = (string)host.Store.Table("AgentKinds").First()["Guid"];
             host.Call("cuiToMaterialPublish", kindGuid + ",日照钢铁,螺纹钢,20,12,3900");
@@ -119,24 +108,24 @@ namespace AldeRo.Tests
         {
             var (kindGuid, materialGuid) = AgentWithMaterial();
             host.Call("cuiMainFactoryALoadHtmlAndSearch", "江苏");
-            Assert.DoesNotContain("日照钢铁", LastJs("showMainFactoryAMsg"));
+            Assert.DoesNotContain("日照钢铁", AppHost.LastJs("showMainFactoryAMsg"));
             host.Call("cuiMainFactoryALoadHtmlAndSearch", "山东");
-            Assert.Contains("日照钢铁", LastJs("showMainFactoryAMsg"));
+            Assert.Contains("日照钢铁", AppHost.LastJs("showMainFactoryAMsg"));
             host.Call("cuiGetSupplierAgent", "f1,日照钢铁");
-            Assert.Contains(Agent, LastJs("showAgentMsg"));
+            Assert.Contains(Agent, AppHost.LastJs("showAgentMsg"));
 
             host.Call("mainFactoryA", Agent + ",日照钢铁,,户头," + Agent + ",2026-12-14,0,1");
             Assert.Equal("MainFactoryCenterActivity", host.Screen);
-            Assert.Contains("?1?1?[", LastJs("showMainFactoryCenterAMsg"));
-            Assert.Contains("螺纹钢", LastJs("showMainFactoryCenterAMsg"));
+            Assert.Contains("?1?1?[", AppHost.LastJs("showMainFactoryCenterAMsg"));
+            Assert.Contains("螺纹钢", AppHost.LastJs("showMainFactoryCenterAMsg"));
             host.Call("cuiGetSupplierMaterial", "0," + kindGuid);
-            Assert.Contains("临沂仓", LastJs("showSupplierMaterialMsg"));
+            Assert.Contains("临沂仓", AppHost.LastJs("showSupplierMaterialMsg"));
             host.Call("cuiUpdateMaterialLike", materialGuid);
             Assert.Equal("1", (string)host.Store.Table("Materials").Single()["Like"]);
             host.Call("cuiLikeMe");
             Assert.Contains("js: showNowFans()", AndroidHost.Events);
             host.Call("cuiMainFactoryCenterALoadHtml");
-            Assert.Contains("?0?1?[", LastJs("showMainFactoryCenterAMsg"));
+            Assert.Contains("?0?1?[", AppHost.LastJs("showMainFactoryCenterAMsg"));
         }
 
         [Fact]
@@ -145,9 +134,9 @@ namespace AldeRo.Tests
             AgentWithMaterial();
             host.Store.User(Buyer)["ProbationTime"] = "2020-01-01 00:00:00";
             host.Store.User(Buyer)["VipTime"] = "2020-01-01 00:00:00";
-            LogIn(Buyer, "0");
+            host.LogIn(Buyer, "0");
             host.Call("mainFactoryA", Agent + ",日照钢铁,,户头," + Agent + ",2026-12-14,0,1");
-            Assert.EndsWith("?非会员不可见')", LastJs("showMainFactoryCenterAMsg"));
+            Assert.EndsWith("?非会员不可见')", AppHost.LastJs("showMainFactoryCenterAMsg"));
         }
 
         [Fact]
