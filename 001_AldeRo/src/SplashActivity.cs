@@ -96,7 +96,7 @@ namespace AldeRo
                         if (!string.IsNullOrWhiteSpace(aldeRoSystem) && aldeRoSystem != "cuinothing" && aldeRoSystem != "cuierror")
                         {
                             // System settings are written before the user profile. DoInitUserInfo
-                            // then overwrites evsanoUserName with the value the server returns.
+                            // then overwrites cuiUserName with the value the server returns.
                             DoInitSystemSet(aldeRoSystem);
                             if (!string.IsNullOrWhiteSpace(evsanoUserName))
                             {
