@@ -154,7 +154,6 @@ namespace Android.App
         }
 
         public void OverridePendingTransition(int enterAnim, int exitAnim) { }
-        public void MoveTaskToBack(bool nonRoot) { }
 
         /// <summary>宿主: 选择菜单项 (按 id 名称)</summary>
         public bool SelectMenuItem(string idName)

@@ -66,7 +66,6 @@ namespace Java.IO
         public string Name => System.IO.Path.GetFileName(Path);
         public bool IsDirectory => Directory.Exists(Path);
         public bool IsFile => System.IO.File.Exists(Path);
-        public long Length() => IsFile ? new FileInfo(Path).Length : 0;
         public bool Exists() => System.IO.File.Exists(Path) || Directory.Exists(Path);
         public bool Mkdirs() { if (Exists()) return false; Directory.CreateDirectory(Path); return true; }
         public bool Delete()

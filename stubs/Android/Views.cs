@@ -28,11 +28,8 @@ namespace Android.Views
         public ViewGroup ParentView { get; internal set; }
         public Context Context { get; internal set; }
         public event EventHandler Click;
-        IOnClickListener clickListener;
-        public void SetOnClickListener(IOnClickListener l) => clickListener = l;
         public virtual bool PerformClick()
         {
-            clickListener?.OnClick(this);
             Click?.Invoke(this, EventArgs.Empty);
             return true;
         }
