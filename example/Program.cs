@@ -36,7 +36,7 @@ namespace AldeRo.Example
                         case "tap": Tap(arg); break;
                         case "menu": AndroidHost.Current.SelectMenuItem(arg); break;
                         case "pick": AndroidHost.ChooseFile(arg); break;
-                        case "back": AndroidHost.Current.OnKeyDown(Keycode.Back, new KeyEvent(KeyEventActions.Down, Keycode.Back)); break;
+                        case "back": AndroidHost.KeyDown(Keycode.Back); break;
                         case "wait": Looper.MainLooper.RunUntilIdle(long.Parse(arg ?? "1000")); break;
                         case "screen": Console.WriteLine("screen: " + string.Join(" / ", AndroidHost.Stack.Select(a => a.GetType().Name))); return;
                         default: Console.WriteLine(Help); return;

@@ -75,6 +75,8 @@ namespace Android.App
         public Intent Intent { get; set; }
         public Activity Parent { get; internal set; }
         internal Activity ResultTo;
+        /// <summary>LocalActivityManager 在本活动里运行的子活动</summary>
+        internal readonly List<Activity> LocalChildren = new List<Activity>();
         internal int RequestCode = -1;
         Result resultCode = Result.Canceled;
         Intent resultData;
@@ -178,6 +180,7 @@ namespace Android.App
                 child = (Activity)Activator.CreateInstance(intent.ComponentType);
                 child.Intent = intent;
                 child.Parent = parent;
+                parent.LocalChildren.Add(child);
                 Activities[id] = child;
                 child.PerformCreate();
             }

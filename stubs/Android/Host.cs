@@ -43,7 +43,7 @@ namespace Android.Runtime
             Exited = false;
             OS.Looper.MainLooper.Reset();
             Content.SharedPreferencesStore.Reset();
-            Net.ConnectivityState.WifiOn = true;
+            Net.ConnectivityState.Network = Environment.GetEnvironmentVariable("ANDROID_NETWORK") ?? "wifi";
             Application.Context = new Application();
             foreach (DictionaryEntry e in Environment.GetEnvironmentVariables())
                 if (e.Key.ToString().StartsWith("ANDROID_STRING_"))
@@ -71,6 +71,20 @@ namespace Android.Runtime
         {
             lock (Events) Events.Add(line);
             OnEvent?.Invoke(line);
+        }
+
+        /// <summary>按键经过有焦点的窗口: 显示着的子活动 (标签页) 先得到它, 不处理时才交给当前活动</summary>
+        public static bool KeyDown(Views.Keycode keyCode)
+        {
+            var e = new Views.KeyEvent(Views.KeyEventActions.Down, keyCode);
+            var activity = Current;
+            var views = activity.AllViews().ToList();
+            var focused = activity.LocalChildren.OrderBy(c => views.IndexOf(c.Window.DecorView)).FirstOrDefault();
+            if (focused != null && focused.OnKeyDown(keyCode, e))
+            {
+                return true;
+            }
+            return activity.OnKeyDown(keyCode, e);
         }
 
         /// <summary>按页面脚本的方式调用当前页面的 [Export] 方法 (在非主线程)</summary>

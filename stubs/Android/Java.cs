@@ -106,20 +106,23 @@ namespace Android
 
 namespace Android.Net
 {
-    /// <summary>连接状态: 报告 Wi-Fi; 测试可以关掉</summary>
-    public static class ConnectivityState { public static bool WifiOn { get; set; } = true; }
+    /// <summary>连接状态: "none" 无网络, "mobile" 手机网络, 其他为 Wi-Fi (设置 ANDROID_NETWORK)</summary>
+    public static class ConnectivityState
+    {
+        public static string Network { get; set; } = "wifi";
+    }
 
     public enum ConnectivityType { Mobile = 0, Wifi = 1 }
 
     public class NetworkInfo : Java.Lang.Object
     {
-        public bool IsConnected => ConnectivityState.WifiOn;
-        public ConnectivityType Type => ConnectivityType.Wifi;
+        public bool IsConnected => true;
+        public ConnectivityType Type => ConnectivityState.Network == "mobile" ? ConnectivityType.Mobile : ConnectivityType.Wifi;
     }
 
     public class ConnectivityManager : Java.Lang.Object
     {
-        public NetworkInfo ActiveNetworkInfo => ConnectivityState.WifiOn ? new NetworkInfo() : null;
+        public NetworkInfo ActiveNetworkInfo => ConnectivityState.Network == "none" ? null : new NetworkInfo();
     }
 
     public class Uri : Java.Lang.Object

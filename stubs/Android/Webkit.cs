@@ -114,11 +114,17 @@ namespace Android.Webkit
             // 多个参数的方法: 参数以逗号分开, 最后一个取余下的全部
             int count = m.GetParameters().Length;
             var parts = (arg ?? "").Split(',', Math.Max(1, count));
-            var args = Enumerable.Range(0, count).Select(i => (object)(count == 1 ? arg : i < parts.Length ? parts[i] : "")).ToArray();
+            // 页面的空输入框交来的是 ""
+            var args = Enumerable.Range(0, count).Select(i => (object)(i < parts.Length ? parts[i] : "")).ToArray();
             var t = new Thread(() => { try { result = m.Invoke(Bridge, args); } catch (TargetInvocationException e) { error = e.InnerException; } });
             t.Start();
             t.Join();
             if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+            // 页面脚本拿到的返回值
+            if (m.ReturnType != typeof(void))
+            {
+                AndroidHost.Report("returned: " + result);
+            }
             return result;
         }
 

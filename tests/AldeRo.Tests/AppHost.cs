@@ -89,12 +89,12 @@ namespace AldeRo.Tests
 
         public void Back()
         {
-            AndroidHost.Current.OnKeyDown(Android.Views.Keycode.Back, new Android.Views.KeyEvent(Android.Views.KeyEventActions.Down, Android.Views.Keycode.Back));
+            AndroidHost.KeyDown(Android.Views.Keycode.Back);
             Looper.MainLooper.RunUntilIdle();
         }
 
         /// <summary>在子进程里运行启动命令 (App 以 Environment.Exit 结束时用), 返回它打印的内容</summary>
-        public string RunExample(string input, string serviceUrl = null)
+        public string RunExample(string input, string serviceUrl = null, string network = null)
         {
             var start = new System.Diagnostics.ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "example.dll"))
             {
@@ -103,6 +103,10 @@ namespace AldeRo.Tests
             };
             start.Environment["ANDROID_STRING_my_weburl"] = serviceUrl ?? Url;
             start.Environment["ANDROID_FILES_DIR"] = FilesDir + "-example";
+            if (network != null)
+            {
+                start.Environment["ANDROID_NETWORK"] = network;
+            }
             using var process = System.Diagnostics.Process.Start(start);
             process.StandardInput.Write(input);
             var output = process.StandardOutput.ReadToEndAsync();

@@ -49,5 +49,13 @@ namespace AldeRo.Tests
             Assert.Contains("finish: SplashActivity", output);
             Assert.DoesNotContain("GuideActivity", output);
         }
+
+        [Fact]
+        public void WithTheNetworkOffTheLaunchSaysSoAndCloses()
+        {
+            var output = host.RunExample("wait 5000\n", null, "none");
+            Assert.Contains("toast: 手机网络为关闭状态，请启动后使用...", output);
+            Assert.Contains("finish: SplashActivity", output);
+        }
     }
 }

@@ -61,6 +61,18 @@ namespace AldeRo.Tests
         }
 
         [Fact]
+        public void BackGoesToTheShownTabFirstWhichHidesItsBigImageThenMainCloses()
+        {
+            host.LogIn("13800000001");
+            host.Call("cuiCheckBigImg", "1");
+            host.Back();
+            Assert.Equal("js: showHiddenBigImg()", AndroidHost.Events.Last(e => e.StartsWith("js: ")));
+            Assert.Equal("MainActivity", host.Screen);
+            host.Back();
+            Assert.Contains("finish: MainActivity", AndroidHost.Events);
+        }
+
+        [Fact]
         public void AResultATabsChildReturnsThroughParentReachesThatTab()
         {
             host.RegisterUser("13800000001", "secret1");
