@@ -61,7 +61,7 @@ namespace AldeRo.Server
             Methods["CuiUserAgent.DoFactoryCenterB"] = DoFactoryCenterB;
             Methods["CuiUserAgent.DelFactoryCenterBList"] = v => v.Length < 3 ? "cuivalueerror" : Remove(AgentKinds, AgentKinds.FirstOrDefault(k => (string)k["Guid"] == v[1] && (string)k["UserName"] == v[0]));
             Methods["CuiChat.DoLikeUser"] = DoLikeUser;
-            Methods["CuiChat.SelectLikeUser"] = v => v.Length < 3 ? "cuivalueerror" : Follows.Any(f => (string)f["UserName"] == v[0] && (string)f["AgentUserName"] == v[1] && (string)f["FactoryName"] == v[2]) ? "0" : "1";
+            Methods["CuiChat.SelectLikeUser"] = v => v.Length < 3 ? "cuivalueerror" : Follows.Any(f => (string)f["UserName"] == v[0] && (string)f["AgentUserName"] == v[1] && (string)f["FactoryName"] == v[2]) ? "1" : "0";
         }
 
         //[手机号, 状态(0-6), 名称, 品名, 省, 市, 区, 地区, 地址, 简址] → 发布报价
@@ -145,11 +145,12 @@ namespace AldeRo.Server
             };
         }
 
-        //[手机号, 地区] → 地区的钢厂 (地区为空: 全部), 带户头数
+        //[手机号, 地区] → 地区的钢厂 (地区为空或 "0": 全部), 带户头数
         string GetSupplierFactory(string[] v)
         {
             if (v.Length < 2) return "cuivalueerror";
-            return List(store.Factories.Where(f => ((string)f["Area"]).Contains(v[1].Trim())).Select(f =>
+            var area = v[1].Trim() == "0" ? "" : v[1].Trim();
+            return List(store.Factories.Where(f => ((string)f["Area"]).Contains(area)).Select(f =>
             {
                 var copy = f.DeepClone().AsObject();
                 copy["AgentCount"] = AgentFactories.Count(a => (string)a["FactoryName"] == (string)f["FactoryName"]).ToString();

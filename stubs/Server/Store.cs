@@ -42,6 +42,15 @@ namespace AldeRo.Server
             store.Factories.AddRange(seed["factories"].AsArray().Select(n => n.AsObject()));
             store.WechatPayMchId = (string)seed["wechatPay"]["MchId"];
             store.WechatPayKey = (string)seed["wechatPay"]["Key"];
+            // 种子用户: 像注册的用户一样建立 (密码, 昵称, 日期), 再写入后台给的字段 (类型, 余额, 销售, 邀请人)
+            foreach (var seedUser in seed["users"].AsArray().Select(n => n.AsObject()))
+            {
+                var user = store.AddUser((string)store.SystemSets[0]["CwCode"], (string)seedUser["UserName"], (string)seedUser["Password"], (string)seedUser["UserType"], "");
+                foreach (var field in seedUser.Where(f => f.Key != "Password"))
+                {
+                    user[field.Key] = (string)field.Value;
+                }
+            }
             return store;
         }
 

@@ -26,6 +26,20 @@ namespace AldeRo.Tests
             Assert.Equal("2", host.Pref("cuiIsAccount"));
         }
 
+        [Fact]
+        public void TheSeededAgentAndTruckOwnerLogInWithTheirOwnTabs()
+        {
+            host.SavedUser(null);
+            host.Launch();
+            host.Call("cuiLogin", "13700000001,agent123");
+            Assert.Contains("page: file:///android_asset/mainbusinessb.html", AndroidHost.Events);
+            Assert.Contains("13700000009,王经理", AppHost.LastJs("showMainMineMsg"));
+            host.Call("loginOut");
+            host.Call("cuiLogin", "13700000002,truck123");
+            Assert.Equal("MainActivity", host.Screen);
+            Assert.Contains("page: file:///android_asset/maincarlist.html", AndroidHost.Events);
+        }
+
         [Theory]
         [InlineData("13800000001,wrongpw", "密码错误，请重新输入...")]
         [InlineData("13900000009,secret1", "该账号不存在，请先注册...")]

@@ -78,7 +78,7 @@ namespace AldeRo.Tests
             host.Call("cuiToRegister", input.Replace("{code}", host.LastSmsCode));
             Assert.Equal(message, AndroidHost.Toasts.Last());
             Assert.Equal("RegisterActivity", host.Screen);
-            Assert.Single(host.Store.Users);
+            Assert.Null(host.Store.User(input.Split(',')[0]));
         }
 
         [Theory]

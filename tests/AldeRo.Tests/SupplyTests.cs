@@ -116,7 +116,7 @@ namespace AldeRo.Tests
 
             host.Call("mainFactoryA", Agent + ",日照钢铁,,户头," + Agent + ",2026-12-14,0,1");
             Assert.Equal("MainFactoryCenterActivity", host.Screen);
-            Assert.Contains("?1?1?[", AppHost.LastJs("showMainFactoryCenterAMsg"));
+            Assert.Contains("?0?1?[", AppHost.LastJs("showMainFactoryCenterAMsg"));
             Assert.Contains("螺纹钢", AppHost.LastJs("showMainFactoryCenterAMsg"));
             host.Call("cuiGetSupplierMaterial", "0," + kindGuid);
             Assert.Contains("临沂仓", AppHost.LastJs("showSupplierMaterialMsg"));
@@ -125,7 +125,21 @@ namespace AldeRo.Tests
             host.Call("cuiLikeMe");
             Assert.Contains("js: showNowFans()", AndroidHost.Events);
             host.Call("cuiMainFactoryCenterALoadHtml");
-            Assert.Contains("?0?1?[", AppHost.LastJs("showMainFactoryCenterAMsg"));
+            Assert.Contains("?1?1?[", AppHost.LastJs("showMainFactoryCenterAMsg"));
+        }
+
+        [Fact]
+        public void BackFromMyFactoriesReloadsTheFactoryTabWithEveryArea()
+        {
+            host.LogIn(Agent, "1");
+            host.Call("mainFactoryMine");
+            int shown = AndroidHost.Events.Count(e => e.StartsWith("js: showMainFactoryAMsg"));
+            host.Back();
+            Assert.Equal("MainActivity", host.Screen);
+            Assert.Equal(shown + 1, AndroidHost.Events.Count(e => e.StartsWith("js: showMainFactoryAMsg")));
+            var factories = AppHost.LastJs("showMainFactoryAMsg");
+            Assert.Contains("日照钢铁", factories);
+            Assert.Contains("沙钢", factories);
         }
 
         [Fact]
