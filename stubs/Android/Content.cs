@@ -22,6 +22,7 @@ namespace Android.Content
         internal readonly int Generation = OS.Looper.MainLooper.Generation;
         public virtual Context ApplicationContext => Application.Context;
         public virtual Content.Res.Resources Resources { get; } = new Content.Res.Resources();
+        public virtual ContentResolver ContentResolver { get; } = new ContentResolver();
         public virtual string PackageName => AndroidHost.PackageName;
         public virtual PM.PackageManager PackageManager { get; } = new PM.PackageManager();
         public virtual Java.IO.File FilesDir => new Java.IO.File(AndroidHost.FilesDir);
@@ -50,6 +51,8 @@ namespace Android.Content
     }
 
     public class ContextWrapper : Context { }
+
+    public class ContentResolver : Java.Lang.Object { }
 
     public class Intent : Java.Lang.Object
     {
@@ -198,6 +201,8 @@ namespace Android.Content.Res
     {
         public class NotFoundException : Exception { public NotFoundException(string message) : base(message) { } }
         public string GetString(int id) => AndroidHost.GetString(id);
+        /// <summary>宿主报告一台固定的设备的屏幕</summary>
+        public Util.DisplayMetrics DisplayMetrics { get; } = new Util.DisplayMetrics { WidthPixels = 1080, HeightPixels = 2340 };
     }
 }
 

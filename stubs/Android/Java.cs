@@ -228,5 +228,13 @@ namespace Android.Provider
     public static class Settings
     {
         public const string ActionApplicationDetailsSettings = "android.settings.APPLICATION_DETAILS_SETTINGS";
+
+        /// <summary>宿主报告一台固定的设备</summary>
+        public static class Secure
+        {
+            public const string AndroidId = "android_id";
+
+            public static string GetString(Content.ContentResolver resolver, string name) => name == AndroidId ? "5f2c8a1e9b3d7046" : null;
+        }
     }
 }

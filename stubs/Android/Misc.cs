@@ -1,8 +1,11 @@
-// 安卓宿主的替身: 其他被调用的类型 (Android.Util, Android.Text.Style, Java.Net, Java.Util, Org.Json)
+// 安卓宿主的替身: 其他被调用的类型 (Android.Util.DisplayMetrics, Android.Text.Style, Java.Net, Java.Util, Org.Json)
 namespace Android.Util
 {
-    // 只被 using 引用
-    public static class Log { }
+    public class DisplayMetrics : Java.Lang.Object
+    {
+        public int WidthPixels { get; set; }
+        public int HeightPixels { get; set; }
+    }
 }
 // 以下命名空间只被 using 引用; 各放一个类型, 让 using 可以编译
 namespace Android.Text.Style { public class CharacterStyle : Java.Lang.Object { } }

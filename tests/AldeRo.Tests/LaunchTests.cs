@@ -41,6 +41,17 @@ namespace AldeRo.Tests
         }
 
         [Fact]
+        public void ALaunchWithASavedUserLogsTheVisitWithTheDevice()
+        {
+            host.LogIn("13800000001");
+            var log = host.Store.UsedLogs.Last();
+            Assert.Equal("13800000001", (string)log["UserName"]);
+            Assert.Equal("5f2c8a1e9b3d7046", (string)log["PhoneCode"]);
+            Assert.Equal("11", (string)log["AndroidVersion"]);
+            Assert.Equal("1080*2340", (string)log["Screen"]);
+        }
+
+        [Fact]
         public void WithTheServerDownTheLaunchSaysSoAndCloses()
         {
             // 启动失败会结束进程 (Environment.Exit), 所以在子进程里运行启动命令

@@ -1,6 +1,8 @@
 using Android.App;
 using Android.Content;
 using Android.Graphics;
+using Android.OS;
+using Android.Provider;
 using Android.Views;
 using Android.Webkit;
 
@@ -11,10 +13,16 @@ namespace AldeRo.CuiClass
     /// </summary>
     public class SystemSet
     {
-        //启动页: 全屏
+        //启动页: 全屏; 记下本机的设备码、安卓版本和屏幕尺寸 (启动的使用记录发送它们)
         public void CreatSetStart(Activity activity)
         {
             activity.Window.AddFlags(WindowManagerFlags.Fullscreen);
+            var cuiMetrics = activity.Resources.DisplayMetrics;
+            var cuiInfoEdit = activity.GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).Edit();
+            cuiInfoEdit.PutString("cuiPhoneCode", Settings.Secure.GetString(activity.ContentResolver, Settings.Secure.AndroidId));
+            cuiInfoEdit.PutString("cuiAndroidVersion", Build.VERSION.Release);
+            cuiInfoEdit.PutString("cuiScreen", cuiMetrics.WidthPixels + "*" + cuiMetrics.HeightPixels);
+            cuiInfoEdit.Apply();
         }
 
         //开屏广告页: 全屏, 透明状态栏
