@@ -23,7 +23,7 @@ namespace Aliyun.Acs.Core.Profile
 
 namespace Aliyun.Acs.Core.Http
 {
-    public enum MethodType { GET, POST }
+    public enum MethodType { POST }
 
     public class HttpResponse
     {
@@ -38,11 +38,6 @@ namespace Aliyun.Acs.Core.Exceptions
     {
         public ClientException(string errorCode, string errorMessage) : base(errorMessage) { ErrorCode = errorCode; }
         public string ErrorCode { get; }
-    }
-
-    public class ServerException : ClientException
-    {
-        public ServerException(string errorCode, string errorMessage) : base(errorCode, errorMessage) { }
     }
 }
 
@@ -61,7 +56,6 @@ namespace Aliyun.Acs.Core
     public class CommonResponse
     {
         public HttpResponse HttpResponse { get; internal set; }
-        public string Data => Encoding.UTF8.GetString(HttpResponse.Content);
     }
 
     public class DefaultAcsClient

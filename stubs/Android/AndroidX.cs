@@ -110,5 +110,6 @@ namespace Xamarin.Essentials
         public static void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
     }
 
-    public enum Orientation { Unknown, Portrait, Landscape }
+    // 只被 using 别名引用
+    public enum Orientation { }
 }

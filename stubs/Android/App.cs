@@ -12,7 +12,7 @@ using Android.Views;
 
 namespace Android.App
 {
-    public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
+    public enum Result { Canceled = 0, Ok = -1 }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
@@ -86,7 +86,6 @@ namespace Android.App
         public virtual MenuInflater MenuInflater { get; } = new MenuInflater();
         public IMenu OptionsMenu { get; private set; }
         public Application Application => (Application)Application.Context;
-        public string Title { get; set; }
 
 
         internal void PerformCreate()
@@ -121,9 +120,7 @@ namespace Android.App
         public virtual void OnBackPressed() => Finish();
 
         public void SetContentView(int layoutResID) => Window.SetContentView(this, layoutResID);
-        public void SetContentView(View view) => Window.DecorView.AddView(view);
         public T FindViewById<T>(int id) where T : View => (T)Window.DecorView.FindViewById(id);
-        public View FindViewById(int id) => Window.DecorView.FindViewById(id);
         public IEnumerable<View> AllViews() => Window.DecorView.Descendants();
 
         public void RunOnUiThread(Action action)
@@ -135,7 +132,6 @@ namespace Android.App
         public override void StartActivity(Intent intent) => ActivityManagerHost.Start(intent, null, -1, Generation);
         public virtual void StartActivityForResult(Intent intent, int requestCode) => ActivityManagerHost.Start(intent, this, requestCode, Generation);
 
-        public void SetResult(Result resultCode) { this.resultCode = resultCode; }
         public void SetResult(Result resultCode, Intent data) { this.resultCode = resultCode; resultData = data; }
 
         public virtual void Finish()
@@ -190,7 +186,7 @@ namespace Android.App
     }
 
     public enum DownloadNetwork { Mobile = 1, Wifi = 2 }
-    public enum DownloadVisibility { Visible = 0, VisibleNotifyCompleted = 1, Hidden = 2 }
+    public enum DownloadVisibility { VisibleNotifyCompleted = 1 }
 
     /// <summary>把 URL 下载到文件, 然后广播 DOWNLOAD_COMPLETE</summary>
     public class DownloadManager : Java.Lang.Object

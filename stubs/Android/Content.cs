@@ -91,7 +91,6 @@ namespace Android.Content
         public Intent SetDataAndType(Net.Uri uri, string type) { Data = uri; Type = type; return this; }
         public Intent SetPackage(string package) { Package = package; return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
-        public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
         public string DataString => Data?.ToString();
         public string ClassName { get; private set; }
         public Intent SetClassName(string packageName, string className) { Package = packageName; ClassName = className; return this; }
@@ -114,9 +113,7 @@ namespace Android.Content
     public class IntentFilter : Java.Lang.Object
     {
         public List<string> Actions { get; } = new List<string>();
-        public IntentFilter() { }
         public IntentFilter(string action) { Actions.Add(action); }
-        public void AddAction(string action) => Actions.Add(action);
     }
 
     public abstract class BroadcastReceiver : Java.Lang.Object
@@ -134,7 +131,6 @@ namespace Android.Content
     public interface ISharedPreferences
     {
         string GetString(string key, string defValue);
-        bool Contains(string key);
         ISharedPreferencesEditor Edit();
     }
 
@@ -142,7 +138,6 @@ namespace Android.Content
     {
         ISharedPreferencesEditor PutString(string key, string value);
         ISharedPreferencesEditor Remove(string key);
-        ISharedPreferencesEditor Clear();
         void Apply();
     }
 
@@ -168,7 +163,6 @@ namespace Android.Content
         }
 
         public string GetString(string key, string defValue) { lock (Values) return Values.TryGetValue(key, out var v) && v is string s ? s : defValue; }
-        public bool Contains(string key) { lock (Values) return Values.ContainsKey(key); }
         public ISharedPreferencesEditor Edit() => new Editor(this);
 
         internal void Save()
@@ -184,7 +178,6 @@ namespace Android.Content
             public Editor(SharedPreferencesStore store) { this.store = store; }
             public ISharedPreferencesEditor PutString(string key, string value) { changes.Add(d => d[key] = value); return this; }
             public ISharedPreferencesEditor Remove(string key) { changes.Add(d => d.Remove(key)); return this; }
-            public ISharedPreferencesEditor Clear() { changes.Insert(0, d => d.Clear()); return this; }
             public void Apply()
             {
                 lock (store.Values) foreach (var c in changes) c(store.Values);
@@ -211,7 +204,7 @@ namespace Android.Content.PM
     [Flags]
     public enum ConfigChanges { Orientation = 0x80, KeyboardHidden = 0x20, Keyboard = 0x10, ScreenSize = 0x400, SmallestScreenSize = 0x800, HardKeyboardHidden = 0x20, Density = 0x1000 }
     public enum Permission { Granted = 0, Denied = -1 }
-    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
+    public enum LaunchMode { SingleTop = 1 }
 
     public class PackageManager : Java.Lang.Object
     {

@@ -6,12 +6,11 @@ using Android.Runtime;
 
 namespace Android.Runtime
 {
-    public interface IJavaObject : IDisposable { IntPtr Handle { get; } }
+    public interface IJavaObject : IDisposable { }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
     public sealed class RegisterAttribute : Attribute
     {
-        public RegisterAttribute(string name) { }
         public RegisterAttribute(string name, string signature, string connector) { }
     }
 
@@ -38,7 +37,6 @@ namespace Java.Lang
 {
     public class Object : IJavaObject, Interop.IJavaPeerable
     {
-        public IntPtr Handle => IntPtr.Zero;
         public void Dispose() { }
         public static implicit operator Object(Object[] value) => value == null ? null : new JavaArray(value);
     }
@@ -49,8 +47,6 @@ namespace Java.Lang
         public Object[] Items { get; }
         public JavaArray(Object[] items) { Items = items; }
     }
-
-    public interface ICharSequence { }
 }
 
 namespace Java.IO
@@ -60,10 +56,7 @@ namespace Java.IO
         public static readonly string Separator = "/";
         public string Path { get; }
         public File(string path) { Path = path; }
-        public File(string parent, string child) { Path = System.IO.Path.Combine(parent, child); }
-        public File(File parent, string child) : this(parent.Path, child) { }
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
-        public string Name => System.IO.Path.GetFileName(Path);
         public bool IsDirectory => Directory.Exists(Path);
         public bool IsFile => System.IO.File.Exists(Path);
         public bool Exists() => System.IO.File.Exists(Path) || Directory.Exists(Path);
@@ -149,7 +142,7 @@ namespace Android.Graphics
     /// <summary>位图: 保存原始字节和尺寸 (PNG/JPEG 头里读出)</summary>
     public class Bitmap : Java.Lang.Object
     {
-        public enum CompressFormat { Jpeg, Png, Webp }
+        public enum CompressFormat { Jpeg }
         internal byte[] Bytes;
         public int Width { get; internal set; }
         public int Height { get; internal set; }
@@ -176,7 +169,6 @@ namespace Android.Graphics
             return Decode(ms.ToArray(), null);
         }
 
-        public static Bitmap DecodeFile(string pathName) => DecodeFile(pathName, null);
         public static Bitmap DecodeFile(string pathName, Options opts) =>
             System.IO.File.Exists(pathName) ? Decode(System.IO.File.ReadAllBytes(pathName), opts) : null;
 

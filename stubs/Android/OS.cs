@@ -75,19 +75,12 @@ namespace Android.OS
     {
         readonly int generation = Looper.MainLooper.Generation;
         public Handler() { }
-        public Handler(Looper looper) { }
-        public bool Post(Action action) { Looper.MainLooper.Post(action, 0, generation); return true; }
         public bool PostDelayed(Action action, long delayMillis) { Looper.MainLooper.Post(action, delayMillis, generation); return true; }
     }
 
-    public class Bundle
-    {
-        readonly Dictionary<string, object> values = new Dictionary<string, object>();
-        public void PutString(string key, string value) => values[key] = value;
-        public string GetString(string key) => values.TryGetValue(key, out var v) ? v as string : null;
-    }
+    public class Bundle { }
 
-    public enum BuildVersionCodes { Eclair = 5, Froyo = 8, Gingerbread = 9, Honeycomb = 11, Lollipop = 21, M = 23, N = 24, O = 26, P = 28, Q = 29, R = 30 }
+    public enum BuildVersionCodes { Eclair = 5, Froyo = 8, Gingerbread = 9, Honeycomb = 11, Lollipop = 21, M = 23, N = 24, R = 30 }
 
     public static class Build
     {

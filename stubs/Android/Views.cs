@@ -9,8 +9,8 @@ using Android.Runtime;
 
 namespace Android.Views
 {
-    public enum Keycode { Back = 4, Menu = 82, Home = 3 }
-    public enum KeyEventActions { Down = 0, Up = 1 }
+    public enum Keycode { Back = 4 }
+    public enum KeyEventActions { Down = 0 }
     [Flags] public enum WindowManagerFlags { Fullscreen = 0x400, TranslucentStatus = 0x4000000, DrawsSystemBarBackgrounds = unchecked((int)0x80000000) }
 
     public class KeyEvent : Java.Lang.Object
@@ -142,7 +142,6 @@ namespace Android.Widget
         readonly string text;
         Toast(string text) { this.text = text; }
         public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
-        public static Toast MakeText(Context context, Java.Lang.ICharSequence text, ToastLength duration) => new Toast(text.ToString());
         public void Show()
         {
             lock (AndroidHost.Toasts) AndroidHost.Toasts.Add(text);

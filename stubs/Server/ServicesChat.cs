@@ -6,7 +6,7 @@ namespace AldeRo.Server
 {
     /// <summary>
     /// CuiChat.asmx: 群聊是圈主 (户头) 在一个钢厂下的圈, 关注者是群友; 消息、已读、官方消息;
-    /// 以及用户页: CuiUser.InsertShowUser, CuiMaterial 的用户报价和材料
+    /// 以及用户页: CuiUser.InsertShowUser, CuiUserSupplier 的用户报价, CuiMaterial 的用户材料
     /// </summary>
     public partial class Services
     {
@@ -27,10 +27,8 @@ namespace AldeRo.Server
             Methods["CuiChat.SelectChatMaterialMsg"] = v => v.Length < 2 ? "cuivalueerror" : List(Materials.Where(m => (string)m["Guid"] == v[1]));
             Methods["CuiChat.ShowOfficialMsg"] = v => v.Length < 2 ? "cuivalueerror" : List(store.OfficialMessages.Select(n => n.AsObject()).Where(m => ((string)m["UserType"]).Split(',').Contains(v[1])));
             Methods["CuiUser.InsertShowUser"] = InsertShowUser;
-            Methods["CuiMaterial.SelectMyBusinessList"] = v => v.Length < 1 ? "cuivalueerror" : List(Businesses.Where(b => (string)b["UserName"] == v[0]));
+            Methods["CuiUserSupplier.SelectMyBusinessList"] = v => v.Length < 1 ? "cuivalueerror" : List(Businesses.Where(b => (string)b["UserName"] == v[0]));
             Methods["CuiMaterial.SelectMyMaterialList"] = v => v.Length < 1 ? "cuivalueerror" : List(Materials.Where(m => (string)m["UserName"] == v[0]));
-            Methods["CuiMaterial.UpdateBusinessLike"] = Methods["CuiUserSupplier.UpdateBusinessLike"];
-            Methods["CuiUserSupplier.SelectMyBusinessList"] = Methods["CuiMaterial.SelectMyBusinessList"];
         }
 
         IEnumerable<JsonObject> Circle(string owner, string factory) =>

@@ -12,7 +12,6 @@ namespace Com.Tencent.MM.Opensdk.Modelbase
 {
     public abstract class BaseReq : Java.Lang.Object
     {
-        public string Transaction { get; set; }
         public abstract int Type { get; }
     }
 
@@ -20,7 +19,6 @@ namespace Com.Tencent.MM.Opensdk.Modelbase
     {
         public int Type { get; set; }
         public int MyErrCode { get; set; }
-        public string ErrStr { get; set; }
     }
 }
 
@@ -43,7 +41,6 @@ namespace Com.Tencent.MM.Opensdk.Openapi
 {
     public interface IWXAPIEventHandler
     {
-        void OnReq(BaseReq p0);
         void OnResp(BaseResp p0);
     }
 

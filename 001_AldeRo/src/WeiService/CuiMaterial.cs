@@ -15,11 +15,7 @@ namespace AldeRo.WeiMaterial
 
         public string InsertMaterial(string[] values) => AldeRo.CuiClass.InitWebService.CallService("CuiMaterial", "InsertMaterial", values);
 
-        public string SelectMyBusinessList(string[] values) => AldeRo.CuiClass.InitWebService.CallService("CuiMaterial", "SelectMyBusinessList", values);
-
         public string SelectMyMaterialList(string[] values) => AldeRo.CuiClass.InitWebService.CallService("CuiMaterial", "SelectMyMaterialList", values);
-
-        public string UpdateBusinessLike(string[] values) => AldeRo.CuiClass.InitWebService.CallService("CuiMaterial", "UpdateBusinessLike", values);
 
         public string UpdateMaterialLike(string[] values) => AldeRo.CuiClass.InitWebService.CallService("CuiMaterial", "UpdateMaterialLike", values);
     }
