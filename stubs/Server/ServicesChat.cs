@@ -1,3 +1,4 @@
+// App 的 web 服务 (.asmx) 的小型可用替代 (replacement of the app's web services) 的一部分。
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
