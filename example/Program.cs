@@ -30,16 +30,35 @@ namespace AldeRo.Example
                 {
                     switch (parts[0])
                     {
-                        case "": return;
-                        case "quit": System.Environment.Exit(0); return;
-                        case "call": Call(arg); break;
-                        case "tap": Tap(arg); break;
-                        case "menu": AndroidHost.Current.SelectMenuItem(arg); break;
-                        case "pick": AndroidHost.ChooseFile(arg); break;
-                        case "back": AndroidHost.KeyDown(Keycode.Back); break;
-                        case "wait": Looper.MainLooper.RunUntilIdle(long.Parse(arg ?? "1000")); break;
-                        case "screen": Console.WriteLine("screen: " + string.Join(" / ", AndroidHost.Stack.Select(a => a.GetType().Name))); return;
-                        default: Console.WriteLine(Help); return;
+                        case "":
+                            return;
+                        case "quit":
+                            System.Environment.Exit(0);
+                            return;
+                        case "call":
+                            Call(arg);
+                            break;
+                        case "tap":
+                            Tap(arg);
+                            break;
+                        case "menu":
+                            AndroidHost.Current.SelectMenuItem(arg);
+                            break;
+                        case "pick":
+                            AndroidHost.ChooseFile(arg);
+                            break;
+                        case "back":
+                            AndroidHost.KeyDown(Keycode.Back);
+                            break;
+                        case "wait":
+                            Looper.MainLooper.RunUntilIdle(long.Parse(arg ?? "1000"));
+                            break;
+                        case "screen":
+                            Console.WriteLine("screen: " + string.Join(" / ", AndroidHost.Stack.Select(a => a.GetType().Name)));
+                            return;
+                        default:
+                            Console.WriteLine(Help);
+                            return;
                     }
                     Looper.MainLooper.RunUntilIdle();
                 });
@@ -57,7 +76,10 @@ namespace AldeRo.Example
             catch (Exception e)
             {
                 Console.WriteLine("error: " + (e.InnerException ?? e).Message);
-                if (System.Environment.GetEnvironmentVariable("EXAMPLE_TRACE") != null) Console.WriteLine(e);
+                if (System.Environment.GetEnvironmentVariable("EXAMPLE_TRACE") != null)
+                {
+                    Console.WriteLine(e);
+                }
             }
         }
 
@@ -72,10 +94,20 @@ namespace AldeRo.Example
         {
             var views = AndroidHost.Current.AllViews().ToList();
             var nav = views.OfType<Google.Android.Material.BottomNavigation.BottomNavigationView>().FirstOrDefault(n => n.Menu.Items.Any(i => i.IdName == idName));
-            if (nav != null) { nav.Select(idName); return; }
+            if (nav != null)
+            {
+                nav.Select(idName);
+                return;
+            }
             var view = views.FirstOrDefault(v => v.IdName == idName) ?? throw new ArgumentException("no view " + idName);
-            if (view is AndroidX.AppCompat.Widget.Toolbar toolbar) toolbar.PerformNavigationClick();
-            else view.PerformClick();
+            if (view is AndroidX.AppCompat.Widget.Toolbar toolbar)
+            {
+                toolbar.PerformNavigationClick();
+            }
+            else
+            {
+                view.PerformClick();
+            }
         }
     }
 }

@@ -78,14 +78,30 @@ namespace AldeRo
             {
                 switch (cuiTab)
                 {
-                    case MainCarListActivity tab: tab.HandleActivityResult(requestCode, resultCode, data); break;
-                    case MainCarOrderActivity tab: tab.HandleActivityResult(requestCode, resultCode, data); break;
-                    case MainCarGetActivity tab: tab.HandleActivityResult(requestCode, resultCode, data); break;
-                    case MainBusinessActivity tab: tab.HandleActivityResult(requestCode, resultCode, data); break;
-                    case MainMaterialActivity tab: tab.HandleActivityResult(requestCode, resultCode, data); break;
-                    case MainFactoryActivity tab: tab.HandleActivityResult(requestCode, resultCode, data); break;
-                    case MainChatActivity tab: tab.HandleActivityResult(requestCode, resultCode, data); break;
-                    case MainMineActivity tab: tab.HandleActivityResult(requestCode, resultCode, data); break;
+                    case MainCarListActivity tab:
+                        tab.HandleActivityResult(requestCode, resultCode, data);
+                        break;
+                    case MainCarOrderActivity tab:
+                        tab.HandleActivityResult(requestCode, resultCode, data);
+                        break;
+                    case MainCarGetActivity tab:
+                        tab.HandleActivityResult(requestCode, resultCode, data);
+                        break;
+                    case MainBusinessActivity tab:
+                        tab.HandleActivityResult(requestCode, resultCode, data);
+                        break;
+                    case MainMaterialActivity tab:
+                        tab.HandleActivityResult(requestCode, resultCode, data);
+                        break;
+                    case MainFactoryActivity tab:
+                        tab.HandleActivityResult(requestCode, resultCode, data);
+                        break;
+                    case MainChatActivity tab:
+                        tab.HandleActivityResult(requestCode, resultCode, data);
+                        break;
+                    case MainMineActivity tab:
+                        tab.HandleActivityResult(requestCode, resultCode, data);
+                        break;
                 }
             }
         }

@@ -12,7 +12,10 @@ using Aliyun.Acs.Core.Profile;
 
 namespace Aliyun.Acs.Core.Profile
 {
-    public interface IClientProfile { string RegionId { get; } }
+    public interface IClientProfile
+    {
+        string RegionId { get; }
+    }
 
     public class DefaultProfile : IClientProfile
     {
@@ -23,7 +26,10 @@ namespace Aliyun.Acs.Core.Profile
 
 namespace Aliyun.Acs.Core.Http
 {
-    public enum MethodType { POST }
+    public enum MethodType
+    {
+        POST
+    }
 
     public class HttpResponse
     {
@@ -36,7 +42,10 @@ namespace Aliyun.Acs.Core.Exceptions
 {
     public class ClientException : Exception
     {
-        public ClientException(string errorCode, string errorMessage) : base(errorMessage) { ErrorCode = errorCode; }
+        public ClientException(string errorCode, string errorMessage) : base(errorMessage)
+        {
+            ErrorCode = errorCode;
+        }
         public string ErrorCode { get; }
     }
 }
@@ -63,29 +72,53 @@ namespace Aliyun.Acs.Core
         public static string OutboxPath =>
             Environment.GetEnvironmentVariable("ALIYUN_SMS_OUTBOX") ?? Path.Combine(Path.GetTempPath(), "aliyun-sms-outbox.txt");
 
-        public DefaultAcsClient(IClientProfile profile) { }
+        public DefaultAcsClient(IClientProfile profile)
+        {
+        }
 
         /// <summary>SendSms: 号码必须是 11 位手机号, 模板参数必须是含 code 的 JSON; 否则按服务的方式回答错误</summary>
         public CommonResponse GetCommonResponse(CommonRequest request)
         {
             if (request.Action != "SendSms" || request.Domain != null && request.Domain != "dysmsapi.aliyuncs.com")
+            {
                 throw new ClientException("SDK.InvalidRequest", "only SendSms of dysmsapi is stood in for");
+            }
             request.QueryParameters.TryGetValue("PhoneNumbers", out var phone);
             request.QueryParameters.TryGetValue("TemplateParam", out var param);
             request.QueryParameters.TryGetValue("SignName", out var sign);
             string code = null;
-            try { code = JsonDocument.Parse(param ?? "").RootElement.GetProperty("code").GetString(); } catch { }
+            try
+            {
+                code = JsonDocument.Parse(param ?? "").RootElement.GetProperty("code").GetString();
+            }
+            catch
+            {
+            }
             string message, answerCode;
-            if (phone == null || !Regex.IsMatch(phone, @"^1[3-9]\d{9}$")) { answerCode = "isv.MOBILE_NUMBER_ILLEGAL"; message = "invalid mobile number"; }
-            else if (string.IsNullOrEmpty(code)) { answerCode = "isv.INVALID_JSON_PARAM"; message = "JSON参数不合法"; }
+            if (phone == null || !Regex.IsMatch(phone, @"^1[3-9]\d{9}$"))
+            {
+                answerCode = "isv.MOBILE_NUMBER_ILLEGAL";
+                message = "invalid mobile number";
+            }
+            else if (string.IsNullOrEmpty(code))
+            {
+                answerCode = "isv.INVALID_JSON_PARAM";
+                message = "JSON参数不合法";
+            }
             else
             {
                 var line = $"{DateTime.Now:yyyy-MM-dd HH:mm:ss}\t{phone}\t{sign}\t{code}";
                 File.AppendAllText(OutboxPath, line + Environment.NewLine);
                 Console.WriteLine("[sms outbox] " + line);
-                answerCode = "OK"; message = "OK";
+                answerCode = "OK";
+                message = "OK";
             }
-            var body = JsonSerializer.Serialize(new { Message = message, RequestId = Guid.NewGuid().ToString(), Code = answerCode });
+            var body = JsonSerializer.Serialize(new
+            {
+                Message = message,
+                RequestId = Guid.NewGuid().ToString(),
+                Code = answerCode
+            });
             return new CommonResponse { HttpResponse = new HttpResponse { Status = 200, Content = Encoding.UTF8.GetBytes(body) } };
         }
     }

@@ -26,7 +26,10 @@ namespace AndroidX.AppCompat.Widget
 {
     public class Toolbar : ViewGroup
     {
-        public Toolbar(Context context) { Context = context; }
+        public Toolbar(Context context)
+        {
+            Context = context;
+        }
         public string Title { get; set; }
         public string Subtitle { get; set; }
         IOnClickListener navigation;
@@ -41,7 +44,10 @@ namespace AndroidX.ViewPager.Widget
     /// <summary>分页: 子视图就是各页</summary>
     public class ViewPager : ViewGroup
     {
-        public ViewPager(Context context) { Context = context; }
+        public ViewPager(Context context)
+        {
+            Context = context;
+        }
         public int CurrentItem { get; private set; }
         public event EventHandler<int> PageSelected;
         /// <summary>当前页在前</summary>
@@ -61,11 +67,18 @@ namespace Google.Android.Material.BottomNavigation
     /// <summary>底部导航: 菜单由菜单 XML 建立</summary>
     public class BottomNavigationView : ViewGroup
     {
-        public BottomNavigationView(Context context) { Context = context; }
+        public BottomNavigationView(Context context)
+        {
+            Context = context;
+        }
         public IMenu Menu { get; } = new global::Android.Views.Menu();
         public int SelectedItemId { get; private set; }
         public event EventHandler<IMenuItem> NavigationItemSelected;
-        public void InflateMenu(int resId) { Menu.Items.Clear(); new MenuInflater().Inflate(resId, Menu); }
+        public void InflateMenu(int resId)
+        {
+            Menu.Items.Clear();
+            new MenuInflater().Inflate(resId, Menu);
+        }
         /// <summary>宿主: 点底部的一项 (按 id 名称)</summary>
         public void Select(string idName)
         {
@@ -94,7 +107,10 @@ namespace AndroidX.Core.App
         public static bool ShouldShowRequestPermissionRationale(Activity activity, string permission) => false;
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
         {
-            foreach (var p in permissions) AndroidX.Core.Content.ContextCompat.Granted.Add(p);
+            foreach (var p in permissions)
+            {
+                AndroidX.Core.Content.ContextCompat.Granted.Add(p);
+            }
             AndroidHost.Report("permissions granted: " + string.Join(",", permissions.Select(p => p.Split('.').Last())));
             global::Android.OS.Looper.MainLooper.Post(() =>
                 activity.PermissionsResult(requestCode, permissions, permissions.Select(_ => Permission.Granted).ToArray()));
@@ -106,10 +122,16 @@ namespace Xamarin.Essentials
 {
     public static class Platform
     {
-        public static void Init(Activity activity, Android.OS.Bundle bundle) { }
-        public static void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
+        public static void Init(Activity activity, Android.OS.Bundle bundle)
+        {
+        }
+        public static void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
+        {
+        }
     }
 
     // 只被 using 别名引用
-    public enum Orientation { }
+    public enum Orientation
+    {
+    }
 }

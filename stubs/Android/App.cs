@@ -12,7 +12,10 @@ using Android.Views;
 
 namespace Android.App
 {
-    public enum Result { Canceled = 0, Ok = -1 }
+    public enum Result
+    {
+        Canceled = 0, Ok = -1
+    }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
@@ -94,26 +97,51 @@ namespace Android.App
             OnStart();
             OnResume();
             var menu = new Menu();
-            if (OnCreateOptionsMenu(menu)) OptionsMenu = menu;
+            if (OnCreateOptionsMenu(menu))
+            {
+                OptionsMenu = menu;
+            }
         }
 
-        protected virtual void OnCreate(Bundle savedInstanceState) { }
-        protected virtual void OnStart() { }
-        protected virtual void OnResume() { }
-        protected virtual void OnPause() { }
-        protected virtual void OnStop() { }
-        protected virtual void OnDestroy() { }
-        protected virtual void OnNewIntent(Intent intent) { }
-        protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }
+        protected virtual void OnCreate(Bundle savedInstanceState)
+        {
+        }
+        protected virtual void OnStart()
+        {
+        }
+        protected virtual void OnResume()
+        {
+        }
+        protected virtual void OnPause()
+        {
+        }
+        protected virtual void OnStop()
+        {
+        }
+        protected virtual void OnDestroy()
+        {
+        }
+        protected virtual void OnNewIntent(Intent intent)
+        {
+        }
+        protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
+        {
+        }
         internal void OnActivityResultInternal(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
-        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Content.PM.Permission[] grantResults) { }
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Content.PM.Permission[] grantResults)
+        {
+        }
         public void PermissionsResult(int requestCode, string[] permissions, Content.PM.Permission[] grantResults) => OnRequestPermissionsResult(requestCode, permissions, grantResults);
         public virtual bool OnCreateOptionsMenu(IMenu menu) => false;
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
 
         public virtual bool OnKeyDown([GeneratedEnum] Keycode keyCode, KeyEvent e)
         {
-            if (keyCode == Keycode.Back) { OnBackPressed(); return true; }
+            if (keyCode == Keycode.Back)
+            {
+                OnBackPressed();
+                return true;
+            }
             return false;
         }
 
@@ -125,33 +153,57 @@ namespace Android.App
 
         public void RunOnUiThread(Action action)
         {
-            if (Looper.MainLooper.IsUiThread && Generation == Looper.MainLooper.Generation) action();
-            else Looper.MainLooper.Post(action, 0, Generation);
+            if (Looper.MainLooper.IsUiThread && Generation == Looper.MainLooper.Generation)
+            {
+                action();
+            }
+            else
+            {
+                Looper.MainLooper.Post(action, 0, Generation);
+            }
         }
 
         public override void StartActivity(Intent intent) => ActivityManagerHost.Start(intent, null, -1, Generation);
         public virtual void StartActivityForResult(Intent intent, int requestCode) => ActivityManagerHost.Start(intent, this, requestCode, Generation);
 
-        public void SetResult(Result resultCode, Intent data) { this.resultCode = resultCode; resultData = data; }
+        public void SetResult(Result resultCode, Intent data)
+        {
+            this.resultCode = resultCode;
+            resultData = data;
+        }
 
         public virtual void Finish()
         {
             // 子活动结束时, 它的父活动也结束 (finishFromChild)
-            if (Parent != null) { Parent.Finish(); return; }
-            if (IsFinishing) return;
+            if (Parent != null)
+            {
+                Parent.Finish();
+                return;
+            }
+            if (IsFinishing)
+            {
+                return;
+            }
             IsFinishing = true;
             AndroidHost.Stack.Remove(this);
             AndroidHost.Report("finish: " + GetType().Name);
             var to = ResultTo;
             Looper.MainLooper.Post(() =>
             {
-                OnPause(); OnStop(); IsDestroyed = true; OnDestroy();
+                OnPause();
+                OnStop();
+                IsDestroyed = true;
+                OnDestroy();
                 if (to != null && !to.IsDestroyed)
+                {
                     to.OnActivityResult(RequestCode, resultCode, resultData);
+                }
             }, 0, Generation);
         }
 
-        public void OverridePendingTransition(int enterAnim, int exitAnim) { }
+        public void OverridePendingTransition(int enterAnim, int exitAnim)
+        {
+        }
 
         /// <summary>宿主: 选择菜单项 (按 id 名称)</summary>
         public bool SelectMenuItem(string idName)
@@ -167,8 +219,13 @@ namespace Android.App
     {
         readonly Activity parent;
         public Dictionary<string, Activity> Activities { get; } = new Dictionary<string, Activity>();
-        public LocalActivityManager(Activity parent, bool singleMode) { this.parent = parent; }
-        public void DispatchCreate(Bundle state) { }
+        public LocalActivityManager(Activity parent, bool singleMode)
+        {
+            this.parent = parent;
+        }
+        public void DispatchCreate(Bundle state)
+        {
+        }
         public Window StartActivity(string id, Intent intent)
         {
             if (!Activities.TryGetValue(id, out var child))
@@ -185,8 +242,14 @@ namespace Android.App
         public Activity GetActivity(string id) => Activities.TryGetValue(id, out var a) ? a : null;
     }
 
-    public enum DownloadNetwork { Mobile = 1, Wifi = 2 }
-    public enum DownloadVisibility { VisibleNotifyCompleted = 1 }
+    public enum DownloadNetwork
+    {
+        Mobile = 1, Wifi = 2
+    }
+    public enum DownloadVisibility
+    {
+        VisibleNotifyCompleted = 1
+    }
 
     /// <summary>把 URL 下载到文件, 然后广播 DOWNLOAD_COMPLETE</summary>
     public class DownloadManager : Java.Lang.Object
@@ -200,19 +263,28 @@ namespace Android.App
         {
             internal readonly Net.Uri Uri;
             internal string Destination, MimeType;
-            public Request(Net.Uri uri) { Uri = uri; }
+            public Request(Net.Uri uri)
+            {
+                Uri = uri;
+            }
             public Request SetAllowedNetworkTypes(DownloadNetwork flags) => this;
             public Request SetAllowedOverRoaming(bool allowed) => this;
             public Request SetAllowedOverMetered(bool allowed) => this;
             public Request SetTitle(string title) => this;
             public Request SetDescription(string description) => this;
-            public Request SetMimeType(string mimeType) { MimeType = mimeType; return this; }
+            public Request SetMimeType(string mimeType)
+            {
+                MimeType = mimeType;
+                return this;
+            }
             public Request SetNotificationVisibility(DownloadVisibility visibility) => this;
             public Request SetRequiresDeviceIdle(bool b) => this;
             public Request SetRequiresCharging(bool b) => this;
             public Request SetShowRunningNotification(bool b) => this;
             public Request SetVisibleInDownloadsUi(bool b) => this;
-            public void AllowScanningByMediaScanner() { }
+            public void AllowScanningByMediaScanner()
+            {
+            }
             public Request SetDestinationInExternalFilesDir(Context context, string dirType, string subPath)
             {
                 Destination = Path.Combine(AndroidHost.FilesDir, "external", dirType, subPath);
@@ -229,7 +301,9 @@ namespace Android.App
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(dest));
                 using (var http = new HttpClient())
+                {
                     File.WriteAllBytes(dest, http.GetByteArrayAsync(request.Uri.ToString()).Result);
+                }
                 Files[id] = dest;
                 AndroidHost.Report("download: " + request.Uri + " -> " + dest);
                 Application.Context.SendBroadcast(new Intent(ActionDownloadComplete).PutExtra(ExtraDownloadId, id));

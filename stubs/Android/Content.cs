@@ -8,10 +8,16 @@ using Android.Runtime;
 
 namespace Android.Content
 {
-    public enum FileCreationMode { Private = 0 }
+    public enum FileCreationMode
+    {
+        Private = 0
+    }
 
     [Flags]
-    public enum ActivityFlags { NewTask = 0x10000000, GrantReadUriPermission = 1 }
+    public enum ActivityFlags
+    {
+        NewTask = 0x10000000, GrantReadUriPermission = 1
+    }
 
     public abstract class Context : Java.Lang.Object
     {
@@ -50,9 +56,13 @@ namespace Android.Content
         public virtual void SendBroadcast(Intent intent) => BroadcastReceiver.Broadcast(intent);
     }
 
-    public class ContextWrapper : Context { }
+    public class ContextWrapper : Context
+    {
+    }
 
-    public class ContentResolver : Java.Lang.Object { }
+    public class ContentResolver : Java.Lang.Object
+    {
+    }
 
     public class Intent : Java.Lang.Object
     {
@@ -72,28 +82,86 @@ namespace Android.Content
         public ActivityFlags Flags { get; set; }
         public ClipData ClipData { get; set; }
 
-        public Intent() { }
-        public Intent(Context context, Type type) { ComponentType = type; }
-        public Intent(string action) { Action = action; }
-        public Intent(string action, Net.Uri uri) { Action = action; Data = uri; }
+        public Intent()
+        {
+        }
+        public Intent(Context context, Type type)
+        {
+            ComponentType = type;
+        }
+        public Intent(string action)
+        {
+            Action = action;
+        }
+        public Intent(string action, Net.Uri uri)
+        {
+            Action = action;
+            Data = uri;
+        }
 
-        public Intent PutExtra(string name, string value) { extras[name] = value; return this; }
-        public Intent PutExtra(string name, int value) { extras[name] = value; return this; }
-        public Intent PutExtra(string name, long value) { extras[name] = value; return this; }
-        public Intent PutExtra(string name, Java.Lang.Object value) { extras[name] = value; return this; }
+        public Intent PutExtra(string name, string value)
+        {
+            extras[name] = value;
+            return this;
+        }
+        public Intent PutExtra(string name, int value)
+        {
+            extras[name] = value;
+            return this;
+        }
+        public Intent PutExtra(string name, long value)
+        {
+            extras[name] = value;
+            return this;
+        }
+        public Intent PutExtra(string name, Java.Lang.Object value)
+        {
+            extras[name] = value;
+            return this;
+        }
         public string GetStringExtra(string name) => extras.TryGetValue(name, out var v) ? v?.ToString() : null;
         public int GetIntExtra(string name, int def) => extras.TryGetValue(name, out var v) && v is int i ? i : def;
         public long GetLongExtra(string name, long def) => extras.TryGetValue(name, out var v) && v is long l ? l : def;
         public object GetExtra(string name) => extras.TryGetValue(name, out var v) ? v : null;
-        public Intent SetAction(string action) { Action = action; return this; }
-        public Intent SetData(Net.Uri uri) { Data = uri; return this; }
-        public Intent SetType(string type) { Type = type; return this; }
-        public Intent SetDataAndType(Net.Uri uri, string type) { Data = uri; Type = type; return this; }
-        public Intent SetPackage(string package) { Package = package; return this; }
-        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
+        public Intent SetAction(string action)
+        {
+            Action = action;
+            return this;
+        }
+        public Intent SetData(Net.Uri uri)
+        {
+            Data = uri;
+            return this;
+        }
+        public Intent SetType(string type)
+        {
+            Type = type;
+            return this;
+        }
+        public Intent SetDataAndType(Net.Uri uri, string type)
+        {
+            Data = uri;
+            Type = type;
+            return this;
+        }
+        public Intent SetPackage(string package)
+        {
+            Package = package;
+            return this;
+        }
+        public Intent AddFlags(ActivityFlags flags)
+        {
+            Flags |= flags;
+            return this;
+        }
         public string DataString => Data?.ToString();
         public string ClassName { get; private set; }
-        public Intent SetClassName(string packageName, string className) { Package = packageName; ClassName = className; return this; }
+        public Intent SetClassName(string packageName, string className)
+        {
+            Package = packageName;
+            ClassName = className;
+            return this;
+        }
 
         public static Intent CreateChooser(Intent target, string title) =>
             new Intent(ActionChooser).PutExtra(ExtraIntent, target).PutExtra(ExtraTitle, title);
@@ -104,7 +172,10 @@ namespace Android.Content
 
     public class ClipData : Java.Lang.Object
     {
-        public class Item { public Net.Uri Uri { get; set; } }
+        public class Item
+        {
+            public Net.Uri Uri { get; set; }
+        }
         public List<Item> Items { get; } = new List<Item>();
         public int ItemCount => Items.Count;
         public Item GetItemAt(int index) => Items[index];
@@ -113,7 +184,10 @@ namespace Android.Content
     public class IntentFilter : Java.Lang.Object
     {
         public List<string> Actions { get; } = new List<string>();
-        public IntentFilter(string action) { Actions.Add(action); }
+        public IntentFilter(string action)
+        {
+            Actions.Add(action);
+        }
     }
 
     public abstract class BroadcastReceiver : Java.Lang.Object
@@ -124,7 +198,9 @@ namespace Android.Content
         internal static void Broadcast(Intent intent)
         {
             foreach (var r in Registered.Where(r => r.filter.Actions.Contains(intent.Action)).ToList())
+            {
                 OS.Looper.MainLooper.Post(() => r.receiver.OnReceive(r.context, intent));
+            }
         }
     }
 
@@ -156,31 +232,66 @@ namespace Android.Content
                 : new Dictionary<string, object>();
         }
 
-        internal static void Reset() { lock (all) all.Clear(); }
+        internal static void Reset()
+        {
+            lock (all)
+            {
+                all.Clear();
+            }
+        }
         public static SharedPreferencesStore Get(string name)
         {
-            lock (all) return all.TryGetValue(name, out var p) ? p : all[name] = new SharedPreferencesStore(name);
+            lock (all)
+            {
+                return all.TryGetValue(name, out var p) ? p : all[name] = new SharedPreferencesStore(name);
+            }
         }
 
-        public string GetString(string key, string defValue) { lock (Values) return Values.TryGetValue(key, out var v) && v is string s ? s : defValue; }
+        public string GetString(string key, string defValue)
+        {
+            lock (Values)
+            {
+                return Values.TryGetValue(key, out var v) && v is string s ? s : defValue;
+            }
+        }
         public ISharedPreferencesEditor Edit() => new Editor(this);
 
         internal void Save()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            lock (Values) File.WriteAllText(path, Newtonsoft.Json.JsonConvert.SerializeObject(Values));
+            lock (Values)
+            {
+                File.WriteAllText(path, Newtonsoft.Json.JsonConvert.SerializeObject(Values));
+            }
         }
 
         class Editor : ISharedPreferencesEditor
         {
             readonly SharedPreferencesStore store;
             readonly List<Action<Dictionary<string, object>>> changes = new List<Action<Dictionary<string, object>>>();
-            public Editor(SharedPreferencesStore store) { this.store = store; }
-            public ISharedPreferencesEditor PutString(string key, string value) { changes.Add(d => d[key] = value); return this; }
-            public ISharedPreferencesEditor Remove(string key) { changes.Add(d => d.Remove(key)); return this; }
+            public Editor(SharedPreferencesStore store)
+            {
+                this.store = store;
+            }
+            public ISharedPreferencesEditor PutString(string key, string value)
+            {
+                changes.Add(d => d[key] = value);
+                return this;
+            }
+            public ISharedPreferencesEditor Remove(string key)
+            {
+                changes.Add(d => d.Remove(key));
+                return this;
+            }
             public void Apply()
             {
-                lock (store.Values) foreach (var c in changes) c(store.Values);
+                lock (store.Values)
+                {
+                    foreach (var c in changes)
+                    {
+                        c(store.Values);
+                    }
+                }
                 changes.Clear();
                 store.Save();
             }
@@ -192,7 +303,12 @@ namespace Android.Content.Res
 {
     public class Resources : Java.Lang.Object
     {
-        public class NotFoundException : Exception { public NotFoundException(string message) : base(message) { } }
+        public class NotFoundException : Exception
+        {
+            public NotFoundException(string message) : base(message)
+            {
+            }
+        }
         public string GetString(int id) => AndroidHost.GetString(id);
         /// <summary>宿主报告一台固定的设备的屏幕</summary>
         public Util.DisplayMetrics DisplayMetrics { get; } = new Util.DisplayMetrics { WidthPixels = 1080, HeightPixels = 2340 };
@@ -202,9 +318,18 @@ namespace Android.Content.Res
 namespace Android.Content.PM
 {
     [Flags]
-    public enum ConfigChanges { Orientation = 0x80, KeyboardHidden = 0x20, Keyboard = 0x10, ScreenSize = 0x400, SmallestScreenSize = 0x800, HardKeyboardHidden = 0x20, Density = 0x1000 }
-    public enum Permission { Granted = 0, Denied = -1 }
-    public enum LaunchMode { SingleTop = 1 }
+    public enum ConfigChanges
+    {
+        Orientation = 0x80, KeyboardHidden = 0x20, Keyboard = 0x10, ScreenSize = 0x400, SmallestScreenSize = 0x800, HardKeyboardHidden = 0x20, Density = 0x1000
+    }
+    public enum Permission
+    {
+        Granted = 0, Denied = -1
+    }
+    public enum LaunchMode
+    {
+        SingleTop = 1
+    }
 
     public class PackageManager : Java.Lang.Object
     {

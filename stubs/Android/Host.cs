@@ -39,15 +39,22 @@ namespace Android.Runtime
             FilesDir = filesDir ?? Path.Combine(Path.GetTempPath(), "android-host-files");
             Directory.CreateDirectory(FilesDir);
             PackageName = (string)XDocument.Load(Path.Combine(AppDir, "Properties", "AndroidManifest.xml")).Root.Attribute("package");
-            Stack.Clear(); Toasts.Clear(); OutsideIntents.Clear(); Events.Clear();
+            Stack.Clear();
+            Toasts.Clear();
+            OutsideIntents.Clear();
+            Events.Clear();
             Exited = false;
             OS.Looper.MainLooper.Reset();
             Content.SharedPreferencesStore.Reset();
             Net.ConnectivityState.Network = Environment.GetEnvironmentVariable("ANDROID_NETWORK") ?? "wifi";
             Application.Context = new Application();
             foreach (DictionaryEntry e in Environment.GetEnvironmentVariables())
+            {
                 if (e.Key.ToString().StartsWith("ANDROID_STRING_"))
+                {
                     StringOverrides[e.Key.ToString().Substring(15)] = e.Value.ToString();
+                }
+            }
         }
 
         /// <summary>启动标记 MainLauncher 的活动, 运行主线程队列 (虚拟时间最多 maxMillis)</summary>
@@ -69,7 +76,10 @@ namespace Android.Runtime
 
         public static void Report(string line)
         {
-            lock (Events) Events.Add(line);
+            lock (Events)
+            {
+                Events.Add(line);
+            }
             OnEvent?.Invoke(line);
         }
 
@@ -136,7 +146,10 @@ namespace Android.Runtime
         public static string GetString(int id)
         {
             var name = ResourceName("String", id) ?? throw new Content.Res.Resources.NotFoundException("String resource ID #0x" + id.ToString("x"));
-            if (StringOverrides.TryGetValue(name, out var over)) return over;
+            if (StringOverrides.TryGetValue(name, out var over))
+            {
+                return over;
+            }
             var doc = LoadXml("values", "strings");
             var el = doc?.Root.Elements("string").FirstOrDefault(e => (string)e.Attribute("name") == name)
                 ?? throw new Content.Res.Resources.NotFoundException("String resource ID #0x" + id.ToString("x"));

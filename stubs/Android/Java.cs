@@ -6,29 +6,47 @@ using Android.Runtime;
 
 namespace Android.Runtime
 {
-    public interface IJavaObject : IDisposable { }
+    public interface IJavaObject : IDisposable
+    {
+    }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
     public sealed class RegisterAttribute : Attribute
     {
-        public RegisterAttribute(string name, string signature, string connector) { }
+        public RegisterAttribute(string name, string signature, string connector)
+        {
+        }
     }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
-    public sealed class GeneratedEnumAttribute : Attribute { }
+    public sealed class GeneratedEnumAttribute : Attribute
+    {
+    }
 
-    public static class ResourceIdManager { public static void UpdateIdValues() { } }
+    public static class ResourceIdManager
+    {
+        public static void UpdateIdValues()
+        {
+        }
+    }
 }
 
 namespace Java.Interop
 {
-    public interface IJavaPeerable : IDisposable { }
+    public interface IJavaPeerable : IDisposable
+    {
+    }
 
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class ExportAttribute : Attribute
     {
-        public ExportAttribute() { }
-        public ExportAttribute(string name) { Name = name; }
+        public ExportAttribute()
+        {
+        }
+        public ExportAttribute(string name)
+        {
+            Name = name;
+        }
         public string Name { get; }
     }
 }
@@ -37,7 +55,9 @@ namespace Java.Lang
 {
     public class Object : IJavaObject, Interop.IJavaPeerable
     {
-        public void Dispose() { }
+        public void Dispose()
+        {
+        }
         public static implicit operator Object(Object[] value) => value == null ? null : new JavaArray(value);
     }
 
@@ -45,7 +65,10 @@ namespace Java.Lang
     public class JavaArray : Object
     {
         public Object[] Items { get; }
-        public JavaArray(Object[] items) { Items = items; }
+        public JavaArray(Object[] items)
+        {
+            Items = items;
+        }
     }
 }
 
@@ -55,16 +78,35 @@ namespace Java.IO
     {
         public static readonly string Separator = "/";
         public string Path { get; }
-        public File(string path) { Path = path; }
+        public File(string path)
+        {
+            Path = path;
+        }
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
         public bool IsDirectory => Directory.Exists(Path);
         public bool IsFile => System.IO.File.Exists(Path);
         public bool Exists() => System.IO.File.Exists(Path) || Directory.Exists(Path);
-        public bool Mkdirs() { if (Exists()) return false; Directory.CreateDirectory(Path); return true; }
+        public bool Mkdirs()
+        {
+            if (Exists())
+            {
+                return false;
+            }
+            Directory.CreateDirectory(Path);
+            return true;
+        }
         public bool Delete()
         {
-            if (System.IO.File.Exists(Path)) { System.IO.File.Delete(Path); return true; }
-            if (Directory.Exists(Path) && !Directory.EnumerateFileSystemEntries(Path).Any()) { Directory.Delete(Path); return true; }
+            if (System.IO.File.Exists(Path))
+            {
+                System.IO.File.Delete(Path);
+                return true;
+            }
+            if (Directory.Exists(Path) && !Directory.EnumerateFileSystemEntries(Path).Any())
+            {
+                Directory.Delete(Path);
+                return true;
+            }
             return false;
         }
         public File[] ListFiles() => IsDirectory ? Directory.EnumerateFileSystemEntries(Path).Select(p => new File(p)).ToArray() : null;
@@ -105,7 +147,10 @@ namespace Android.Net
         public static string Network { get; set; } = "wifi";
     }
 
-    public enum ConnectivityType { Mobile = 0, Wifi = 1 }
+    public enum ConnectivityType
+    {
+        Mobile = 0, Wifi = 1
+    }
 
     public class NetworkInfo : Java.Lang.Object
     {
@@ -121,7 +166,10 @@ namespace Android.Net
     public class Uri : Java.Lang.Object
     {
         readonly string text;
-        Uri(string text) { this.text = text; }
+        Uri(string text)
+        {
+            this.text = text;
+        }
         public static Uri Parse(string uriString) => new Uri(uriString);
         public static Uri FromFile(Java.IO.File file) => new Uri("file://" + file.AbsolutePath);
         public static Uri FromParts(string scheme, string ssp, string fragment) => new Uri(scheme + ":" + ssp + (fragment != null ? "#" + fragment : ""));
@@ -142,7 +190,10 @@ namespace Android.Graphics
     /// <summary>位图: 保存原始字节和尺寸 (PNG/JPEG 头里读出)</summary>
     public class Bitmap : Java.Lang.Object
     {
-        public enum CompressFormat { Jpeg }
+        public enum CompressFormat
+        {
+            Jpeg
+        }
         internal byte[] Bytes;
         public int Width { get; internal set; }
         public int Height { get; internal set; }
@@ -184,17 +235,32 @@ namespace Android.Graphics
             {
                 for (int i = 2; i + 8 < bytes.Length;)
                 {
-                    if (bytes[i] != 0xFF) break;
+                    if (bytes[i] != 0xFF)
+                    {
+                        break;
+                    }
                     int marker = bytes[i + 1], len = (bytes[i + 2] << 8) | bytes[i + 3];
-                    if (marker >= 0xC0 && marker <= 0xC3) { h = (bytes[i + 5] << 8) | bytes[i + 6]; w = (bytes[i + 7] << 8) | bytes[i + 8]; break; }
+                    if (marker >= 0xC0 && marker <= 0xC3)
+                    {
+                        h = (bytes[i + 5] << 8) | bytes[i + 6];
+                        w = (bytes[i + 7] << 8) | bytes[i + 8];
+                        break;
+                    }
                     i += 2 + len;
                 }
             }
-            else return null;
+            else
+            {
+                return null;
+            }
             if (opts != null)
             {
-                opts.OutWidth = w; opts.OutHeight = h;
-                if (opts.InJustDecodeBounds) return null;
+                opts.OutWidth = w;
+                opts.OutHeight = h;
+                if (opts.InJustDecodeBounds)
+                {
+                    return null;
+                }
             }
             int s = Math.Max(1, opts?.InSampleSize ?? 1);
             return new Bitmap { Bytes = bytes, Width = w / s, Height = h / s };
@@ -204,7 +270,9 @@ namespace Android.Graphics
 
 namespace Android.Graphics.Drawables
 {
-    public class Drawable : Java.Lang.Object { }
+    public class Drawable : Java.Lang.Object
+    {
+    }
 }
 
 namespace Android.Text

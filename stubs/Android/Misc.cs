@@ -8,10 +8,30 @@ namespace Android.Util
     }
 }
 // 以下命名空间只被 using 引用; 各放一个类型, 让 using 可以编译
-namespace Android.Text.Style { public class CharacterStyle : Java.Lang.Object { } }
-namespace Java.Net { public class URLEncoder : Java.Lang.Object { } }
-namespace Java.Util { public class UUID : Java.Lang.Object { } }
-namespace Java.Util.Regex { public class Pattern : Java.Lang.Object { } }
+namespace Android.Text.Style
+{
+    public class CharacterStyle : Java.Lang.Object
+    {
+    }
+}
+namespace Java.Net
+{
+    public class URLEncoder : Java.Lang.Object
+    {
+    }
+}
+namespace Java.Util
+{
+    public class UUID : Java.Lang.Object
+    {
+    }
+}
+namespace Java.Util.Regex
+{
+    public class Pattern : Java.Lang.Object
+    {
+    }
+}
 namespace Org.Json
 {
     public class JSONObject : Java.Lang.Object
@@ -20,5 +40,15 @@ namespace Org.Json
         public static string Quote(string value) => Newtonsoft.Json.JsonConvert.ToString(value ?? "");
     }
 }
-namespace Android.App { public class ActivityManager : Java.Lang.Object { } }
-namespace Android.Graphics { public class Paint : Java.Lang.Object { } }
+namespace Android.App
+{
+    public class ActivityManager : Java.Lang.Object
+    {
+    }
+}
+namespace Android.Graphics
+{
+    public class Paint : Java.Lang.Object
+    {
+    }
+}

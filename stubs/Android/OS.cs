@@ -21,7 +21,13 @@ namespace Android.OS
 
         internal void Reset()
         {
-            lock (gate) { queue.Clear(); Now = 0; Generation++; uiThread = Thread.CurrentThread; }
+            lock (gate)
+            {
+                queue.Clear();
+                Now = 0;
+                Generation++;
+                uiThread = Thread.CurrentThread;
+            }
         }
 
         public bool IsUiThread => Thread.CurrentThread == uiThread;
@@ -32,7 +38,10 @@ namespace Android.OS
         {
             lock (gate)
             {
-                if (generation != Generation) return;
+                if (generation != Generation)
+                {
+                    return;
+                }
                 queue.Add((Now + Math.Max(0, delayMillis), seq++, action, generation));
                 Monitor.PulseAll(gate);
             }
@@ -57,9 +66,16 @@ namespace Android.OS
                     }
                     if (ready.action == null)
                     {
-                        if (queue.Count == 0) return;
+                        if (queue.Count == 0)
+                        {
+                            return;
+                        }
                         long due = queue.Min(q => q.due);
-                        if (due > limit) { Now = limit; return; }
+                        if (due > limit)
+                        {
+                            Now = limit;
+                            return;
+                        }
                         Now = due;
                         continue;
                     }
@@ -74,13 +90,24 @@ namespace Android.OS
     public class Handler
     {
         readonly int generation = Looper.MainLooper.Generation;
-        public Handler() { }
-        public bool PostDelayed(Action action, long delayMillis) { Looper.MainLooper.Post(action, delayMillis, generation); return true; }
+        public Handler()
+        {
+        }
+        public bool PostDelayed(Action action, long delayMillis)
+        {
+            Looper.MainLooper.Post(action, delayMillis, generation);
+            return true;
+        }
     }
 
-    public class Bundle { }
+    public class Bundle
+    {
+    }
 
-    public enum BuildVersionCodes { Eclair = 5, Froyo = 8, Gingerbread = 9, Honeycomb = 11, Lollipop = 21, M = 23, N = 24, R = 30 }
+    public enum BuildVersionCodes
+    {
+        Eclair = 5, Froyo = 8, Gingerbread = 9, Honeycomb = 11, Lollipop = 21, M = 23, N = 24, R = 30
+    }
 
     public static class Build
     {
@@ -95,7 +122,12 @@ namespace Android.OS
     {
         public static Java.IO.File ExternalStorageDirectory
         {
-            get { var f = new Java.IO.File(System.IO.Path.Combine(Runtime.AndroidHost.FilesDir, "sdcard")); f.Mkdirs(); return f; }
+            get
+            {
+                var f = new Java.IO.File(System.IO.Path.Combine(Runtime.AndroidHost.FilesDir, "sdcard"));
+                f.Mkdirs();
+                return f;
+            }
         }
         public static string DirectoryDownloads => "Download";
     }

@@ -9,20 +9,37 @@ using Android.Runtime;
 
 namespace Android.Views
 {
-    public enum Keycode { Back = 4 }
-    public enum KeyEventActions { Down = 0 }
-    [Flags] public enum WindowManagerFlags { Fullscreen = 0x400, TranslucentStatus = 0x4000000, DrawsSystemBarBackgrounds = unchecked((int)0x80000000) }
+    public enum Keycode
+    {
+        Back = 4
+    }
+    public enum KeyEventActions
+    {
+        Down = 0
+    }
+    [Flags]
+    public enum WindowManagerFlags
+    {
+        Fullscreen = 0x400, TranslucentStatus = 0x4000000, DrawsSystemBarBackgrounds = unchecked((int)0x80000000)
+    }
 
     public class KeyEvent : Java.Lang.Object
     {
         public KeyEventActions Action { get; }
         public Keycode KeyCode { get; }
-        public KeyEvent(KeyEventActions action, Keycode code) { Action = action; KeyCode = code; }
+        public KeyEvent(KeyEventActions action, Keycode code)
+        {
+            Action = action;
+            KeyCode = code;
+        }
     }
 
     public class View : Java.Lang.Object
     {
-        public interface IOnClickListener { void OnClick(View v); }
+        public interface IOnClickListener
+        {
+            void OnClick(View v);
+        }
         public int Id { get; set; }
         public string IdName { get; internal set; }
         public ViewGroup ParentView { get; internal set; }
@@ -34,13 +51,20 @@ namespace Android.Views
             return true;
         }
         public virtual View FindViewById(int id) => Id == id ? this : null;
-        public virtual IEnumerable<View> Descendants() { yield return this; }
+        public virtual IEnumerable<View> Descendants()
+        {
+            yield return this;
+        }
     }
 
     public class ViewGroup : View
     {
         public List<View> Children { get; } = new List<View>();
-        public void AddView(View child) { Children.Add(child); child.ParentView = this; }
+        public void AddView(View child)
+        {
+            Children.Add(child);
+            child.ParentView = this;
+        }
         public void RemoveAllViews() => Children.Clear();
         public override View FindViewById(int id) => id == Id ? this : Children.Select(c => c.FindViewById(id)).FirstOrDefault(v => v != null);
         public override IEnumerable<View> Descendants() => new View[] { this }.Concat(Children.SelectMany(c => c.Descendants()));
@@ -83,9 +107,17 @@ namespace Android.Views
                 view.IdName = id.Substring(id.IndexOf('/') + 1);
                 view.Id = AndroidHost.ResourceId("Id", view.IdName);
             }
-            if (view is Widget.TextView tv) tv.Text = (string)el.Attribute(AndroidHost.AndroidNs + "text") ?? "";
+            if (view is Widget.TextView tv)
+            {
+                tv.Text = (string)el.Attribute(AndroidHost.AndroidNs + "text") ?? "";
+            }
             if (view is ViewGroup group)
-                foreach (var child in el.Elements()) group.AddView(Inflate(activity, child));
+            {
+                foreach (var child in el.Elements())
+                {
+                    group.AddView(Inflate(activity, child));
+                }
+            }
             return view;
         }
     }
@@ -126,7 +158,10 @@ namespace Android.Views
                 var id = (string)item.Attribute(AndroidHost.AndroidNs + "id") ?? "";
                 var idName = id.Substring(id.IndexOf('/') + 1);
                 var title = (string)item.Attribute(AndroidHost.AndroidNs + "title") ?? "";
-                if (title.StartsWith("@string/")) title = AndroidHost.GetString(AndroidHost.ResourceId("String", title.Substring(8)));
+                if (title.StartsWith("@string/"))
+                {
+                    title = AndroidHost.GetString(AndroidHost.ResourceId("String", title.Substring(8)));
+                }
                 menu.Items.Add(new MenuItem { ItemId = AndroidHost.ResourceId("Id", idName), IdName = idName, TitleFormatted = title });
             }
         }
@@ -135,29 +170,44 @@ namespace Android.Views
 
 namespace Android.Widget
 {
-    public enum ToastLength { Short = 0, Long = 1 }
+    public enum ToastLength
+    {
+        Short = 0, Long = 1
+    }
 
     public class Toast : Java.Lang.Object
     {
         readonly string text;
-        Toast(string text) { this.text = text; }
+        Toast(string text)
+        {
+            this.text = text;
+        }
         public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
         public void Show()
         {
-            lock (AndroidHost.Toasts) AndroidHost.Toasts.Add(text);
+            lock (AndroidHost.Toasts)
+            {
+                AndroidHost.Toasts.Add(text);
+            }
             AndroidHost.Report("toast: " + text);
         }
     }
 
     public class TextView : Views.View
     {
-        public TextView(Context context) { Context = context; }
+        public TextView(Context context)
+        {
+            Context = context;
+        }
         public string Text { get; set; } = "";
     }
 
     public class ImageView : Views.View
     {
-        public ImageView(Context context) { Context = context; }
+        public ImageView(Context context)
+        {
+            Context = context;
+        }
         public object Image { get; private set; }
         public void SetImageResource(int resId) => Image = resId;
         public void SetImageBitmap(Graphics.Bitmap bm) => Image = bm;

@@ -12,9 +12,14 @@ using Android.Runtime;
 namespace Android.Webkit
 {
     [AttributeUsage(AttributeTargets.Method)]
-    public sealed class JavascriptInterfaceAttribute : Attribute { }
+    public sealed class JavascriptInterfaceAttribute : Attribute
+    {
+    }
 
-    public interface IValueCallback { void OnReceiveValue(Java.Lang.Object value); }
+    public interface IValueCallback
+    {
+        void OnReceiveValue(Java.Lang.Object value);
+    }
 
     public class WebSettings : Java.Lang.Object
     {
@@ -24,16 +29,24 @@ namespace Android.Webkit
         public string DefaultTextEncodingName { get; set; }
     }
 
-    public class WebViewClient : Java.Lang.Object { }
+    public class WebViewClient : Java.Lang.Object
+    {
+    }
     public class WebChromeClient : Java.Lang.Object
     {
-        public class FileChooserParams : Java.Lang.Object { public virtual Android.Content.Intent CreateIntent() => new Android.Content.Intent(Android.Content.Intent.ActionGetContent).SetType("image/*"); }
+        public class FileChooserParams : Java.Lang.Object
+        {
+            public virtual Android.Content.Intent CreateIntent() => new Android.Content.Intent(Android.Content.Intent.ActionGetContent).SetType("image/*");
+        }
         public virtual bool OnShowFileChooser(WebView webView, IValueCallback filePathCallback, FileChooserParams fileChooserParams) => false;
     }
 
     public class WebView : Views.ViewGroup
     {
-        public WebView(Context context) { Context = context; }
+        public WebView(Context context)
+        {
+            Context = context;
+        }
         public WebSettings Settings { get; } = new WebSettings();
         public object Bridge { get; private set; }
         public string BridgeName { get; private set; }
@@ -43,7 +56,9 @@ namespace Android.Webkit
         public List<string> Scripts { get; } = new List<string>();
         readonly List<string> history = new List<string>();
 
-        public void SetWebViewClient(WebViewClient client) { }
+        public void SetWebViewClient(WebViewClient client)
+        {
+        }
         public WebChromeClient ChromeClient { get; private set; }
         public void SetWebChromeClient(WebChromeClient client) => ChromeClient = client;
 
@@ -51,7 +66,9 @@ namespace Android.Webkit
         public void ClickFileInput()
         {
             if (ChromeClient?.OnShowFileChooser(this, new PageFileCallback(), new WebChromeClient.FileChooserParams()) != true)
+            {
                 AndroidHost.Report("page file: (no chooser)");
+            }
         }
 
         class PageFileCallback : Java.Lang.Object, IValueCallback
@@ -59,7 +76,11 @@ namespace Android.Webkit
             public void OnReceiveValue(Java.Lang.Object value) =>
                 AndroidHost.Report("page file: " + (value is Java.Lang.JavaArray a ? string.Join(" ", a.Items.Select(i => i?.ToString())) : value?.ToString() ?? "(none)"));
         }
-        public void AddJavascriptInterface(Java.Lang.Object obj, string name) { Bridge = obj; BridgeName = name; }
+        public void AddJavascriptInterface(Java.Lang.Object obj, string name)
+        {
+            Bridge = obj;
+            BridgeName = name;
+        }
 
         public void LoadUrl(string url)
         {
@@ -87,14 +108,21 @@ namespace Android.Webkit
             foreach (Match m in Regex.Matches(html, "<script src=\"([^\"]+)\""))
             {
                 var js = Path.Combine(Path.GetDirectoryName(path), m.Groups[1].Value);
-                if (File.Exists(js)) html += File.ReadAllText(js);
+                if (File.Exists(js))
+                {
+                    html += File.ReadAllText(js);
+                }
             }
             foreach (Match m in Regex.Matches(html, @"function\s+([A-Za-z_$][\w$]*)\s*\("))
+            {
                 Functions.Add(m.Groups[1].Value);
+            }
             AndroidHost.Report("page: " + url);
             var onload = Regex.Match(html, "<body[^>]*onload=\"(\\w+)\\.(\\w+)\\(('([^']*)')?\\)\"");
             if (onload.Success && onload.Groups[1].Value == BridgeName)
+            {
                 CallBridge(onload.Groups[2].Value, onload.Groups[3].Success ? onload.Groups[4].Value : null);
+            }
         }
 
         public bool HasBridgeMethod(string method) => ExportMethod(method, null) != null;
@@ -116,10 +144,23 @@ namespace Android.Webkit
             var parts = (arg ?? "").Split(',', Math.Max(1, count));
             // 页面的空输入框交来的是 ""
             var args = Enumerable.Range(0, count).Select(i => (object)(i < parts.Length ? parts[i] : "")).ToArray();
-            var t = new Thread(() => { try { result = m.Invoke(Bridge, args); } catch (TargetInvocationException e) { error = e.InnerException; } });
+            var t = new Thread(() =>
+            {
+                try
+                {
+                    result = m.Invoke(Bridge, args);
+                }
+                catch (TargetInvocationException e)
+                {
+                    error = e.InnerException;
+                }
+            });
             t.Start();
             t.Join();
-            if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+            if (error != null)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+            }
             // 页面脚本拿到的返回值
             if (m.ReturnType != typeof(void))
             {
@@ -130,17 +171,35 @@ namespace Android.Webkit
 
         public void EvaluateJavascript(string script, IValueCallback resultCallback)
         {
-            lock (Scripts) Scripts.Add(script);
+            lock (Scripts)
+            {
+                Scripts.Add(script);
+            }
             AndroidHost.Report("js: " + script);
             var fn = Regex.Match(script, @"^\s*([A-Za-z_$][\w$]*)\s*\(");
             if (fn.Success && !Functions.Contains(fn.Groups[1].Value))
+            {
                 AndroidHost.Report("js error: Uncaught ReferenceError: " + fn.Groups[1].Value + " is not defined");
+            }
         }
 
         public bool CanGoBack() => history.Count > 1;
-        public void GoBack() { if (CanGoBack()) { history.RemoveAt(history.Count - 1); LoadUrl(history[^1]); history.RemoveAt(history.Count - 1); } }
-        public void StopLoading() { }
+        public void GoBack()
+        {
+            if (CanGoBack())
+            {
+                history.RemoveAt(history.Count - 1);
+                LoadUrl(history[^1]);
+                history.RemoveAt(history.Count - 1);
+            }
+        }
+        public void StopLoading()
+        {
+        }
         public void ClearHistory() => history.Clear();
-        public void Destroy() { Bridge = null; }
+        public void Destroy()
+        {
+            Bridge = null;
+        }
     }
 }

@@ -39,7 +39,10 @@ namespace AldeRo.Server
             {
                 var body = await new StreamReader(request.Body).ReadToEndAsync();
                 string answer;
-                lock (store.Gate) answer = action == "unifiedorder" ? wechatPay.UnifiedOrder(body) : action == "orderquery" ? wechatPay.OrderQuery(body) : null;
+                lock (store.Gate)
+                {
+                    answer = action == "unifiedorder" ? wechatPay.UnifiedOrder(body) : action == "orderquery" ? wechatPay.OrderQuery(body) : null;
+                }
                 return answer == null ? Results.NotFound() : Results.Text(answer, "text/xml");
             });
 
@@ -47,11 +50,16 @@ namespace AldeRo.Server
             app.MapPost("/{service}.asmx/{method}", async (string service, string method, HttpRequest request) =>
             {
                 if (!services.Methods.TryGetValue(service + "." + method, out var handler))
+                {
                     return Results.Text("Unknown web method " + method + ".", "text/plain", statusCode: 500);
+                }
                 var form = await request.ReadFormAsync();
                 var values = form["values"].Select(s => s ?? "").ToArray();
                 string answer;
-                lock (store.Gate) answer = handler(values);
+                lock (store.Gate)
+                {
+                    answer = handler(values);
+                }
                 return Results.Text("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<string xmlns=\"http://tempuri.org/\">" + SecurityElement.Escape(answer) + "</string>", "text/xml");
             });
             return app;

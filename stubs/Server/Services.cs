@@ -54,9 +54,15 @@ namespace AldeRo.Server
         //[企业代码] → 设置 (加服务器当前日期 ShortTime)
         string GetSystemSet(string[] v)
         {
-            if (v.Length < 1) return "cuivalueerror";
+            if (v.Length < 1)
+            {
+                return "cuivalueerror";
+            }
             var set = store.SystemSet(v[0]);
-            if (set == null) return "cuinothing";
+            if (set == null)
+            {
+                return "cuinothing";
+            }
             var copy = set.DeepClone().AsObject();
             copy["ShortTime"] = DateTime.Now.ToString("yyyy-MM-dd");
             return Json(new JsonArray(copy));
@@ -65,14 +71,20 @@ namespace AldeRo.Server
         //手机号 → "cuiokuser" 存在且可用, "cuinouser" 不存在, "cuivalueerror" 号码不合法
         string CheckUserName(string[] v)
         {
-            if (v.Length < 1 || !IsPhone(v[0])) return "cuivalueerror";
+            if (v.Length < 1 || !IsPhone(v[0]))
+            {
+                return "cuivalueerror";
+            }
             return store.User(v[0]) != null ? "cuiokuser" : "cuinouser";
         }
 
         //[企业代码, 手机号] → 用户资料
         string GetUserInfo(string[] v)
         {
-            if (v.Length < 2 || !IsPhone(v[1])) return "cuivalueerror";
+            if (v.Length < 2 || !IsPhone(v[1]))
+            {
+                return "cuivalueerror";
+            }
             var user = store.User(v[1]);
             return user == null ? "cuinothing" : Json(new JsonArray(Store.Public(user)));
         }
@@ -81,7 +93,10 @@ namespace AldeRo.Server
         string UpdateNewUsedTime(string[] v)
         {
             var user = v.Length > 0 ? store.User(v[0]) : null;
-            if (user == null) return "cuinouser";
+            if (user == null)
+            {
+                return "cuinouser";
+            }
             user["NewUsedTime"] = Store.Now();
             return "cuiok";
         }
@@ -89,11 +104,19 @@ namespace AldeRo.Server
         //[手机号, 设备码, 登录标记, 引导标记, 安卓版本, 屏幕] → 记录一次使用
         string InsertLogUsed(string[] v)
         {
-            if (v.Length < 6 || store.User(v[0]) == null) return "cuivalueerror";
+            if (v.Length < 6 || store.User(v[0]) == null)
+            {
+                return "cuivalueerror";
+            }
             store.UsedLogs.Add(new JsonObject
             {
-                ["UserName"] = v[0], ["PhoneCode"] = v[1], ["InLogged"] = v[2], ["ShowGuide"] = v[3],
-                ["AndroidVersion"] = v[4], ["Screen"] = v[5], ["LogTime"] = Store.Now(),
+                ["UserName"] = v[0],
+                ["PhoneCode"] = v[1],
+                ["InLogged"] = v[2],
+                ["ShowGuide"] = v[3],
+                ["AndroidVersion"] = v[4],
+                ["Screen"] = v[5],
+                ["LogTime"] = Store.Now(),
             });
             return "cuiok";
         }
@@ -101,10 +124,19 @@ namespace AldeRo.Server
         //[企业代码, 手机号, 密码] → "cuiok" 并记录登录时间, "cuino" 密码错误, "cuinouser" 不存在
         string UserLogin(string[] v)
         {
-            if (v.Length < 3 || !IsPhone(v[1])) return "cuivalueerror";
+            if (v.Length < 3 || !IsPhone(v[1]))
+            {
+                return "cuivalueerror";
+            }
             var user = store.User(v[1]);
-            if (user == null) return "cuinouser";
-            if ((string)user["Password"] != Store.Hash(v[2])) return "cuino";
+            if (user == null)
+            {
+                return "cuinouser";
+            }
+            if ((string)user["Password"] != Store.Hash(v[2]))
+            {
+                return "cuino";
+            }
             user["NewLoginTime"] = Store.Now();
             return "cuiok";
         }
@@ -112,8 +144,14 @@ namespace AldeRo.Server
         //[手机号, 密码, 微信, 定位标记, 城市, 运营商] → "cuiok" (新用户类型 "0"); 已存在 "cuino"
         string Register(string[] v)
         {
-            if (v.Length < 6 || !IsPhone(v[0]) || v[1].Length < 6 || v[1].Length > 18) return "cuivalueerror";
-            if (store.User(v[0]) != null) return "cuino";
+            if (v.Length < 6 || !IsPhone(v[0]) || v[1].Length < 6 || v[1].Length > 18)
+            {
+                return "cuivalueerror";
+            }
+            if (store.User(v[0]) != null)
+            {
+                return "cuino";
+            }
             store.AddUser(store.SystemSets[0]["CwCode"].ToString(), v[0], v[1], "0", (v[4] + " " + v[5]).Trim());
             return "cuiok";
         }

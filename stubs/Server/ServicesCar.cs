@@ -45,13 +45,22 @@ namespace AldeRo.Server
         //[货单号, 手机号, 起点, 终点, 地址, 规格, 重量, 体积, 联系人, 联系电话, 车型, 车长, 价格, 订金, 付款, 条数(0-4)] → 发布 条数+1 条
         string InsertOrderGoods(string[] v)
         {
-            if (v.Length < 16 || store.User(v[1]) == null || !int.TryParse(v[15], out var count) || count < 0 || count > 4) return "cuivalueerror";
-            if (v[2] == "" || v[3] == "" || v[5] == "" || v[6] == "") return "cuino";
+            if (v.Length < 16 || store.User(v[1]) == null || !int.TryParse(v[15], out var count) || count < 0 || count > 4)
+            {
+                return "cuivalueerror";
+            }
+            if (v[2] == "" || v[3] == "" || v[5] == "" || v[6] == "")
+            {
+                return "cuino";
+            }
             string[] names = { "GoodsId", "UserName", "FromA", "FromB", "FromC", "Format", "Weight", "Volume", "CallName", "CallOrder", "CarType", "CarLong", "CallPrice", "DepPayment", "Payment", "Count" };
             for (int i = 0; i <= count; i++)
             {
                 var row = new JsonObject();
-                for (int f = 0; f < names.Length; f++) row[names[f]] = v[f];
+                for (int f = 0; f < names.Length; f++)
+                {
+                    row[names[f]] = v[f];
+                }
                 row["GoodsId"] = count == 0 ? v[0] : v[0] + "-" + (i + 1);
                 row["State"] = "0";
                 row["CarOrderId"] = "";
@@ -65,12 +74,21 @@ namespace AldeRo.Server
         //线路上没有未成交的货单 → "cuinothing"; 有 → 车单关联这些货单
         string InsertOrderCar(string[] v)
         {
-            if (v.Length < 16 || store.User(v[1]) == null) return "cuivalueerror";
+            if (v.Length < 16 || store.User(v[1]) == null)
+            {
+                return "cuivalueerror";
+            }
             var onRoute = Goods.Where(g => (string)g["State"] == "0" && ((string)g["FromA"]).Contains(v[3]) && ((string)g["FromB"]).Contains(v[5])).ToList();
-            if (onRoute.Count == 0) return "cuinothing";
+            if (onRoute.Count == 0)
+            {
+                return "cuinothing";
+            }
             string[] names = { "CarOrderId", "UserName", "FromA", "FromB", "ToA", "ToB", "Weight", "CallName", "CarNumber", "CarKind", "CallPhone", "CarType", "CarLong", "CarLength", "Price", "Remark" };
             var row = new JsonObject();
-            for (int f = 0; f < names.Length; f++) row[names[f]] = v[f];
+            for (int f = 0; f < names.Length; f++)
+            {
+                row[names[f]] = v[f];
+            }
             row["State"] = "0";
             row["GoodsIds"] = new JsonArray(onRoute.Select(g => (JsonNode)(string)g["GoodsId"]).ToArray());
             row["Time"] = Store.Now();
@@ -92,9 +110,15 @@ namespace AldeRo.Server
         //[企业代码, 手机号, 车单号, 车主] → 车单完成
         string DoOrderCarEnd(string[] v)
         {
-            if (!KnownUser(v, 3)) return "cuivalueerror";
+            if (!KnownUser(v, 3))
+            {
+                return "cuivalueerror";
+            }
             var car = MyCar(v[1], v[2]);
-            if (car == null) return "cuinothing";
+            if (car == null)
+            {
+                return "cuinothing";
+            }
             car["State"] = "2";
             return "cuiok";
         }
@@ -102,18 +126,30 @@ namespace AldeRo.Server
         //[企业代码, 手机号] → 我的未成交货单上报名的车单 (车主)
         string SelectOrderGoodsNoMsg(string[] v)
         {
-            if (!KnownUser(v, 2)) return "cuivalueerror";
+            if (!KnownUser(v, 2))
+            {
+                return "cuivalueerror";
+            }
             return List(Goods.Where(g => (string)g["UserName"] == v[1] && (string)g["State"] == "0").SelectMany(LinkedCars).Distinct());
         }
 
         //[企业代码, 车主, 手机号, 车单号, 货单号] → 货主确认车辆; 车单已出单 → "cuiissure"
         string DoCarSure(string[] v)
         {
-            if (v.Length < 5 || store.User(v[2]) == null) return "cuivalueerror";
+            if (v.Length < 5 || store.User(v[2]) == null)
+            {
+                return "cuivalueerror";
+            }
             var car = Cars.FirstOrDefault(c => (string)c["CarOrderId"] == v[3]);
             var goods = MyGoods(v[2], v[4]);
-            if (car == null || goods == null) return "cuinothing";
-            if ((string)car["State"] != "0") return "cuiissure";
+            if (car == null || goods == null)
+            {
+                return "cuinothing";
+            }
+            if ((string)car["State"] != "0")
+            {
+                return "cuiissure";
+            }
             car["State"] = "1";
             goods["State"] = "1";
             goods["CarOrderId"] = (string)car["CarOrderId"];

@@ -41,9 +41,15 @@ namespace AldeRo.Server
         //[企业代码, 群友, 圈主, 钢厂] → 圈主联系过这个群友
         string UpdateIsCall(string[] v)
         {
-            if (v.Length < 4) return "cuivalueerror";
+            if (v.Length < 4)
+            {
+                return "cuivalueerror";
+            }
             var member = Member(v[1], v[2], v[3]);
-            if (member == null) return "cuinothing";
+            if (member == null)
+            {
+                return "cuinothing";
+            }
             member["IsCall"] = "1";
             return "cuiok";
         }
@@ -51,7 +57,10 @@ namespace AldeRo.Server
         //[企业代码, 手机号, 圈主, 钢厂] → 我在这个圈里已读到现在
         string UpdateIsLook(string[] v)
         {
-            if (!KnownUser(v, 4)) return "cuivalueerror";
+            if (!KnownUser(v, 4))
+            {
+                return "cuivalueerror";
+            }
             Looks.RemoveAll(l => (string)l["UserName"] == v[1] && (string)l["Owner"] == v[2] && (string)l["FactoryName"] == v[3]);
             Looks.Add(new JsonObject { ["UserName"] = v[1], ["Owner"] = v[2], ["FactoryName"] = v[3], ["LookTime"] = Store.Now() });
             return "cuiok";
@@ -65,7 +74,12 @@ namespace AldeRo.Server
             var user = store.User(userName);
             var card = new JsonObject { ["UserName"] = userName, ["NickName"] = (string)user?["NickName"], ["Avatar"] = (string)user?["Avatar"], ["CallPhone"] = (string)user?["CallPhone"] };
             foreach (var key in new[] { "IsCall", "Time" })
-                if (extra?[key] != null) card[key] = (string)extra[key];
+            {
+                if (extra?[key] != null)
+                {
+                    card[key] = (string)extra[key];
+                }
+            }
             return card;
         }
 
@@ -82,7 +96,10 @@ namespace AldeRo.Server
         //[企业代码, 手机号] → 我的圈 (我关注的, 我是圈主的), 带最后一条和未读数
         string ShowChatList(string[] v)
         {
-            if (!KnownUser(v, 2)) return "cuivalueerror";
+            if (!KnownUser(v, 2))
+            {
+                return "cuivalueerror";
+            }
             var circles = Follows.Where(f => (string)f["UserName"] == v[1] || (string)f["AgentUserName"] == v[1])
                 .Select(f => ((string)f["AgentUserName"], (string)f["FactoryName"])).Distinct();
             return List(circles.Select(c =>
@@ -100,16 +117,28 @@ namespace AldeRo.Server
         //[企业代码, 手机号, 圈主, 钢厂] → 圈里的消息 (只给群友和圈主)
         string ShowChatMsg(string[] v)
         {
-            if (!KnownUser(v, 4)) return "cuivalueerror";
-            if (Member(v[1], v[2], v[3]) == null && v[1] != v[2]) return "cuino";
+            if (!KnownUser(v, 4))
+            {
+                return "cuivalueerror";
+            }
+            if (Member(v[1], v[2], v[3]) == null && v[1] != v[2])
+            {
+                return "cuino";
+            }
             return List(CircleMsgs(v[2], v[3]));
         }
 
         //[企业代码, 手机号, 圈主, 钢厂, 内容(1-300)] → 发到圈里
         string InsertChatMsg(string[] v)
         {
-            if (!KnownUser(v, 5) || v[4].Length < 1 || v[4].Length > 300) return "cuivalueerror";
-            if (Member(v[1], v[2], v[3]) == null && v[1] != v[2]) return "cuino";
+            if (!KnownUser(v, 5) || v[4].Length < 1 || v[4].Length > 300)
+            {
+                return "cuivalueerror";
+            }
+            if (Member(v[1], v[2], v[3]) == null && v[1] != v[2])
+            {
+                return "cuino";
+            }
             ChatMsgs.Add(new JsonObject { ["Guid"] = NewGuid(), ["Owner"] = v[2], ["FactoryName"] = v[3], ["From"] = v[1], ["Text"] = v[4], ["Time"] = Store.Now() });
             return "cuiok";
         }
@@ -117,7 +146,10 @@ namespace AldeRo.Server
         //[我, 被看的人, 方式(查看|联系), 状态] → 记录一次访问
         string InsertShowUser(string[] v)
         {
-            if (v.Length < 4 || store.User(v[0]) == null || store.User(v[1]) == null) return "cuivalueerror";
+            if (v.Length < 4 || store.User(v[0]) == null || store.User(v[1]) == null)
+            {
+                return "cuivalueerror";
+            }
             ShowUsers.Add(new JsonObject { ["UserName"] = v[0], ["ShowUserName"] = v[1], ["ShowType"] = v[2], ["ShowState"] = v[3], ["Time"] = Store.Now() });
             return "cuiok";
         }

@@ -37,7 +37,10 @@ namespace AldeRo.Server
         string SetUser(string[] v, string field, string value)
         {
             var user = v.Length > 0 ? store.User(v[0]) : null;
-            if (user == null || string.IsNullOrWhiteSpace(value)) return "cuivalueerror";
+            if (user == null || string.IsNullOrWhiteSpace(value))
+            {
+                return "cuivalueerror";
+            }
             user[field] = value;
             return "cuiok";
         }
@@ -45,7 +48,10 @@ namespace AldeRo.Server
         //[手机号, …] → 记一行到表里
         string Record(string table, string[] v, int count, params string[] names)
         {
-            if (v.Length < count || store.User(v[0]) == null) return "cuivalueerror";
+            if (v.Length < count || store.User(v[0]) == null)
+            {
+                return "cuivalueerror";
+            }
             store.Table(table).Add(Row(names, v));
             return "cuiok";
         }
@@ -53,18 +59,30 @@ namespace AldeRo.Server
         //[企业代码, 手机号] → 用户的专属销售 (没有则 "cuinothing", App 用设置里的)
         string GetUserSalemanInfo(string[] v)
         {
-            if (!KnownUser(v, 2)) return "cuivalueerror";
+            if (!KnownUser(v, 2))
+            {
+                return "cuivalueerror";
+            }
             var user = store.User(v[1]);
-            if (string.IsNullOrEmpty((string)user["Saleman"])) return "cuinothing";
+            if (string.IsNullOrEmpty((string)user["Saleman"]))
+            {
+                return "cuinothing";
+            }
             return Json(new JsonArray(new JsonObject { ["Saleman"] = (string)user["Saleman"], ["SalemanName"] = (string)user["SalemanName"] }));
         }
 
         //[手机号, Guid] → 刷新我的报价 (排到最新)
         string RefMyBusiness(string[] v)
         {
-            if (v.Length < 2) return "cuivalueerror";
+            if (v.Length < 2)
+            {
+                return "cuivalueerror";
+            }
             var row = Mine(Businesses, v[0], v[1]);
-            if (row == null) return "cuinothing";
+            if (row == null)
+            {
+                return "cuinothing";
+            }
             row["Time"] = Store.Now();
             Businesses.Remove(row);
             Businesses.Add(row);
@@ -74,10 +92,16 @@ namespace AldeRo.Server
         //[企业代码, 手机号, 方式, 钢镚数] → 提现: 不超过余额, 记一笔, 余额减少
         string CashMoney(string[] v)
         {
-            if (!KnownUser(v, 4) || !int.TryParse(v[3], out var amount) || amount <= 0) return "cuivalueerror";
+            if (!KnownUser(v, 4) || !int.TryParse(v[3], out var amount) || amount <= 0)
+            {
+                return "cuivalueerror";
+            }
             var user = store.User(v[1]);
             var money = int.Parse((string)user["MyMoney"]);
-            if (amount > money) return "cuino";
+            if (amount > money)
+            {
+                return "cuino";
+            }
             user["MyMoney"] = (money - amount).ToString();
             store.Table("CashOuts").Add(Row(new[] { "UserName", "NumType", "Amount" }, v, 1));
             return "cuiok";

@@ -22,7 +22,7 @@ namespace AldeRo.Server
             Methods["CuiMoney.CloseMoneyOrder"] = v => v.Length < 3 ? "cuivalueerror" : SetOrder(v, o => o["State"] = "2");
             Methods["CuiMoney.UpdateOrderMoneyTwo"] = UpdateOrderMoneyTwo;
             Methods["CuiUser.GetUserBankInfo"] = GetUserBankInfo;
-            Methods["CuiUser.SelectInviter"] = v => KnownUser(v, 2) ? (string)store.User(v[1])["Inviter"] is var i && i != "" ? i : "noInviter" : "cuivalueerror";
+            Methods["CuiUser.SelectInviter"] = SelectInviter;
             Methods["CuiWechatPay.CheckPayPrice"] = CheckPayPrice;
             Methods["CuiWechatPay.DoAccount"] = DoAccount;
         }
@@ -33,7 +33,10 @@ namespace AldeRo.Server
         string SetOrder(string[] v, Action<JsonObject> change)
         {
             var order = MoneyOrders.FirstOrDefault(o => Is(o, v[0], v[1], v[2]));
-            if (order == null || (string)order["State"] == "2") return "cuino";
+            if (order == null || (string)order["State"] == "2")
+            {
+                return "cuino";
+            }
             change(order);
             return "cuiok";
         }
@@ -41,7 +44,10 @@ namespace AldeRo.Server
         //[单号, 发单人, 收单人, 司机, 开户行, 账号, 户名, 司机电话, 装货地, 起运地] → 第一步
         string InsertOrderMoneyOne(string[] v)
         {
-            if (v.Length < 10 || store.User(v[1]) == null || store.User(v[2]) == null) return "cuivalueerror";
+            if (v.Length < 10 || store.User(v[1]) == null || store.User(v[2]) == null)
+            {
+                return "cuivalueerror";
+            }
             var row = Row(new[] { "MoneyOrder", "FromUser", "ToUser", "Trucker", "Bank", "BankMan", "BankNum", "TruckerContact", "Location", "StartPlace" }, v);
             row["State"] = "0";
             MoneyOrders.Add(row);
@@ -51,10 +57,17 @@ namespace AldeRo.Server
         //[单号, 发单人, 收单人, 总数, 剩余袋数, 图片, 备注] → 第二步: 完成
         string UpdateOrderMoneyTwo(string[] v)
         {
-            if (v.Length < 7) return "cuivalueerror";
+            if (v.Length < 7)
+            {
+                return "cuivalueerror";
+            }
             return SetOrder(v, o =>
             {
-                o["TotalNumber"] = v[3]; o["RemainingBag"] = v[4]; o["Images"] = v[5]; o["Remind"] = v[6]; o["State"] = "1";
+                o["TotalNumber"] = v[3];
+                o["RemainingBag"] = v[4];
+                o["Images"] = v[5];
+                o["Remind"] = v[6];
+                o["State"] = "1";
             });
         }
 
@@ -62,29 +75,48 @@ namespace AldeRo.Server
         string UpdateUserSomeInfo(string[] v)
         {
             var user = v.Length >= 4 ? store.User(v[0]) : null;
-            if (user == null) return "cuivalueerror";
-            user["BankNum"] = v[1]; user["BankName"] = v[2]; user["UserBank"] = v[3];
+            if (user == null)
+            {
+                return "cuivalueerror";
+            }
+            user["BankNum"] = v[1];
+            user["BankName"] = v[2];
+            user["UserBank"] = v[3];
             return "cuiok";
         }
 
         string GetUserBankInfo(string[] v)
         {
-            if (!KnownUser(v, 2)) return "cuivalueerror";
+            if (!KnownUser(v, 2))
+            {
+                return "cuivalueerror";
+            }
             var user = store.User(v[1]);
-            if (string.IsNullOrEmpty((string)user["BankName"])) return "cuinothing";
+            if (string.IsNullOrEmpty((string)user["BankName"]))
+            {
+                return "cuinothing";
+            }
             return Json(new JsonArray(new JsonObject { ["BankName"] = (string)user["BankName"], ["UserBank"] = (string)user["UserBank"], ["BankNum"] = (string)user["BankNum"] }));
         }
 
         //[企业代码, 手机号] → 会员价格 (设置里的)
         string CheckPayPrice(string[] v)
         {
-            if (!KnownUser(v, 2)) return "cuivalueerror";
+            if (!KnownUser(v, 2))
+            {
+                return "cuivalueerror";
+            }
             var set = store.SystemSet(v[0]);
-            if (set == null) return "cuinothing";
+            if (set == null)
+            {
+                return "cuinothing";
+            }
             return Json(new JsonArray(new JsonObject
             {
-                ["AccountPrice"] = (string)set["AccountPrice"], ["AccountSuperPrice"] = (string)set["AccountSuperPrice"],
-                ["AccountPriceHalf"] = (string)set["AccountPriceHalf"], ["AccountSuperPriceHalf"] = (string)set["AccountSuperPriceHalf"],
+                ["AccountPrice"] = (string)set["AccountPrice"],
+                ["AccountSuperPrice"] = (string)set["AccountSuperPrice"],
+                ["AccountPriceHalf"] = (string)set["AccountPriceHalf"],
+                ["AccountSuperPriceHalf"] = (string)set["AccountSuperPriceHalf"],
             }));
         }
 
@@ -92,17 +124,37 @@ namespace AldeRo.Server
         //记一笔; 只有微信支付替身里这笔订单确实已支付, 金额相符, 才开通一年会员
         string DoAccount(string[] v)
         {
-            if (!KnownUser(v, 7)) return "cuivalueerror";
+            if (!KnownUser(v, 7))
+            {
+                return "cuivalueerror";
+            }
             store.Table("Accounts").Add(Row(new[] { "UserName", "Inviter", "TypePrice", "Price", "OutTradeNo", "Result" }, v, 1));
-            if (v[6] != "0") return "cuiok";
+            if (v[6] != "0")
+            {
+                return "cuiok";
+            }
             var order = store.PayOrders.FirstOrDefault(o => (string)o["out_trade_no"] == v[5]);
-            if (order == null || (string)order["trade_state"] != "SUCCESS" || (string)order["total_fee"] != v[4] || (string)order["vip_granted"] == "1") return "cuino";
+            if (order == null || (string)order["trade_state"] != "SUCCESS" || (string)order["total_fee"] != v[4] || (string)order["vip_granted"] == "1")
+            {
+                return "cuino";
+            }
             order["vip_granted"] = "1";
             var user = store.User(v[1]);
             var from = DateTime.Parse((string)user["VipTime"]) > DateTime.Now ? DateTime.Parse((string)user["VipTime"]) : DateTime.Now;
             user["VipTime"] = from.AddYears(1).ToString("yyyy-MM-dd HH:mm:ss");
             user["VipType"] = v[3] == "1" || v[3] == "3" ? "1" : "0";
             return "cuiok";
+        }
+
+        //[企业代码, 手机号] → 邀请人, 没有则 "noInviter"
+        string SelectInviter(string[] v)
+        {
+            if (!KnownUser(v, 2))
+            {
+                return "cuivalueerror";
+            }
+            var inviter = (string)store.User(v[1])["Inviter"];
+            return inviter != "" ? inviter : "noInviter";
         }
     }
 }

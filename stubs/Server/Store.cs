@@ -66,7 +66,10 @@ namespace AldeRo.Server
             var isp = mobile.Length < 3 ? "" : "134 135 136 137 138 139 147 150 151 152 157 158 159 178 182 183 184 187 188 198".Contains(mobile[..3]) ? "中国移动"
                 : "130 131 132 145 155 156 166 175 176 185 186".Contains(mobile[..3]) ? "中国联通" : "中国电信";
             var segment = mobile.Length >= 7 ? (string)PhoneSegments[mobile[..7]] : null;
-            if (segment == null) return new JsonObject { ["status"] = "1", ["province"] = "", ["city"] = "", ["isp"] = isp };
+            if (segment == null)
+            {
+                return new JsonObject { ["status"] = "1", ["province"] = "", ["city"] = "", ["isp"] = isp };
+            }
             return new JsonObject { ["status"] = "0", ["province"] = segment.Split(',')[0], ["city"] = segment.Split(',')[1], ["isp"] = isp };
         }
 

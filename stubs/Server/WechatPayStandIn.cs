@@ -17,7 +17,10 @@ namespace AldeRo.Server
     public class WechatPayStandIn
     {
         readonly Store store;
-        public WechatPayStandIn(Store store) { this.store = store; }
+        public WechatPayStandIn(Store store)
+        {
+            this.store = store;
+        }
 
         static string Md5Sign(IDictionary<string, string> values, string key)
         {
@@ -37,7 +40,10 @@ namespace AldeRo.Server
                 var values = XDocument.Parse(body).Root.Elements().ToDictionary(e => e.Name.LocalName, e => e.Value);
                 return values.TryGetValue("sign", out var sign) && sign == Md5Sign(values, store.WechatPayKey) && values.GetValueOrDefault("mch_id") == store.WechatPayMchId ? values : null;
             }
-            catch (Exception) { return null; }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
         Dictionary<string, string> Signed(Dictionary<string, string> values)
@@ -50,9 +56,18 @@ namespace AldeRo.Server
         public string UnifiedOrder(string body)
         {
             var req = Read(body);
-            if (req == null) return Fail("签名错误");
-            if (!int.TryParse(req.GetValueOrDefault("total_fee"), out var fee) || fee <= 0 || string.IsNullOrEmpty(req.GetValueOrDefault("out_trade_no"))) return Fail("参数错误");
-            if (store.PayOrders.Any(o => (string)o["out_trade_no"] == req["out_trade_no"])) return Fail("商户订单号重复");
+            if (req == null)
+            {
+                return Fail("签名错误");
+            }
+            if (!int.TryParse(req.GetValueOrDefault("total_fee"), out var fee) || fee <= 0 || string.IsNullOrEmpty(req.GetValueOrDefault("out_trade_no")))
+            {
+                return Fail("参数错误");
+            }
+            if (store.PayOrders.Any(o => (string)o["out_trade_no"] == req["out_trade_no"]))
+            {
+                return Fail("商户订单号重复");
+            }
             var prepayId = "wx" + Guid.NewGuid().ToString("N");
             store.PayOrders.Add(new JsonObject { ["out_trade_no"] = req["out_trade_no"], ["total_fee"] = fee.ToString(), ["prepay_id"] = prepayId, ["body"] = req.GetValueOrDefault("body"), ["trade_state"] = "NOTPAY" });
             return Xml(Signed(new Dictionary<string, string> { ["return_code"] = "SUCCESS", ["result_code"] = "SUCCESS", ["appid"] = req.GetValueOrDefault("appid"), ["mch_id"] = store.WechatPayMchId, ["prepay_id"] = prepayId, ["trade_type"] = "APP" }));
@@ -61,9 +76,15 @@ namespace AldeRo.Server
         public string OrderQuery(string body)
         {
             var req = Read(body);
-            if (req == null) return Fail("签名错误");
+            if (req == null)
+            {
+                return Fail("签名错误");
+            }
             var order = store.PayOrders.FirstOrDefault(o => (string)o["out_trade_no"] == req.GetValueOrDefault("out_trade_no"));
-            if (order == null) return Xml(Signed(new Dictionary<string, string> { ["return_code"] = "SUCCESS", ["result_code"] = "FAIL", ["err_code"] = "ORDERNOTEXIST" }));
+            if (order == null)
+            {
+                return Xml(Signed(new Dictionary<string, string> { ["return_code"] = "SUCCESS", ["result_code"] = "FAIL", ["err_code"] = "ORDERNOTEXIST" }));
+            }
             return Xml(Signed(new Dictionary<string, string> { ["return_code"] = "SUCCESS", ["result_code"] = "SUCCESS", ["out_trade_no"] = (string)order["out_trade_no"], ["total_fee"] = (string)order["total_fee"], ["trade_state"] = (string)order["trade_state"] }));
         }
     }

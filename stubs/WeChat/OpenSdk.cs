@@ -66,7 +66,10 @@ namespace Com.Tencent.MM.Opensdk.Openapi
 
             public bool HandleIntent(Intent intent, IWXAPIEventHandler handler)
             {
-                if (intent?.GetExtra(ErrCodeKey) is not int code) return false;
+                if (intent?.GetExtra(ErrCodeKey) is not int code)
+                {
+                    return false;
+                }
                 handler.OnResp(new BaseResp { Type = intent.GetIntExtra(TypeKey, 0), MyErrCode = code });
                 return true;
             }
@@ -74,11 +77,17 @@ namespace Com.Tencent.MM.Opensdk.Openapi
             /// <summary>支付请求: 记录, 然后像微信那样打开 App 的 WXPayEntryActivity 并带回结果</summary>
             public bool SendReq(BaseReq req)
             {
-                if (req is not PayReq pay || string.IsNullOrEmpty(pay.PrepayId) || string.IsNullOrEmpty(pay.Sign)) return false;
+                if (req is not PayReq pay || string.IsNullOrEmpty(pay.PrepayId) || string.IsNullOrEmpty(pay.Sign))
+                {
+                    return false;
+                }
                 LastPayReq = pay;
                 AndroidHost.Report("wechat pay request: prepayid " + pay.PrepayId);
                 var entry = AndroidHost.AppAssembly.GetTypes().FirstOrDefault(t => t.Name == "WXPayEntryActivity");
-                if (entry == null) return false;
+                if (entry == null)
+                {
+                    return false;
+                }
                 var intent = new Intent(Application.Context, entry);
                 intent.PutExtra(ErrCodeKey, PayResultForTest);
                 intent.PutExtra(TypeKey, req.Type);

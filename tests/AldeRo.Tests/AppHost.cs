@@ -65,7 +65,10 @@ namespace AldeRo.Tests
         /// <summary>用户 (没有就注册) 登录后停在主页</summary>
         public void LogIn(string phone, string userType = "0")
         {
-            if (Store.User(phone) == null) RegisterUser(phone, "secret1", userType);
+            if (Store.User(phone) == null)
+            {
+                RegisterUser(phone, "secret1", userType);
+            }
             Boot();
             SavedUser(phone);
             Launch();
@@ -80,7 +83,10 @@ namespace AldeRo.Tests
         {
             var edit = Android.Content.SharedPreferencesStore.Get("AldeRoInfo").Edit();
             edit.PutString("cuiShowGuide", "guide1");
-            if (phone != null) edit.PutString("cuiUserName", phone);
+            if (phone != null)
+            {
+                edit.PutString("cuiUserName", phone);
+            }
             edit.Apply();
         }
 
@@ -119,7 +125,13 @@ namespace AldeRo.Tests
             // 每个页面都有 App 调用的函数, 每个加载的页面都存在
             var errors = AndroidHost.Events.Where(e => e.StartsWith("js error") || e.StartsWith("page error")).ToList();
             await server.StopAsync();
-            try { Directory.Delete(FilesDir, true); } catch (IOException) { }
+            try
+            {
+                Directory.Delete(FilesDir, true);
+            }
+            catch (IOException)
+            {
+            }
             Assert.Empty(errors);
         }
     }

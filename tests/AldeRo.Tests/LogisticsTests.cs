@@ -83,7 +83,11 @@ namespace AldeRo.Tests
         [InlineData(true, "李四&鲁Q1&重型货车&13800000002&1&2&13&3000&备注", "请补充提交的车辆信息")]
         public void ATruckOrderIsRefusedWithoutGoodsOnTheRouteOrWithABadField(bool goods, string truck, string message)
         {
-            if (goods) { host.LogIn(Owner, "2"); PublishGoods(); }
+            if (goods)
+            {
+                host.LogIn(Owner, "2");
+                PublishGoods();
+            }
             host.LogIn(Trucker, "2");
             OrderTruck(truck);
             Assert.Equal(message, AndroidHost.Toasts.Last());
