@@ -12,6 +12,16 @@ using Xunit;
 
 namespace AldeRo.Tests
 {
+    /// <summary>测试类的基类: 每个测试一个新的宿主和服务</summary>
+    public abstract class AppTests : IAsyncLifetime
+    {
+        protected readonly AppHost host = new AppHost();
+
+        public virtual Task InitializeAsync() => host.InitializeAsync();
+
+        public virtual Task DisposeAsync() => host.DisposeAsync();
+    }
+
     /// <summary>每个测试: 服务在回环地址上 (进程内), 宿主替身装载 App, 文件夹是新的</summary>
     public sealed class AppHost : IAsyncLifetime
     {

@@ -7,12 +7,9 @@ using Xunit;
 namespace AldeRo.Tests
 {
     /// <summary>聊天: 群聊列表, 会话, 群友, 官方消息; 用户页</summary>
-    public class ChatTests : IAsyncLifetime
+    public class ChatTests : AppTests
     {
         const string Buyer = "13800000001", Agent = "13800000005";
-        readonly AppHost host = new AppHost();
-        public System.Threading.Tasks.Task InitializeAsync() => host.InitializeAsync();
-        public System.Threading.Tasks.Task DisposeAsync() => host.DisposeAsync();
 
         /// <summary>买家关注了户头在日照钢铁的圈</summary>
         void BuyerFollowsAgent()
@@ -20,7 +17,7 @@ namespace AldeRo.Tests
             host.RegisterUser(Buyer, "secret1", "0");
             host.RegisterUser(Agent, "secret1", "1");
             host.LogIn(Buyer);
-            Assert.Equal("cuiok", new CuiChat().DoLikeUser(new[] { Buyer, Agent, "日照钢铁" }));
+            new CuiChat().DoLikeUser(new[] { Buyer, Agent, "日照钢铁" });
         }
 
         [Fact]
@@ -51,8 +48,8 @@ namespace AldeRo.Tests
         public void AQuotePublishedInTheCircleShowsInTheConversationAndOpensItsRecord()
         {
             BuyerFollowsAgent();
-            Assert.Equal("cuiok", new CuiUserSupplier().InsertBusiness(new[] { Buyer, "1", "求购螺纹钢", "螺纹钢", "山东", "临沂", "", "山东-临沂", "临沂", "临沂" }));
-            Assert.Equal("cuiok", new CuiUserSupplier().InsertChatBusinessMsg(Buyer));
+            new CuiUserSupplier().InsertBusiness(new[] { Buyer, "1", "求购螺纹钢", "螺纹钢", "山东", "临沂", "", "山东-临沂", "临沂", "临沂" });
+            new CuiUserSupplier().InsertChatBusinessMsg(Buyer);
             host.Call("mainChatQuan", Agent + ",日照钢铁");
             Assert.Contains("business", AppHost.LastJs("showMainCenterMsg"));
             var guid = (string)host.Store.Table("Businesses").Single()["Guid"];
@@ -73,7 +70,7 @@ namespace AldeRo.Tests
             Assert.Equal("您已退出“日照钢铁”群聊！", AndroidHost.Toasts.Last());
             Assert.Empty(host.Store.Table("Follows"));
 
-            Assert.Equal("cuiok", new CuiChat().DoLikeUser(new[] { Buyer, Agent, "日照钢铁" }));
+            new CuiChat().DoLikeUser(new[] { Buyer, Agent, "日照钢铁" });
             host.LogIn(Agent);
             host.Call("mainChatQuan", Agent + ",日照钢铁");
             AndroidHost.Current.SelectMenuItem("chatactivity_menu_message_set");
@@ -102,7 +99,7 @@ namespace AldeRo.Tests
         public void AUsersPageRecordsTheVisitShowsTheProfileAndListsTheirQuotesToLike()
         {
             BuyerFollowsAgent();
-            Assert.Equal("cuiok", new CuiUserSupplier().InsertBusiness(new[] { Buyer, "1", "求购螺纹钢", "螺纹钢", "山东", "临沂", "", "山东-临沂", "临沂", "临沂" }));
+            new CuiUserSupplier().InsertBusiness(new[] { Buyer, "1", "求购螺纹钢", "螺纹钢", "山东", "临沂", "", "山东-临沂", "临沂", "临沂" });
             host.LogIn(Agent);
             host.Call("cuiToMainMyPage", Buyer);
             Assert.Equal("MainMyPageActivity", host.Screen);

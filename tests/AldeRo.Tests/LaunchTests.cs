@@ -5,12 +5,8 @@ using Xunit;
 
 namespace AldeRo.Tests
 {
-    public class LaunchTests : IAsyncLifetime
+    public class LaunchTests : AppTests
     {
-        readonly AppHost host = new AppHost();
-        public System.Threading.Tasks.Task InitializeAsync() => host.InitializeAsync();
-        public System.Threading.Tasks.Task DisposeAsync() => host.DisposeAsync();
-
         [Fact]
         public void FirstLaunchGoesThroughGuideAndSplashAdToLogin()
         {

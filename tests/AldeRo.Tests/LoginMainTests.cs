@@ -7,12 +7,8 @@ using Xunit;
 namespace AldeRo.Tests
 {
     /// <summary>登录, 和按用户类型放置标签页的主页</summary>
-    public class LoginMainTests : IAsyncLifetime
+    public class LoginMainTests : AppTests
     {
-        readonly AppHost host = new AppHost();
-        public System.Threading.Tasks.Task InitializeAsync() => host.InitializeAsync();
-        public System.Threading.Tasks.Task DisposeAsync() => host.DisposeAsync();
-
         [Fact]
         public void ARegisteredUserLogsInAndEndsOnMainWithTheProfile()
         {

@@ -9,12 +9,9 @@ using Xunit;
 namespace AldeRo.Tests
 {
     /// <summary>物流: 找车, 下车单, 车单, 货单, 车辆详情和确认, 发布货运</summary>
-    public class LogisticsTests : IAsyncLifetime
+    public class LogisticsTests : AppTests
     {
         const string Owner = "13800000001", Trucker = "13800000002";
-        readonly AppHost host = new AppHost();
-        public System.Threading.Tasks.Task InitializeAsync() => host.InitializeAsync();
-        public System.Threading.Tasks.Task DisposeAsync() => host.DisposeAsync();
 
         /// <summary>货主发布一条 山东临沂 → 江苏南京 的货运 (经发布页)</summary>
         string PublishGoods(string count = "0")
@@ -35,6 +32,16 @@ namespace AldeRo.Tests
 
         const string Truck = "李四&鲁Q12345&重型货车&13800000002&1&2&13&3000&备注";
 
+        /// <summary>货主发布一条货运, 车主在这条线路上下车单; 返回货单号</summary>
+        string OwnerPublishesAndTruckerOrders()
+        {
+            host.LogIn(Owner, "2");
+            var goodsId = PublishGoods();
+            host.LogIn(Trucker, "2");
+            OrderTruck(Truck);
+            return goodsId;
+        }
+
         [Fact]
         public void PublishingGoodsAddsAsManyOrdersAsTheCountAndRefusesMissingFields()
         {
@@ -53,7 +60,7 @@ namespace AldeRo.Tests
         }
 
         [Fact]
-        public void PickingAPhotoGoesThroughTheChooserAndThePageGetsTheShrunkFile()
+        public void PickingAPhotoGoesThroughTheChooserAndThePageGetsAJpegCopyInTheTempFolder()
         {
             host.LogIn(Owner, "2");
             host.Call("cuiCarFindPublish");
@@ -68,10 +75,7 @@ namespace AldeRo.Tests
         [Fact]
         public void OrderingATruckOnARouteWithGoodsTurnsThePagerToTheTruckOrders()
         {
-            host.LogIn(Owner, "2");
-            PublishGoods();
-            host.LogIn(Trucker, "2");
-            OrderTruck(Truck);
+            OwnerPublishesAndTruckerOrders();
             Assert.Equal("发布成功，祝生意兴隆...", AndroidHost.Toasts.Last());
             Assert.Equal("MainActivity", host.Screen);
             Assert.Equal(1, AndroidHost.Current.AllViews().OfType<ViewPager>().Single().CurrentItem);
@@ -97,10 +101,7 @@ namespace AldeRo.Tests
         [Fact]
         public void TheTruckerSeesTheGoodsOfAnOrderAndCanEndAndDeleteIt()
         {
-            host.LogIn(Owner, "2");
-            var goodsId = PublishGoods();
-            host.LogIn(Trucker, "2");
-            OrderTruck(Truck);
+            var goodsId = OwnerPublishesAndTruckerOrders();
             var carId = (string)host.Store.Table("CarOrders").Single()["CarOrderId"];
 
             host.Call("cuiShowGoodsList", carId);
@@ -115,10 +116,7 @@ namespace AldeRo.Tests
         [Fact]
         public void TheOwnerSeesTheTrucksOfAGoodsOrderConfirmsOneOnceAndDeletesTheOrder()
         {
-            host.LogIn(Owner, "2");
-            var goodsId = PublishGoods();
-            host.LogIn(Trucker, "2");
-            OrderTruck(Truck);
+            var goodsId = OwnerPublishesAndTruckerOrders();
             var carId = (string)host.Store.Table("CarOrders").Single()["CarOrderId"];
             host.LogIn(Owner, "2");
 
@@ -147,9 +145,7 @@ namespace AldeRo.Tests
             host.RegisterUser(Owner, "secret1", "2")["UserTime"] = DateTime.Now.AddDays(-10).ToString("yyyy-MM-dd HH:mm:ss");
             host.LogIn(Owner, "2");
             Assert.Equal("js: getMyUserNameMsg('1," + Owner + "')", AppHost.LastJs("getMyUserNameMsg"));
-            PublishGoods();
-            host.LogIn(Trucker, "2");
-            OrderTruck(Truck);
+            OwnerPublishesAndTruckerOrders();
             host.LogIn(Owner, "2");
             Assert.Contains("鲁Q12345", AppHost.LastJs("showMainCarListMsg"));
 
@@ -164,10 +160,7 @@ namespace AldeRo.Tests
         [Fact]
         public void FindingCarsFromTheSupplyTabsListsTrucksAndItsMenuLeadsToMyGoodsOrders()
         {
-            host.LogIn(Owner, "2");
-            var goodsId = PublishGoods();
-            host.LogIn(Trucker, "2");
-            OrderTruck(Truck);
+            var goodsId = OwnerPublishesAndTruckerOrders();
             host.Store.User(Owner)["UserType"] = "0";
             host.LogIn(Owner, "0");
 

@@ -7,12 +7,9 @@ using Xunit;
 namespace AldeRo.Tests
 {
     /// <summary>我的: 资料, 中心各页, 账户和提现</summary>
-    public class MineTests : IAsyncLifetime
+    public class MineTests : AppTests
     {
         const string Me = "13800000001", Other = "13800000002";
-        readonly AppHost host = new AppHost();
-        public System.Threading.Tasks.Task InitializeAsync() => host.InitializeAsync();
-        public System.Threading.Tasks.Task DisposeAsync() => host.DisposeAsync();
 
         /// <summary>"我的" 打开中心的一页 (mainMineA 等的参数是页号)</summary>
         void Center(string page, string userType = "0")
@@ -91,19 +88,31 @@ namespace AldeRo.Tests
         }
 
         [Fact]
-        public void MyPublishedQuotesAreListedRefreshedPricedAndDeleted()
+        public void MyPublishedQuotesAreListedRefreshedToTheNewestShowTheirPricesAndAreDeleted()
         {
+            var supplier = new CuiUserSupplier();
+            host.RegisterUser(Me, "secret1");
+            host.LogIn(Other);
+            supplier.InsertBusiness(new[] { Me, "1", "求购螺纹钢", "螺纹钢", "山东", "临沂", "", "山东-临沂", "临沂", "临沂" });
+            supplier.InsertBusiness(new[] { Me, "1", "求购盘螺", "盘螺", "山东", "临沂", "", "山东-临沂", "临沂", "临沂" });
+            var guid = (string)host.Store.Table("Businesses").First()["Guid"];
+            // 另一个用户在报价页出价
+            host.Call("cuiDoBusinessPayPrice", guid + "??3900");
+
             host.LogIn(Me);
-            Assert.Equal("cuiok", new CuiUserSupplier().InsertBusiness(new[] { Me, "1", "求购螺纹钢", "螺纹钢", "山东", "临沂", "", "山东-临沂", "临沂", "临沂" }));
-            var guid = (string)host.Store.Table("Businesses").Single()["Guid"];
             Center("6");
-            Assert.Contains("求购螺纹钢", AppHost.LastJs("showMainMinePublishedAMsg"));
+            var list = AppHost.LastJs("showMainMinePublishedAMsg");
+            Assert.True(list.IndexOf("求购螺纹钢") < list.IndexOf("求购盘螺"));
             host.Call("cuiMainMinePublishedARef", guid);
-            Assert.Contains("js: showRefEndAMsg(", AndroidHost.Events.Last());
-            Assert.Equal("cuinothing", (string)AndroidHost.CallBridge("cuiDoBusinessGetPriceUserInfo", guid));
+            host.Call("cuiMainMinePublishedA");
+            list = AppHost.LastJs("showMainMinePublishedAMsg");
+            Assert.True(list.IndexOf("求购盘螺") < list.IndexOf("求购螺纹钢"));
+            var prices = (string)AndroidHost.CallBridge("cuiDoBusinessGetPriceUserInfo", guid);
+            Assert.Contains("\"UserName\":\"" + Other + "\"", prices);
+            Assert.Contains("\"Price\":\"3900\"", prices);
             host.Call("cuiMainMinePublishedADel", guid);
             Assert.Equal("删除成功...", AndroidHost.Toasts.Last());
-            Assert.Empty(host.Store.Table("Businesses"));
+            Assert.DoesNotContain(host.Store.Table("Businesses"), b => (string)b["Guid"] == guid);
         }
 
         [Fact]

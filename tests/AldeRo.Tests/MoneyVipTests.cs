@@ -7,16 +7,14 @@ using Xunit;
 namespace AldeRo.Tests
 {
     /// <summary>货款单, 和经微信支付开通会员</summary>
-    public class MoneyVipTests : IAsyncLifetime
+    public class MoneyVipTests : AppTests
     {
         const string Me = "13800000001", Other = "13800000002";
         const string Bank = "张师傅&中国农业银行&62284800123456789&张三丰收款&13700000000&临沂&日照";
-        readonly AppHost host = new AppHost();
-        public System.Threading.Tasks.Task InitializeAsync() => host.InitializeAsync();
-        public System.Threading.Tasks.Task DisposeAsync()
+        public override System.Threading.Tasks.Task DisposeAsync()
         {
             WXAPIFactory.PayResultForTest = -2;
-            return host.DisposeAsync();
+            return base.DisposeAsync();
         }
 
         /// <summary>我在对方的用户页发一张货款单 (第一步)</summary>

@@ -6,19 +6,17 @@ using Xunit;
 namespace AldeRo.Tests
 {
     /// <summary>从登录页去注册: 检查账号, 短信验证码, 注册, 协议和隐私页</summary>
-    public class RegisterTests : IAsyncLifetime
+    public class RegisterTests : AppTests
     {
-        readonly AppHost host = new AppHost();
-        public async System.Threading.Tasks.Task InitializeAsync()
+        public override async System.Threading.Tasks.Task InitializeAsync()
         {
-            await host.InitializeAsync();
+            await base.InitializeAsync();
             host.RegisterUser("13800000001", "secret1");
             host.SavedUser(null);
             host.Launch();
             host.Call("cuiToRegister");
             Assert.Equal("RegisterActivity", host.Screen);
         }
-        public System.Threading.Tasks.Task DisposeAsync() => host.DisposeAsync();
 
         [Theory]
         [InlineData("13800000001", "该账号已存在...")]

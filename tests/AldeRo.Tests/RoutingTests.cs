@@ -6,12 +6,8 @@ using Xunit;
 namespace AldeRo.Tests
 {
     /// <summary>开屏广告之后的去向: 更新, 维护, 广告, 账号检查; 更新页的三种方式</summary>
-    public class RoutingTests : IAsyncLifetime
+    public class RoutingTests : AppTests
     {
-        readonly AppHost host = new AppHost();
-        public System.Threading.Tasks.Task InitializeAsync() => host.InitializeAsync();
-        public System.Threading.Tasks.Task DisposeAsync() => host.DisposeAsync();
-
         [Fact]
         public void AVersionBelowTheLowestGoesToUpdateWhoseThreeChoicesWork()
         {

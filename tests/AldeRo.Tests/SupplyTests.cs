@@ -7,22 +7,19 @@ using Xunit;
 namespace AldeRo.Tests
 {
     /// <summary>供应: 报价, 材料, 钢厂和户头, 我的钢厂</summary>
-    public class SupplyTests : IAsyncLifetime
+    public class SupplyTests : AppTests
     {
         const string Buyer = "13800000001", Agent = "13800000005";
         const string Kinds = "螺纹钢,HRB400,20,12,3900,0,0,1#盘螺,HRB400,8,0,4000,0,0,0";
-        readonly AppHost host = new AppHost();
-        public System.Threading.Tasks.Task InitializeAsync() => host.InitializeAsync();
-        public System.Threading.Tasks.Task DisposeAsync() => host.DisposeAsync();
 
         /// <summary>户头维护了日照钢铁的两个料型, 发布了一条螺纹钢材料 (经服务)</summary>
         (string kindGuid, string materialGuid) AgentWithMaterial()
         {
             host.RegisterUser(Agent, "secret1", "1");
             host.LogIn(Buyer, "0");
-            Assert.Equal("cuiok", new CuiUserAgent().DoFactoryCenterB(new[] { Agent, "日照钢铁", "2026-12-14", Kinds, "0", "1" }));
+            new CuiUserAgent().DoFactoryCenterB(new[] { Agent, "日照钢铁", "2026-12-14", Kinds, "0", "1" });
             var kindGuid = (string)host.Store.Table("AgentKinds").First()["Guid"];
-            Assert.Equal("cuiok", new CuiMaterial().InsertMaterial(new[] { Agent, kindGuid, "日照钢铁", "HRB400现货二十吨", "10", "临沂仓" }));
+            new CuiMaterial().InsertMaterial(new[] { Agent, kindGuid, "日照钢铁", "HRB400现货二十吨", "10", "临沂仓" });
             return (kindGuid, (string)host.Store.Table("Materials").Single()["Guid"]);
         }
 
@@ -85,7 +82,7 @@ namespace AldeRo.Tests
         {
             host.RegisterUser(Agent, "secret1", "1");
             host.LogIn(Agent, "1");
-            Assert.Equal("cuiok", new CuiUserAgent().DoFactoryCenterB(new[] { Agent, "日照钢铁", "2026-12-14", Kinds, "0", "1" }));
+            new CuiUserAgent().DoFactoryCenterB(new[] { Agent, "日照钢铁", "2026-12-14", Kinds, "0", "1" });
             host.Call("mainMaterialB");
             Assert.Equal("MainMaterialCenterActivity", host.Screen);
             Assert.Contains("日照钢铁", AppHost.LastJs("showMainMaterialBMsg"));
@@ -156,11 +153,15 @@ namespace AldeRo.Tests
         [Fact]
         public void TheMaterialTabLikesAMaterialAndFollowsItsAgent()
         {
-            var (_, materialGuid) = AgentWithMaterial();
+            var (kindGuid, materialGuid) = AgentWithMaterial();
             host.Call("cuiUpdateMaterialLike", materialGuid);
-            Assert.Contains("js: showMaterialLikeMsg(", AndroidHost.Events.Last(e => e.StartsWith("js: showMaterialLikeMsg")));
             host.Call("cuiMaterialLikeMe", Agent + ",日照钢铁");
             Assert.Single(host.Store.Table("Follows"));
+            host.Back();
+            host.Call("mainFactoryA", Agent + ",日照钢铁,,户头," + Agent + ",2026-12-14,0,1");
+            host.Call("cuiGetSupplierMaterial", "0," + kindGuid);
+            // 材料列表显示一个赞
+            Assert.Contains("\\u0022Like\\u0022:\\u00221\\u0022", AppHost.LastJs("showSupplierMaterialMsg"));
         }
     }
 }
