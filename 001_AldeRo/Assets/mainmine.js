@@ -1,0 +1,3 @@
+// mainminea, mainmineb, mainminec 共用: App 交给这些页面的内容
+function showHiddenBigImg(value) { cuiShow('showHiddenBigImg', value); }
+function showMainMineMsg(value) { cuiShow('showMainMineMsg', value); }
