@@ -168,9 +168,9 @@ namespace AldeRo
                     // ShouldShowRequestPermissionRationale returns false once a permission is
                     // denied with "don't ask again". In that case the only way left is the app
                     // settings screen.
-                    bool cuiPermiRead = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.ReadExternalStorage);//false：被禁止；true：再次询问
-                    bool cuiPermiWrite = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.WriteExternalStorage);//false：被禁止；true：再次询问
-                    bool cuiPermiCamera = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.Camera);//false：被禁止，true：再次询问
+                    bool cuiPermiRead = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.ReadExternalStorage) || ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.ReadExternalStorage) == Android.Content.PM.Permission.Granted;//false：被禁止；true：再次询问
+                    bool cuiPermiWrite = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.WriteExternalStorage) || ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.WriteExternalStorage) == Android.Content.PM.Permission.Granted;//false：被禁止；true：再次询问
+                    bool cuiPermiCamera = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.Camera) || ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.Camera) == Android.Content.PM.Permission.Granted;//false：被禁止，true：再次询问
                     // Storage is checked before camera. If both storage permissions are blocked
                     // for good, the settings screen is opened and this screen closes.
                     if (!cuiPermiRead && !cuiPermiWrite)

@@ -127,9 +127,9 @@ namespace AldeRo
                     }
                 }
                 if (hasPermissionDismiss)                {
-                    bool cuiReadExternalStorage = ActivityCompat.ShouldShowRequestPermissionRationale(this, Manifest.Permission.ReadExternalStorage);
-                    bool cuiWriteExternalStorage = ActivityCompat.ShouldShowRequestPermissionRationale(this, Manifest.Permission.WriteExternalStorage);
-                    bool cuiWriteExternalStorageAndReadExternalStorage = ActivityCompat.ShouldShowRequestPermissionRationale(this, Manifest.Permission.Camera);
+                    bool cuiReadExternalStorage = ActivityCompat.ShouldShowRequestPermissionRationale(this, Manifest.Permission.ReadExternalStorage) || ContextCompat.CheckSelfPermission(this, Manifest.Permission.ReadExternalStorage) == Android.Content.PM.Permission.Granted;
+                    bool cuiWriteExternalStorage = ActivityCompat.ShouldShowRequestPermissionRationale(this, Manifest.Permission.WriteExternalStorage) || ContextCompat.CheckSelfPermission(this, Manifest.Permission.WriteExternalStorage) == Android.Content.PM.Permission.Granted;
+                    bool cuiWriteExternalStorageAndReadExternalStorage = ActivityCompat.ShouldShowRequestPermissionRationale(this, Manifest.Permission.Camera) || ContextCompat.CheckSelfPermission(this, Manifest.Permission.Camera) == Android.Content.PM.Permission.Granted;
                     // ShouldShowRequestPermissionRationale returning false after a denial means
                     // the system will not ask again, so the user is sent to the app's settings
                     // page and this screen closes.

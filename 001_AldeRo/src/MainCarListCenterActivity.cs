@@ -158,9 +158,9 @@ namespace AldeRo
                 if (hasPermissionDismiss)
                 {
                     //若未授权 显示先关设置界面  
-                    bool isShowReadExternalStorageInfo = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.ReadExternalStorage);
-                    bool isShowWriteExternalStorageInfo = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.WriteExternalStorage);
-                    bool isShowCameraInfo = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.Camera);
+                    bool isShowReadExternalStorageInfo = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.ReadExternalStorage) || ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.ReadExternalStorage) == Android.Content.PM.Permission.Granted;
+                    bool isShowWriteExternalStorageInfo = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.WriteExternalStorage) || ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.WriteExternalStorage) == Android.Content.PM.Permission.Granted;
+                    bool isShowCameraInfo = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.Camera) || ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.Camera) == Android.Content.PM.Permission.Granted;
                     // When the system will no longer show a rationale for storage, the dialog
                     // cannot be shown again, so the user is sent to the app's settings page
                     // instead.
@@ -272,7 +272,7 @@ namespace AldeRo
                     // one means the earlier search is incomplete, so publishing is refused.
                     if (carlistcenterFromA != "" && carlistcenterFromB != "" && carlistcenterToA != "" && carlistcenterToB != "" && carlistcenterSearchWeight != "")
                     {
-                        if (returnMsgOne.Length >= 1 && returnMsgOne.Length <= 20 && returnMsgTwo.Length >= 5 && returnMsgTwo.Length <= 10 && returnMsgThree.Length >= 2 && returnMsgThree.Length <= 20 && returnMsgFour.Length == 11 && ToInt32(returnMsgFive) >= 0 && ToInt32(returnMsgFive) <= 4 && ToInt32(returnMsgSix) >= 0 && ToInt32(returnMsgSix) <= 4 && ToDouble(returnMsgSeven) >= 1 && ToDouble(returnMsgSeven) <= 100 && ToInt32(returnMsgEight) >= 1 && ToInt32(returnMsgEight) <= 9999)
+                        if (returnMsgOne.Length >= 1 && returnMsgOne.Length <= 20 && returnMsgTwo.Length >= 5 && returnMsgTwo.Length <= 10 && returnMsgThree.Length >= 2 && returnMsgThree.Length <= 20 && returnMsgFour.Length == 11 && int.TryParse(returnMsgFive, out int cuiFive) && cuiFive >= 0 && cuiFive <= 4 && int.TryParse(returnMsgSix, out int cuiSix) && cuiSix >= 0 && cuiSix <= 4 && double.TryParse(returnMsgSeven, out double cuiSeven) && cuiSeven >= 1 && cuiSeven <= 100 && int.TryParse(returnMsgEight, out int cuiEight) && cuiEight >= 1 && cuiEight <= 9999)
                         {
                             // The call name is saved before the server check so the page can
                             // prefill it next time, even if publishing then fails.

@@ -64,52 +64,50 @@ namespace AldeRo
         [JavascriptInterface]
         public void cuiMainCarOrderLoadHtml()
         {
-            // JavaScript interface calls arrive on a background thread. WebView calls and starting
-            // activities must happen on the UI thread, so each handler body is posted there.
-            RunOnUiThread(() =>
+            // JavaScript interface calls arrive on a background thread, where the service calls
+            // run. WebView calls and starting activities must happen on the UI thread, so only
+            // those are posted there.
+            string cuiUserName = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserName", "");
+            // The stored name must be 11 digits starting with 1 followed by 3 to 9. A missing
+            // or malformed name goes to the login screen without asking the server.
+            if (!string.IsNullOrWhiteSpace(cuiUserName) && Regex.IsMatch(cuiUserName.Trim(), "^[1][3,4,5,6,7,8,9][0-9]{9}$"))
             {
-                string cuiUserName = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserName", "");
-                // The stored name must be 11 digits starting with 1 followed by 3 to 9. A missing
-                // or malformed name goes to the login screen without asking the server.
-                if (!string.IsNullOrWhiteSpace(cuiUserName) && Regex.IsMatch(cuiUserName.Trim(), "^[1][3,4,5,6,7,8,9][0-9]{9}$"))
+                CuiUser user = new CuiUser();
+                string docheckResult = user.CheckUserName(cuiUserName);
+                // Only "cuiokuser" continues. Any other answer, including "cuinouser", clears
+                // the account and leaves.
+                if (docheckResult == "cuiokuser")
                 {
-                    CuiUser user = new CuiUser();
-                    string docheckResult = user.CheckUserName(cuiUserName);
-                    // Only "cuiokuser" continues. Any other answer, including "cuinouser", clears
-                    // the account and leaves.
-                    if (docheckResult == "cuiokuser")
+                    //执行查询订单列表
+                    string[] doWithSelectOrderArr = { cwCode, cuiUserName };
+                    CuiCar cuiCar = new CuiCar();
+                    string selectObj = cuiCar.SelectOrderCar(doWithSelectOrderArr);
+                    //返回查询订单列表
+                    if (!string.IsNullOrWhiteSpace(selectObj) && selectObj != "cuinothing" && selectObj != "cuivalueerror" && selectObj != "cuierror")
                     {
-                        //执行查询订单列表
-                        string[] doWithSelectOrderArr = { cwCode, cuiUserName };
-                        CuiCar cuiCar = new CuiCar();
-                        string selectObj = cuiCar.SelectOrderCar(doWithSelectOrderArr);
-                        //返回查询订单列表
-                        if (!string.IsNullOrWhiteSpace(selectObj) && selectObj != "cuinothing" && selectObj != "cuivalueerror" && selectObj != "cuierror")
-                        {
-                            //有查到数据
-                            wvMainCarOrder.EvaluateJavascript("showMainCarOrderMsg('" + JsString(selectObj) + "')", null);
-                        }
-                        else
-                        {
-                            //没查到数据
-                            selectObj = "暂无信息";
-                            wvMainCarOrder.EvaluateJavascript("showMainCarOrderMsg('" + JsString(selectObj) + "')", null);
-                        }
-                    }
-                    else if (docheckResult == "cuinouser")
-                    {
-                        ToLoginActivity();
+                        //有查到数据
+                        RunOnUiThread(() => { wvMainCarOrder.EvaluateJavascript("showMainCarOrderMsg('" + JsString(selectObj) + "')", null); });
                     }
                     else
                     {
-                        ToLoginActivity();
+                        //没查到数据
+                        selectObj = "暂无信息";
+                        RunOnUiThread(() => { wvMainCarOrder.EvaluateJavascript("showMainCarOrderMsg('" + JsString(selectObj) + "')", null); });
                     }
+                }
+                else if (docheckResult == "cuinouser")
+                {
+                    RunOnUiThread(() => { ToLoginActivity(); });
                 }
                 else
                 {
-                    ToLoginActivity();
+                    RunOnUiThread(() => { ToLoginActivity(); });
                 }
-            });
+            }
+            else
+            {
+                RunOnUiThread(() => { ToLoginActivity(); });
+            }
         }
 
         //*订单点击取消订单
@@ -117,45 +115,42 @@ namespace AldeRo
         [Export]
         public void cuiOrderDoDel(string returnMsg)
         {
-            RunOnUiThread(() =>
+            string cuiUserName = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserName", "");
+            if (!string.IsNullOrWhiteSpace(cuiUserName) && Regex.IsMatch(cuiUserName.Trim(), "^[1][3,4,5,6,7,8,9][0-9]{9}$"))
             {
-                string cuiUserName = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserName", "");
-                if (!string.IsNullOrWhiteSpace(cuiUserName) && Regex.IsMatch(cuiUserName.Trim(), "^[1][3,4,5,6,7,8,9][0-9]{9}$"))
+                CuiUser user = new CuiUser();
+                string docheckResult = user.CheckUserName(cuiUserName);
+                if (docheckResult == "cuiokuser")
                 {
-                    CuiUser user = new CuiUser();
-                    string docheckResult = user.CheckUserName(cuiUserName);
-                    if (docheckResult == "cuiokuser")
+                    //执行取消订单
+                    string orderId = returnMsg.Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
+                    string[] doWithSelectOrderArr = { cwCode, cuiUserName, orderId };
+                    CuiCar cuiCar = new CuiCar();
+                    string selectObj = cuiCar.DoOrderCarDel(doWithSelectOrderArr);
+                    //返回取消结果
+                    if (!string.IsNullOrWhiteSpace(selectObj) && selectObj != "cuinothing" && selectObj != "cuivalueerror" && selectObj != "cuierror")
                     {
-                        //执行取消订单
-                        string orderId = returnMsg.Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
-                        string[] doWithSelectOrderArr = { cwCode, cuiUserName, orderId };
-                        CuiCar cuiCar = new CuiCar();
-                        string selectObj = cuiCar.DoOrderCarDel(doWithSelectOrderArr);
-                        //返回取消结果
-                        if (!string.IsNullOrWhiteSpace(selectObj) && selectObj != "cuinothing" && selectObj != "cuivalueerror" && selectObj != "cuierror")
-                        {
-                            //成功则刷新订单列表
-                            cuiMainCarOrderLoadHtml();
-                        }
-                        else
-                        {
-                            Toast.MakeText(ApplicationContext, "取消订单失败...", ToastLength.Short).Show();
-                        }
-                    }
-                    else if (docheckResult == "cuinouser")
-                    {
-                        ToLoginActivity();
+                        //成功则刷新订单列表
+                        cuiMainCarOrderLoadHtml();
                     }
                     else
                     {
-                        ToLoginActivity();
+                        RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "取消订单失败...", ToastLength.Short).Show(); });
                     }
+                }
+                else if (docheckResult == "cuinouser")
+                {
+                    RunOnUiThread(() => { ToLoginActivity(); });
                 }
                 else
                 {
-                    ToLoginActivity();
+                    RunOnUiThread(() => { ToLoginActivity(); });
                 }
-            });
+            }
+            else
+            {
+                RunOnUiThread(() => { ToLoginActivity(); });
+            }
         }
 
         //*订单点击完成订单
@@ -163,46 +158,43 @@ namespace AldeRo
         [JavascriptInterface]
         public void cuiOrderDoEnd(string returnMsg)
         {
-            RunOnUiThread(() =>
+            string cuiUserName = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserName", "");
+            if (!string.IsNullOrWhiteSpace(cuiUserName) && Regex.IsMatch(cuiUserName.Trim(), "^[1][3,4,5,6,7,8,9][0-9]{9}$"))
             {
-                string cuiUserName = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserName", "");
-                if (!string.IsNullOrWhiteSpace(cuiUserName) && Regex.IsMatch(cuiUserName.Trim(), "^[1][3,4,5,6,7,8,9][0-9]{9}$"))
+                CuiUser user = new CuiUser();
+                string docheckResult = user.CheckUserName(cuiUserName);
+                if (docheckResult == "cuiokuser")
                 {
-                    CuiUser user = new CuiUser();
-                    string docheckResult = user.CheckUserName(cuiUserName);
-                    if (docheckResult == "cuiokuser")
+                    //执行完成订单
+                    string orderId = returnMsg.Split(',')[0].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
+                    string carUserName = returnMsg.Split(',')[1].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
+                    string[] doWithSelectOrderArr = { cwCode, cuiUserName, orderId, carUserName };
+                    CuiCar cuiCar = new CuiCar();
+                    string selectObj = cuiCar.DoOrderCarEnd(doWithSelectOrderArr);
+                    //返回完成结果
+                    if (!string.IsNullOrWhiteSpace(selectObj) && selectObj != "cuinothing" && selectObj != "cuivalueerror" && selectObj != "cuierror")
                     {
-                        //执行完成订单
-                        string orderId = returnMsg.Split(',')[0].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
-                        string carUserName = returnMsg.Split(',')[1].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
-                        string[] doWithSelectOrderArr = { cwCode, cuiUserName, orderId, carUserName };
-                        CuiCar cuiCar = new CuiCar();
-                        string selectObj = cuiCar.DoOrderCarEnd(doWithSelectOrderArr);
-                        //返回完成结果
-                        if (!string.IsNullOrWhiteSpace(selectObj) && selectObj != "cuinothing" && selectObj != "cuivalueerror" && selectObj != "cuierror")
-                        {
-                            //成功则刷新订单列表
-                            cuiMainCarOrderLoadHtml();
-                        }
-                        else
-                        {
-                            Toast.MakeText(ApplicationContext, "取消订单失败...", ToastLength.Short).Show();
-                        }
-                    }
-                    else if (docheckResult == "cuinouser")
-                    {
-                        ToLoginActivity();
+                        //成功则刷新订单列表
+                        cuiMainCarOrderLoadHtml();
                     }
                     else
                     {
-                        ToLoginActivity();
+                        RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "取消订单失败...", ToastLength.Short).Show(); });
                     }
+                }
+                else if (docheckResult == "cuinouser")
+                {
+                    RunOnUiThread(() => { ToLoginActivity(); });
                 }
                 else
                 {
-                    ToLoginActivity();
+                    RunOnUiThread(() => { ToLoginActivity(); });
                 }
-            });
+            }
+            else
+            {
+                RunOnUiThread(() => { ToLoginActivity(); });
+            }
         }
 
         //*显示订单货物列表
@@ -210,47 +202,44 @@ namespace AldeRo
         [JavascriptInterface]
         public void cuiShowGoodsList(string returnMsg)
         {
-            RunOnUiThread(() =>
+            string cuiUserName = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserName", "");
+            if (!string.IsNullOrWhiteSpace(cuiUserName) && Regex.IsMatch(cuiUserName.Trim(), "^[1][3,4,5,6,7,8,9][0-9]{9}$"))
             {
-                string cuiUserName = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserName", "");
-                if (!string.IsNullOrWhiteSpace(cuiUserName) && Regex.IsMatch(cuiUserName.Trim(), "^[1][3,4,5,6,7,8,9][0-9]{9}$"))
+                CuiUser user = new CuiUser();
+                string docheckResult = user.CheckUserName(cuiUserName);
+                if (docheckResult == "cuiokuser")
                 {
-                    CuiUser user = new CuiUser();
-                    string docheckResult = user.CheckUserName(cuiUserName);
-                    if (docheckResult == "cuiokuser")
+                    //执行查询货物列表
+                    string orderId = returnMsg.Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
+                    string[] doWithSelectOrderArr = { cwCode, cuiUserName, orderId };
+                    CuiCar cuiCar = new CuiCar();
+                    string selectObj = cuiCar.SelectOrderCarGetGoodsList(doWithSelectOrderArr);
+                    //返回查询货物列表
+                    if (!string.IsNullOrWhiteSpace(selectObj) && selectObj != "cuinothing" && selectObj != "cuivalueerror" && selectObj != "cuierror")
                     {
-                        //执行查询货物列表
-                        string orderId = returnMsg.Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
-                        string[] doWithSelectOrderArr = { cwCode, cuiUserName, orderId };
-                        CuiCar cuiCar = new CuiCar();
-                        string selectObj = cuiCar.SelectOrderCarGetGoodsList(doWithSelectOrderArr);
-                        //返回查询货物列表
-                        if (!string.IsNullOrWhiteSpace(selectObj) && selectObj != "cuinothing" && selectObj != "cuivalueerror" && selectObj != "cuierror")
-                        {
-                            //有查到数据
-                            wvMainCarOrder.EvaluateJavascript("shoGoodsListMsg('" + JsString(orderId + "&" + selectObj) + "')", null);
-                        }
-                        else
-                        {
-                            //没查到数据
-                            selectObj = "暂无信息";
-                            wvMainCarOrder.EvaluateJavascript("shoGoodsListMsg('" + JsString(orderId + "&" + selectObj) + "')", null);
-                        }
-                    }
-                    else if (docheckResult == "cuinouser")
-                    {
-                        ToLoginActivity();
+                        //有查到数据
+                        RunOnUiThread(() => { wvMainCarOrder.EvaluateJavascript("shoGoodsListMsg('" + JsString(orderId + "&" + selectObj) + "')", null); });
                     }
                     else
                     {
-                        ToLoginActivity();
+                        //没查到数据
+                        selectObj = "暂无信息";
+                        RunOnUiThread(() => { wvMainCarOrder.EvaluateJavascript("shoGoodsListMsg('" + JsString(orderId + "&" + selectObj) + "')", null); });
                     }
+                }
+                else if (docheckResult == "cuinouser")
+                {
+                    RunOnUiThread(() => { ToLoginActivity(); });
                 }
                 else
                 {
-                    ToLoginActivity();
+                    RunOnUiThread(() => { ToLoginActivity(); });
                 }
-            });
+            }
+            else
+            {
+                RunOnUiThread(() => { ToLoginActivity(); });
+            }
         }
 
         //处理activity返回时执行任务

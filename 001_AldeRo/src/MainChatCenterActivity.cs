@@ -94,8 +94,7 @@ namespace AldeRo
 
         /// <summary>
         /// Marks the chat as read for the stored user and starts polling. If the stored user name
-        /// fails the check, it still falls through and starts the poll thread after sending to
-        /// login.
+        /// fails the check, it sends to login and starts no poll thread.
         /// </summary>
         private void CuiActivityLoad()
         {
@@ -115,6 +114,7 @@ namespace AldeRo
             else
             {
                 ToLoginActivity();
+                return;
             }
 
             // 开始轮询定时器
@@ -129,11 +129,11 @@ namespace AldeRo
             try
             {
                 // 轮询
-                while (StaticClass.isDoMainChatCenterWhile)
+                while (StaticClass.isDoMainChatCenterWhile && !IsFinishing)
                 {
-                    // This only starts a short thread that posts work to the UI thread, so the 3
-                    // second wait does not include the fetch time. A slow fetch can overlap the
-                    // next one.
+                    // This only starts a short thread that fetches and posts the page update to
+                    // the UI thread, so the 3 second wait does not include the fetch time. A slow
+                    // fetch can overlap the next one.
                     GetChatPush();
 
                     // 3秒轮巡
@@ -146,12 +146,12 @@ namespace AldeRo
         // 获取聊天记录
         private void GetChatPush()
         {
-            // The extra thread does nothing except hand the work to the UI thread, and the loaded
-            // method posts to the UI thread again.
+            // The extra thread fetches the chat; the loaded method posts only the page update to
+            // the UI thread.
             Thread t = new Thread(() =>
             {
                 // 获取数据，并刷新显示
-                this.RunOnUiThread(() => { cuiMainChatCenterLoadHtml(); });
+                cuiMainChatCenterLoadHtml();
             });
             t.Start();
         }
@@ -169,51 +169,48 @@ namespace AldeRo
         [JavascriptInterface]
         public void cuiMainChatCenterLoadHtml()
         {
-            // The chat fetch runs on the UI thread, because WebView calls must run there. The
-            // server call therefore blocks the screen while it waits.
-            this.RunOnUiThread(() =>
+            // The chat fetch runs on the calling thread; only the WebView calls are posted to the
+            // UI thread, where they must run.
+            try
             {
-                try
+                // 获取用户名
+                string cuiUserName = this.GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private).GetString("cuiUserName", "");
+
+                // 检查用户名是否合格
+                if (!string.IsNullOrWhiteSpace(cuiUserName) && Regex.IsMatch(cuiUserName.Trim(), "^[1][3,4,5,6,7,8,9][0-9]{9}$"))
                 {
-                    // 获取用户名
-                    string cuiUserName = this.GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private).GetString("cuiUserName", "");
+                    // 获取微信处理类
+                    CuiChat cuiChat = new CuiChat();
+                    string[] valueStringArray = new string[] { cwCode, cuiUserName, cuiMainChatCenterMsgLikeUser, cuiMainChatCenterMsgFactoryName };
+                    // The strings cuinothing, cuivalueerror and cuierror, or a blank result,
+                    // all count as no data.
+                    string cuiMainChatCenterMsg = cuiChat.ShowChatMsg(valueStringArray);
 
-                    // 检查用户名是否合格
-                    if (!string.IsNullOrWhiteSpace(cuiUserName) && Regex.IsMatch(cuiUserName.Trim(), "^[1][3,4,5,6,7,8,9][0-9]{9}$"))
+                    // 如果数据获取失败，返回错误
+                    if (!string.IsNullOrWhiteSpace(cuiMainChatCenterMsg)
+                        && cuiMainChatCenterMsg != "cuinothing"
+                        && cuiMainChatCenterMsg != "cuivalueerror"
+                        && cuiMainChatCenterMsg != "cuierror")
                     {
-                        // 获取微信处理类
-                        CuiChat cuiChat = new CuiChat();
-                        string[] valueStringArray = new string[] { cwCode, cuiUserName, cuiMainChatCenterMsgLikeUser, cuiMainChatCenterMsgFactoryName };
-                        // The strings cuinothing, cuivalueerror and cuierror, or a blank result,
-                        // all count as no data.
-                        string cuiMainChatCenterMsg = cuiChat.ShowChatMsg(valueStringArray);
-
-                        // 如果数据获取失败，返回错误
-                        if (!string.IsNullOrWhiteSpace(cuiMainChatCenterMsg)
-                            && cuiMainChatCenterMsg != "cuinothing"
-                            && cuiMainChatCenterMsg != "cuivalueerror"
-                            && cuiMainChatCenterMsg != "cuierror")
-                        {
-                            // The page receives one string of four fields joined by "??": user,
-                            // owner, group name and messages. Any "??" inside the messages would
-                            // add extra fields.
-                            wvMainChatCenter.EvaluateJavascript("showMainCenterMsg('" + ToJsString(cuiUserName + "??" + cuiMainChatCenterMsgLikeUser + "??" + cuiMainChatCenterMsgFactoryName + "??" + cuiMainChatCenterMsg) + "')", null);
-                        }
-                        else
-                        {
-                            // On failure the page still gets all four fields, with a placeholder
-                            // text in the message field.
-                            cuiMainChatCenterMsg = "暂无信息";
-                            wvMainChatCenter.EvaluateJavascript("showMainCenterMsg('" + ToJsString(cuiUserName + "??" + cuiMainChatCenterMsgLikeUser + "??" + cuiMainChatCenterMsgFactoryName + "??" + cuiMainChatCenterMsg) + "')", null);
-                        }
+                        // The page receives one string of four fields joined by "??": user,
+                        // owner, group name and messages. Any "??" inside the messages would
+                        // add extra fields.
+                        RunOnUiThread(() => { wvMainChatCenter.EvaluateJavascript("showMainCenterMsg('" + ToJsString(cuiUserName + "??" + cuiMainChatCenterMsgLikeUser + "??" + cuiMainChatCenterMsgFactoryName + "??" + cuiMainChatCenterMsg) + "')", null); });
                     }
                     else
                     {
-                        ToLoginActivity();
+                        // On failure the page still gets all four fields, with a placeholder
+                        // text in the message field.
+                        cuiMainChatCenterMsg = "暂无信息";
+                        RunOnUiThread(() => { wvMainChatCenter.EvaluateJavascript("showMainCenterMsg('" + ToJsString(cuiUserName + "??" + cuiMainChatCenterMsgLikeUser + "??" + cuiMainChatCenterMsgFactoryName + "??" + cuiMainChatCenterMsg) + "')", null); });
                     }
                 }
-                catch { }
-            });
+                else
+                {
+                    RunOnUiThread(() => { ToLoginActivity(); });
+                }
+            }
+            catch { }
         }
 
         // 发表聊天言论
@@ -221,74 +218,71 @@ namespace AldeRo
         [JavascriptInterface]
         public void mainchatMsgSend(string returnMsg)
         {
-            this.RunOnUiThread(() =>
+            // 获取用户名
+            string cuiUserName = this.GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private).GetString("cuiUserName", "");
+
+            // Tabs, carriage returns and "??" are removed first, so that a posted message
+            // cannot break the "??" field split. The text is then HTML-encoded and line breaks
+            // become <br/>, in that order, so the br tags are not encoded.
+            string replaceMessage = WebUtility.HtmlEncode((returnMsg ?? "").Replace("\t", "").Replace("\r", "").Replace("??", "")).Replace("\n", "<br/>");
+
+            // 检查手机号码
+            if (!string.IsNullOrWhiteSpace(cuiUserName) && Regex.IsMatch(cuiUserName.Trim(), "^[1][3,4,5,6,7,8,9][0-9]{9}$"))
             {
-                // 获取用户名
-                string cuiUserName = this.GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private).GetString("cuiUserName", "");
-
-                // Tabs, carriage returns and "??" are removed first, so that a posted message
-                // cannot break the "??" field split. The text is then HTML-encoded and line breaks
-                // become <br/>, in that order, so the br tags are not encoded.
-                string replaceMessage = WebUtility.HtmlEncode((returnMsg ?? "").Replace("\t", "").Replace("\r", "").Replace("??", "")).Replace("\n", "<br/>");
-
-                // 检查手机号码
-                if (!string.IsNullOrWhiteSpace(cuiUserName) && Regex.IsMatch(cuiUserName.Trim(), "^[1][3,4,5,6,7,8,9][0-9]{9}$"))
+                // 检查聊天内容是否合规
+                if (replaceMessage.Length >= 1 && replaceMessage.Length <= 300)
                 {
-                    // 检查聊天内容是否合规
-                    if (replaceMessage.Length >= 1 && replaceMessage.Length <= 300)
+                    // 获取当前登陆人信息
+                    CuiUser cuiUser = new CuiUser();
+                    string CheckUser = cuiUser.CheckUserName(cuiUserName);
+
+                    // 如果当前用户有效
+                    if (CheckUser == "cuiokuser")
                     {
-                        // 获取当前登陆人信息
-                        CuiUser cuiUser = new CuiUser();
-                        string CheckUser = cuiUser.CheckUserName(cuiUserName);
+                        // 获取微信处理类
+                        CuiChat cuiChat = new CuiChat();
+                        string[] ValueStringArray = new string[] { cwCode, cuiUserName, cuiMainChatCenterMsgLikeUser, cuiMainChatCenterMsgFactoryName, replaceMessage };
 
-                        // 如果当前用户有效
-                        if (CheckUser == "cuiokuser")
+                        string IsSend = cuiChat.InsertChatMsg(ValueStringArray);
+
+                        if (IsSend == "cuiok")
                         {
-                            // 获取微信处理类
-                            CuiChat cuiChat = new CuiChat();
-                            string[] ValueStringArray = new string[] { cwCode, cuiUserName, cuiMainChatCenterMsgLikeUser, cuiMainChatCenterMsgFactoryName, replaceMessage };
-
-                            string IsSend = cuiChat.InsertChatMsg(ValueStringArray);
-
-                            if (IsSend == "cuiok")
-                            {
-                                wvMainChatCenter.EvaluateJavascript("showEndSend()", null);
-                                return;
-                            }
-                            else if (IsSend == "cuino")
-                            {
-                                Toast.MakeText(ApplicationContext, "聊天内容发送失败，请重试...", ToastLength.Short).Show();
-                                return;
-                            }
-                            else
-                            {
-                                Toast.MakeText(ApplicationContext, "聊天内容发送出错，请重试...", ToastLength.Short).Show();
-                                return;
-                            }
+                            RunOnUiThread(() => { wvMainChatCenter.EvaluateJavascript("showEndSend()", null); });
+                            return;
                         }
-                        else if (CheckUser == "cuinouser")
+                        else if (IsSend == "cuino")
                         {
-                            ToLoginActivity();
+                            RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "聊天内容发送失败，请重试...", ToastLength.Short).Show(); });
                             return;
                         }
                         else
                         {
-                            ToLoginActivity();
+                            RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "聊天内容发送出错，请重试...", ToastLength.Short).Show(); });
                             return;
                         }
                     }
+                    else if (CheckUser == "cuinouser")
+                    {
+                        RunOnUiThread(() => { ToLoginActivity(); });
+                        return;
+                    }
                     else
                     {
-                        Toast.MakeText(ApplicationContext, "聊天内容字符不符合规范...", ToastLength.Short).Show();
+                        RunOnUiThread(() => { ToLoginActivity(); });
                         return;
                     }
                 }
                 else
                 {
-                    ToLoginActivity();
+                    RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "聊天内容字符不符合规范...", ToastLength.Short).Show(); });
                     return;
                 }
-            });
+            }
+            else
+            {
+                RunOnUiThread(() => { ToLoginActivity(); });
+                return;
+            }
         }
 
         // 获取采购信息
@@ -376,6 +370,8 @@ namespace AldeRo
         // 跳转到"登录"界面
         private void ToLoginActivity()
         {
+            // 停止轮询
+            StaticClass.isDoMainChatCenterWhile = false;
             // 退出系统(清空缓存的用户信息)
             systemSet.ClearUserInfo(this);
             // 返回到"登录"界面

@@ -71,9 +71,9 @@ namespace AldeRo
             // The price-list change check only runs for the "b" user type.
             if (cuiMainFactoryType == "1" && isFirstCome == "0")
             {
-                // The service call runs inside the posted action on the UI thread, so the screen
-                // waits until it returns.
-                RunOnUiThread(() =>
+                // The service call runs on a worker thread; the toast goes through the main
+                // thread's handler.
+                new System.Threading.Thread(() =>
                 {
                     //检测价格表是否有更新
                     var cuiUserName = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserName", "");
@@ -88,13 +88,13 @@ namespace AldeRo
                         {
                             // The toast is delayed by 5000 ms, so it shows up after the page has
                             // had time to appear.
-                            new Android.OS.Handler().PostDelayed(() =>
+                            new Android.OS.Handler(Looper.MainLooper).PostDelayed(() =>
                             {
                                 Toast.MakeText(ApplicationContext, "检测钢厂价格表有变动，请及时完善您维护的钢厂信息", ToastLength.Long).Show();
                             }, 5000);
                         }
                     }
-                });
+                }).Start();
             }
         }
 
@@ -156,12 +156,14 @@ namespace AldeRo
         [JavascriptInterface]
         public void cuiMainFactoryALoadHtmlAndSearch(string areaSelect)
         {
+            // The service is called on the calling thread; only the page update is posted to the
+            // UI thread.
+            string cuiUserName = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserName", "");
+            var jsonBll = new WeiUserAgent.CuiUserAgent();
+            string[] paraArr = { cuiUserName, areaSelect };
+            string agentKindShow = jsonBll.GetSupplierFactory(paraArr);
             RunOnUiThread(() =>
             {
-                string cuiUserName = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserName", "");
-                var jsonBll = new WeiUserAgent.CuiUserAgent();
-                string[] paraArr = { cuiUserName, areaSelect };
-                string agentKindShow = jsonBll.GetSupplierFactory(paraArr);
                 if (!string.IsNullOrWhiteSpace(agentKindShow))
                 {
                     if (agentKindShow != "cuinothing" && agentKindShow != "cuivalueerror" && agentKindShow != "cuierror")
@@ -190,11 +192,11 @@ namespace AldeRo
         [JavascriptInterface]
         public void cuiGetSupplierAgent(string guid, string factoryName)
         {
+            var jsonBll = new WeiUserAgent.CuiUserAgent();
+            string[] paraArr = { factoryName };
+            string agentKindShow = jsonBll.GetSupplierAgent(paraArr);
             RunOnUiThread(() =>
             {
-                var jsonBll = new WeiUserAgent.CuiUserAgent();
-                string[] paraArr = { factoryName };
-                string agentKindShow = jsonBll.GetSupplierAgent(paraArr);
                 if (!string.IsNullOrWhiteSpace(agentKindShow))
                 {
                     if (agentKindShow != "cuinothing" && agentKindShow != "cuivalueerror" && agentKindShow != "cuierror")

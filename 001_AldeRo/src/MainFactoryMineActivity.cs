@@ -11,6 +11,7 @@ using AndroidX.AppCompat.Widget;
 using AldeRo.CuiClass;
 using AldeRo.WeiUserAgent;
 using System;
+using System.Threading;
 using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
 
 namespace AldeRo
@@ -65,7 +66,8 @@ namespace AldeRo
         {
             if (cuiMainFactoryType == "1" && isFirstCome == "0")
             {
-                RunOnUiThread(() =>
+                //在后台线程检查, 提示经主线程的 Handler 显示
+                new Thread(() =>
                 {
                     //获取缓存中的手机号
                     string cuiPhoneNum = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserName", "");
@@ -75,13 +77,13 @@ namespace AldeRo
                     string cuiAgentUserName = cuiUserAgent.CheckMyFactoryIsUpdate(cuiPhoneNumUp);
                     if (!string.IsNullOrWhiteSpace(cuiAgentUserName) && cuiAgentUserName != "cuinothing" && cuiAgentUserName != "cuivalueerror" && cuiAgentUserName != "cuierror")
                     {
-                        new Handler().PostDelayed(() =>
+                        new Handler(Looper.MainLooper).PostDelayed(() =>
                         {
                             //默认提示
                             Toast.MakeText(Application.Context, "检测钢厂价格表有变动，请及时完善您维护的钢厂信息", ToastLength.Long).Show();
                         }, 5000);
                     }
-                });
+                }).Start();
             }
         }
         [Java.Interop.Export()]
@@ -101,20 +103,20 @@ namespace AldeRo
         [JavascriptInterface]
         public void cuiMainFactoryMineLoadHtml()
         {
+            //获取缓存中的手机号
+            string cuiPhoneNum = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserName", "");
+            //创建用户对象并获取代理钢厂 (在调用线程上, 界面操作交给主线程)
+            CuiUserAgent cuiUserAgent = new CuiUserAgent();
+            string[] cuiPhoneNumArry = { cuiPhoneNum };
+            string cuiAgentFactoryValue = cuiUserAgent.GetAgentFactory(cuiPhoneNumArry);
+            string cuiFactoryValueIsUp = cuiUserAgent.CheckMyFactoryIsUpdate(cuiPhoneNumArry);
             RunOnUiThread(() =>
             {
-                //获取缓存中的手机号
-                string cuiPhoneNum = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserName", "");
-                //创建用户对象并获取代理钢厂
-                CuiUserAgent cuiUserAgent = new CuiUserAgent();
-                string[] cuiPhoneNumArry = { cuiPhoneNum };
-                string cuiAgentFactoryValue = cuiUserAgent.GetAgentFactory(cuiPhoneNumArry);
-                string cuiFactoryValueIsUp = cuiUserAgent.CheckMyFactoryIsUpdate(cuiPhoneNumArry);
                 if (!string.IsNullOrWhiteSpace(cuiAgentFactoryValue) && cuiAgentFactoryValue != "cuinothing" && cuiAgentFactoryValue != "cuivalueerror" && cuiAgentFactoryValue != "cuierror")
                 {
                     if(!string.IsNullOrWhiteSpace(cuiFactoryValueIsUp) && cuiFactoryValueIsUp != "cuinothing" && cuiFactoryValueIsUp != "cuivalueerror" && cuiFactoryValueIsUp != "cuierror")
                     {
-                        wvMainFactoryMine.EvaluateJavascript("showMainFactoryMineMsg('" + cuiAgentFactoryValue + "#" + cuiFactoryValueIsUp + "')", null);
+                        wvMainFactoryMine.EvaluateJavascript("showMainFactoryMineMsg('" + ToJsString(cuiAgentFactoryValue + "#" + cuiFactoryValueIsUp) + "')", null);
 
                         if (isFirstCome == "0")
                         {
@@ -136,7 +138,7 @@ namespace AldeRo
                     else
                     {
                         cuiFactoryValueIsUp = "暂无更新的钢厂";
-                        wvMainFactoryMine.EvaluateJavascript("showMainFactoryMineMsg('" + cuiAgentFactoryValue + "#" + cuiFactoryValueIsUp + "')", null);
+                        wvMainFactoryMine.EvaluateJavascript("showMainFactoryMineMsg('" + ToJsString(cuiAgentFactoryValue + "#" + cuiFactoryValueIsUp) + "')", null);
                     }
                     
                 }
@@ -144,7 +146,7 @@ namespace AldeRo
                 {
                     cuiAgentFactoryValue = "暂无维护钢厂";
                     cuiFactoryValueIsUp = "暂无更新的钢厂";
-                    wvMainFactoryMine.EvaluateJavascript("showMainFactoryMineMsg('" + cuiAgentFactoryValue + "#" + cuiFactoryValueIsUp + "')", null);
+                    wvMainFactoryMine.EvaluateJavascript("showMainFactoryMineMsg('" + ToJsString(cuiAgentFactoryValue + "#" + cuiFactoryValueIsUp) + "')", null);
                 }
             });
                
@@ -153,52 +155,48 @@ namespace AldeRo
         [JavascriptInterface]
         public void cuiDelAgentFactory(string guid, string factoryName, string isSuper)
         {
-            RunOnUiThread(() =>
+            //只有不是认证钢厂才能删除
+            if (isSuper == "0")
             {
-                //只有不是认证钢厂才能删除
-                if (isSuper == "0")
+                //获取缓存中的手机号
+                string cuiPhoneNum = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserName", "");
+                //创建用户对象并删除代理钢厂 (在调用线程上, 提示交给主线程)
+                CuiUserAgent cuiUserAgent = new CuiUserAgent();
+                string[] cuiAgentFactoryMsg = { cuiPhoneNum, guid, factoryName };
+                string cuiAgentFactoryValue = cuiUserAgent.DelAgentFactory(cuiAgentFactoryMsg);
+                if (cuiAgentFactoryValue == "cuiok")
                 {
-                    //获取缓存中的手机号
-                    string cuiPhoneNum = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserName", "");
-                    //创建用户对象并删除代理钢厂
-                    CuiUserAgent cuiUserAgent = new CuiUserAgent();
-                    string[] cuiAgentFactoryMsg = { cuiPhoneNum, guid, factoryName };
-                    string cuiAgentFactoryValue = cuiUserAgent.DelAgentFactory(cuiAgentFactoryMsg);
-                    if (cuiAgentFactoryValue == "cuiok")
-                    {
-                        Toast.MakeText(Application.Context, "删除成功", ToastLength.Short).Show();
-                    }
-                    else
-                    {
-                        Toast.MakeText(Application.Context, "删除失败", ToastLength.Short).Show();
-                    }
+                    RunOnUiThread(() => { Toast.MakeText(Application.Context, "删除成功", ToastLength.Short).Show(); });
                 }
                 else
                 {
-                    Toast.MakeText(Application.Context, "认证钢厂如需删除或更换请联系客服", ToastLength.Short).Show();
+                    RunOnUiThread(() => { Toast.MakeText(Application.Context, "删除失败", ToastLength.Short).Show(); });
                 }
-                    
-            });
+            }
+            else
+            {
+                RunOnUiThread(() => { Toast.MakeText(Application.Context, "认证钢厂如需删除或更换请联系客服", ToastLength.Short).Show(); });
+            }
         }
         [Java.Interop.Export()]
         [JavascriptInterface]
         public void cuiSearchFactory(string searchFactoryMsg)
         {
+            //创建用户对象并获取搜索回来的钢厂 (在调用线程上, 界面操作交给主线程)
+            CuiUserAgent cuiUserAgent = new CuiUserAgent();
+            string[] cuiAgentFactoryMsg = { searchFactoryMsg };
+            string cuiAgentFactoryValue = cuiUserAgent.SearchFactory(cuiAgentFactoryMsg);
             RunOnUiThread(() =>
             {
-                //创建用户对象并获取搜索回来的钢厂
-                CuiUserAgent cuiUserAgent = new CuiUserAgent();
-                string[] cuiAgentFactoryMsg = { searchFactoryMsg };
-                string cuiAgentFactoryValue = cuiUserAgent.SearchFactory(cuiAgentFactoryMsg);
                 //下面对应webjs的代码进行ui处理
                 if (!string.IsNullOrWhiteSpace(cuiAgentFactoryValue) && cuiAgentFactoryValue != "cuinothing" && cuiAgentFactoryValue != "cuivalueerror" && cuiAgentFactoryValue != "cuierror")
                 {
-                    wvMainFactoryMine.EvaluateJavascript("showSearchFactoryMsg('" + cuiAgentFactoryValue + "')", null);
+                    wvMainFactoryMine.EvaluateJavascript("showSearchFactoryMsg('" + ToJsString(cuiAgentFactoryValue) + "')", null);
                 }
                 else
                 {
                     cuiAgentFactoryValue = "无搜索结果";
-                    wvMainFactoryMine.EvaluateJavascript("showSearchFactoryMsg('" + cuiAgentFactoryValue + "')", null);
+                    wvMainFactoryMine.EvaluateJavascript("showSearchFactoryMsg('" + ToJsString(cuiAgentFactoryValue) + "')", null);
                 }
             });
         }
@@ -253,6 +251,11 @@ namespace AldeRo
                 getResult.PutExtra("cuiMainFactoryValue", returnMsg);
                 SetResult(Result.Ok, getResult);
             });
+        }
+        //转换为单引号 JS 字符串的内容
+        private static string ToJsString(string value)
+        {
+            return (value ?? "").Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n");
         }
         //实现返回上一级
         public void OnClick(View v)

@@ -159,9 +159,9 @@ namespace AldeRo
                 }
                 if (needToSetting)
                 {
-                    bool flagRead = ActivityCompat.ShouldShowRequestPermissionRationale(this, Manifest.Permission.ReadExternalStorage);
-                    bool flagWrite = ActivityCompat.ShouldShowRequestPermissionRationale(this, Manifest.Permission.WriteExternalStorage);
-                    bool flagPhoto = ActivityCompat.ShouldShowRequestPermissionRationale(this, Manifest.Permission.Camera);
+                    bool flagRead = ActivityCompat.ShouldShowRequestPermissionRationale(this, Manifest.Permission.ReadExternalStorage) || ContextCompat.CheckSelfPermission(this, Manifest.Permission.ReadExternalStorage) == Android.Content.PM.Permission.Granted;
+                    bool flagWrite = ActivityCompat.ShouldShowRequestPermissionRationale(this, Manifest.Permission.WriteExternalStorage) || ContextCompat.CheckSelfPermission(this, Manifest.Permission.WriteExternalStorage) == Android.Content.PM.Permission.Granted;
+                    bool flagPhoto = ActivityCompat.ShouldShowRequestPermissionRationale(this, Manifest.Permission.Camera) || ContextCompat.CheckSelfPermission(this, Manifest.Permission.Camera) == Android.Content.PM.Permission.Granted;
                     // After a denial, ShouldShowRequestPermissionRationale returns false when the
                     // system will not show the dialog again. In that case the user is sent to the
                     // app's details screen in system settings, and this activity closes.

@@ -90,9 +90,9 @@ namespace AldeRo
                 string cuiNumType = returnMsg.Split('&')[0].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
                 string cuiCashNumMsg = returnMsg.Split('&')[1].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
                 // The form amount is in yuan and the balance in coins at 100 coins per yuan: 5
-                // yuan becomes 500 coins. Amounts above about 21.47 million yuan overflow Int32
-                // and silently wrap, with no exception.
-                string cuiCashNumValue = Convert.ToString(Convert.ToInt32(cuiCashNumMsg) * 100);
+                // yuan becomes 500 coins. An amount that is not a whole number, or whose coins
+                // would not fit an Int32, counts as 0 and is refused below.
+                string cuiCashNumValue = int.TryParse(cuiCashNumMsg, out int cuiCashNum) && cuiCashNum <= int.MaxValue / 100 ? Convert.ToString(cuiCashNum * 100) : "0";
                 // The request is allowed only when 0 < requested coins <= balance. The balance
                 // used is the one passed in at launch, not re-queried from the server.
                 if (Convert.ToInt32(cuiMainMineAccountCashMsg) >= Convert.ToInt32(cuiCashNumValue) && Convert.ToInt32(cuiMainMineAccountCashMsg) > 0 && Convert.ToInt32(cuiCashNumValue) > 0)

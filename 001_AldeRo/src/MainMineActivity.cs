@@ -155,10 +155,10 @@ namespace AldeRo
                 string cuiUserNickName = cuiPreferences.GetString("cuiUserNickName", "");
                 string cuiUserAvatar = cuiPreferences.GetString("cuiUserAvatar", "");
                 string cuiSalemanInfo = cuiPreferences.GetString("cuiSalemanInfo", "");
-                // cuiSalemanInfo must hold "<name>,<phone>". An empty or comma-less value throws
-                // here before the login check runs. These stored values are the fallback when the
-                // server returns no contact.
-                string returnSaleman = cuiSalemanInfo.Split(',')[1];
+                // cuiSalemanInfo holds "<name>,<phone>"; an empty or comma-less value (after a
+                // logout) gives an empty phone, and the login check below decides. These stored
+                // values are the fallback when the server returns no contact.
+                string returnSaleman = cuiSalemanInfo.Contains(',') ? cuiSalemanInfo.Split(',')[1] : "";
                 string returnSalemanName = cuiSalemanInfo.Split(',')[0];
                 if (!string.IsNullOrWhiteSpace(cuiUserName) && Regex.IsMatch(cuiUserName.Trim(), @"^[1][3,4,5,6,7,8,9][0-9]{9}$"))
                 {

@@ -353,9 +353,9 @@ namespace AldeRo
                     //android.permission.WRITE_EXTERNAL_STORAGE
                     //android.permission.CAMERA
 
-                    bool Is_readext = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.ReadExternalStorage);
-                    bool Is_readext1 = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.WriteExternalStorage);
-                    bool Is_readext2 = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.Camera);
+                    bool Is_readext = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.ReadExternalStorage) || ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.ReadExternalStorage) == Android.Content.PM.Permission.Granted;
+                    bool Is_readext1 = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.WriteExternalStorage) || ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.WriteExternalStorage) == Android.Content.PM.Permission.Granted;
+                    bool Is_readext2 = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.Camera) || ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.Camera) == Android.Content.PM.Permission.Granted;
 
                     if ((!Is_readext) && (!Is_readext1))
                     {

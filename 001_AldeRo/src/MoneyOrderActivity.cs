@@ -52,7 +52,7 @@ namespace AldeRo
         private void CuiActivityLoad()
         {
             // The flag is static and shared. Opening this screen sets it, and DoFinish clears it
-            // to end the polling loop.
+            // to end the polling loop; a loop also ends once its own screen is finishing.
             StaticClass.isDoMoneyOrderWhile = true;
             new Thread(new ThreadStart(ChatCenterPushTimer)).Start();
         }
@@ -61,10 +61,9 @@ namespace AldeRo
         {
             try
             {
-                // The list reloads about every 3000 ms. Each tick starts a thread that only posts
-                // the reload to the UI thread, so the service calls themselves run on the UI
-                // thread.
-                while (StaticClass.isDoMoneyOrderWhile)
+                // The list reloads about every 3000 ms. Each tick starts a thread that runs the
+                // service calls and posts only the page update to the UI thread.
+                while (StaticClass.isDoMoneyOrderWhile && !IsFinishing)
                 {
                     GetChatPush();
                     Thread.Sleep(3000);//线程停止x毫秒
@@ -77,10 +76,7 @@ namespace AldeRo
         {
             new Thread(new ThreadStart(() =>
             {
-                RunOnUiThread(() =>
-                {
-                    cuiMoneyOrderLoadHtml();
-                });
+                cuiMoneyOrderLoadHtml();
             })).Start();
         }
 
@@ -88,46 +84,43 @@ namespace AldeRo
         [JavascriptInterface]
         public void cuiMoneyOrderLoadHtml()//加载dom完成
         {
-            RunOnUiThread(() =>
+            string phoneNum = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserName", "");
+            if (!string.IsNullOrWhiteSpace(phoneNum) && Regex.IsMatch(phoneNum.Trim(), "^[1][3,4,5,6,7,8,9][0-9]{9}$"))
             {
-                string phoneNum = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserName", "");
-                if (!string.IsNullOrWhiteSpace(phoneNum) && Regex.IsMatch(phoneNum.Trim(), "^[1][3,4,5,6,7,8,9][0-9]{9}$"))
+                CuiUser cuiUser = new();
+                // Any answer other than cuiokuser, including a failed check, clears the stored
+                // login and opens the login screen.
+                string checkUser = cuiUser.CheckUserName(phoneNum);
+                if (checkUser == "cuiokuser")
                 {
-                    CuiUser cuiUser = new();
-                    // Any answer other than cuiokuser, including a failed check, clears the stored
-                    // login and opens the login screen.
-                    string checkUser = cuiUser.CheckUserName(phoneNum);
-                    if (checkUser == "cuiokuser")
+                    string[] cuiArrB = { cwCode, phoneNum};
+                    CuiMoney cuiMoney = new();
+                    string returnMsg = cuiMoney.SelectMoneyOrder(cuiArrB);
+                    if (!string.IsNullOrWhiteSpace(returnMsg) && returnMsg != "cuinothing" && returnMsg != "cuivalueerror" && returnMsg != "cuierror")
                     {
-                        string[] cuiArrB = { cwCode, phoneNum};
-                        CuiMoney cuiMoney = new();
-                        string returnMsg = cuiMoney.SelectMoneyOrder(cuiArrB);
-                        if (!string.IsNullOrWhiteSpace(returnMsg) && returnMsg != "cuinothing" && returnMsg != "cuivalueerror" && returnMsg != "cuierror")
-                        {
-                            // The phone number goes ahead of "##", so the script can tell which
-                            // side of each order is the current user.
-                            wvMoneyOrder.EvaluateJavascript("showMoneyOrderMsg(" + ToJsString(phoneNum + "##" + returnMsg) + ")", null);//载入数据
-                        }
-                        else
-                        {
-                            returnMsg = "暂无订单";
-                            wvMoneyOrder.EvaluateJavascript("showMoneyOrderMsg(" + ToJsString(phoneNum + "##" + returnMsg) + ")", null);//数据错误或没有数据
-                        }
-                    }
-                    else if (checkUser == "cuinouser")
-                    {
-                        ToLoginActivity();
+                        // The phone number goes ahead of "##", so the script can tell which
+                        // side of each order is the current user.
+                        RunOnUiThread(() => { wvMoneyOrder.EvaluateJavascript("showMoneyOrderMsg(" + ToJsString(phoneNum + "##" + returnMsg) + ")", null); });//载入数据
                     }
                     else
                     {
-                        ToLoginActivity();
+                        returnMsg = "暂无订单";
+                        RunOnUiThread(() => { wvMoneyOrder.EvaluateJavascript("showMoneyOrderMsg(" + ToJsString(phoneNum + "##" + returnMsg) + ")", null); });//数据错误或没有数据
                     }
+                }
+                else if (checkUser == "cuinouser")
+                {
+                    RunOnUiThread(() => { ToLoginActivity(); });
                 }
                 else
                 {
-                    ToLoginActivity();
+                    RunOnUiThread(() => { ToLoginActivity(); });
                 }
-            });
+            }
+            else
+            {
+                RunOnUiThread(() => { ToLoginActivity(); });
+            }
         }
 
         [Export]
@@ -203,8 +196,8 @@ namespace AldeRo
                 RunOnUiThread(() =>
                 {
                     Toast.MakeText(ApplicationContext, "已为您更新到最新状态", ToastLength.Short).Show();
-                    cuiMoneyOrderLoadHtml();
                 });
+                cuiMoneyOrderLoadHtml();
             })).Start();
         }
 

@@ -170,9 +170,9 @@ namespace AldeRo
                 {
                     // ShouldShowRequestPermissionRationale returns false once the user has chosen
                     // not to be asked again. In that case only the settings page can grant access.
-                    var ReadData = ActivityCompat.ShouldShowRequestPermissionRationale(this, "android.permission.READ_EXTERNAL_STORAGE");
-                    var WriteData = ActivityCompat.ShouldShowRequestPermissionRationale(this, "android.permission.WRITE_EXTERNAL_STORAGE");
-                    var QueryCamera = ActivityCompat.ShouldShowRequestPermissionRationale(this, "android.permission.CAMERA");
+                    var ReadData = ActivityCompat.ShouldShowRequestPermissionRationale(this, "android.permission.READ_EXTERNAL_STORAGE") || ContextCompat.CheckSelfPermission(this, "android.permission.READ_EXTERNAL_STORAGE") == Android.Content.PM.Permission.Granted;
+                    var WriteData = ActivityCompat.ShouldShowRequestPermissionRationale(this, "android.permission.WRITE_EXTERNAL_STORAGE") || ContextCompat.CheckSelfPermission(this, "android.permission.WRITE_EXTERNAL_STORAGE") == Android.Content.PM.Permission.Granted;
+                    var QueryCamera = ActivityCompat.ShouldShowRequestPermissionRationale(this, "android.permission.CAMERA") || ContextCompat.CheckSelfPermission(this, "android.permission.CAMERA") == Android.Content.PM.Permission.Granted;
                     // Storage is checked before camera, so when both are blocked the user sees the
                     // storage message only.
                     if (!ReadData && !WriteData)
@@ -308,10 +308,10 @@ namespace AldeRo
                 {
                     if (!string.IsNullOrWhiteSpace(cuiInputTrucker) && !string.IsNullOrWhiteSpace(cuiInputBankMan) && !string.IsNullOrWhiteSpace(cuiInputBank) && !string.IsNullOrWhiteSpace(cuiInputBankNum) && !string.IsNullOrWhiteSpace(cuiInputTruckerContact))
                     {
-                        // Length windows as coded: trucker 2–20, bank man 14–20, bank 2–20, bank
-                        // number 5–10, and the contact must match the same 11-digit pattern.
+                        // Length windows as coded: trucker 2–20, bank man 5–10, bank 2–20, bank
+                        // number 14–20, and the contact must match the same 11-digit pattern.
                         // Location and start place are not checked.
-                        if (cuiInputTrucker.Length >= 2 && cuiInputTrucker.Length <= 20 && cuiInputBankMan.Length >= 14 && cuiInputBankMan.Length <= 20 && cuiInputBank.Length >= 2 && cuiInputBank.Length <= 20 && cuiInputBankNum.Length >= 5 && cuiInputBankNum.Length <= 10 && Regex.IsMatch(cuiInputTruckerContact.Trim(), "^[1][3,4,5,6,7,8,9][0-9]{9}$"))
+                        if (cuiInputTrucker.Length >= 2 && cuiInputTrucker.Length <= 20 && cuiInputBankMan.Length >= 5 && cuiInputBankMan.Length <= 10 && cuiInputBank.Length >= 2 && cuiInputBank.Length <= 20 && cuiInputBankNum.Length >= 14 && cuiInputBankNum.Length <= 20 && Regex.IsMatch(cuiInputTruckerContact.Trim(), "^[1][3,4,5,6,7,8,9][0-9]{9}$"))
                         {
                             CuiUser cuiMyShowUserData = new CuiUser();
                             // The account is re-checked on the server before inserting. Any reply

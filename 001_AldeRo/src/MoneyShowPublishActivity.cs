@@ -134,9 +134,9 @@ namespace AldeRo
                 }
                 if (result == true)
                 {
-                    bool storageShow = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.ReadExternalStorage);
-                    bool storageShow2 = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.WriteExternalStorage);
-                    bool camerashow = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.Camera);
+                    bool storageShow = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.ReadExternalStorage) || ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.ReadExternalStorage) == Android.Content.PM.Permission.Granted;
+                    bool storageShow2 = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.WriteExternalStorage) || ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.WriteExternalStorage) == Android.Content.PM.Permission.Granted;
+                    bool camerashow = ActivityCompat.ShouldShowRequestPermissionRationale(this, Android.Manifest.Permission.Camera) || ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.Camera) == Android.Content.PM.Permission.Granted;
                     // ShouldShowRequestPermissionRationale is false after a permanent denial, and
                     // also before the first ask. In that case the app details settings page opens
                     // and this screen closes.

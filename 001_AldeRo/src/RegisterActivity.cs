@@ -115,58 +115,40 @@ namespace AldeRo
         [Export]
         public void cuiToRegister(string returnMsg)
         {
-            RunOnUiThread(() =>
+            var mobile = returnMsg.Split(',')[0].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
+            var passwd = returnMsg.Split(',')[1].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
+            var cuiQQ = returnMsg.Split(',')[2].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
+            var cuiWechat = "";
+            var photoFlag = returnMsg.Split(',')[3].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
+            ISharedPreferences pre = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private);
+            var SmSMsg = pre.GetString("cuiTempSMS", "");
+            if (!string.IsNullOrWhiteSpace(mobile) && Regex.IsMatch(mobile.Trim(), @"^[1][3,4,5,6,7,8,9][0-9]{9}$"))
             {
-                var mobile = returnMsg.Split(',')[0].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
-                var passwd = returnMsg.Split(',')[1].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
-                var cuiQQ = returnMsg.Split(',')[2].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
-                var cuiWechat = "";
-                var photoFlag = returnMsg.Split(',')[3].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
-                ISharedPreferences pre = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private);
-                var SmSMsg = pre.GetString("cuiTempSMS", "");
-                if (!string.IsNullOrWhiteSpace(mobile) && Regex.IsMatch(mobile.Trim(), @"^[1][3,4,5,6,7,8,9][0-9]{9}$"))
+                if (passwd.Length >= 6 && passwd.Length <= 18)
                 {
-                    if (passwd.Length >= 6 && passwd.Length <= 18)
+                    CuiUser cuiUser = new CuiUser();
+                    var cuiT = cuiUser.CheckUserName(mobile);
+                    if (cuiT == "cuinouser")
                     {
-                        CuiUser cuiUser = new CuiUser();
-                        var cuiT = cuiUser.CheckUserName(mobile);
-                        if (cuiT == "cuinouser")
+                        //判断短信验证码
+                        if (!string.IsNullOrWhiteSpace(SmSMsg) && cuiQQ == SmSMsg)
                         {
-                            //判断短信验证码
-                            if (!string.IsNullOrWhiteSpace(SmSMsg) && cuiQQ == SmSMsg)
+                            var cityT = "";
+                            var ispT = "";
+
+                            if (photoFlag == "0")
                             {
-                                var cityT = "";
-                                var ispT = "";
-
-                                if (photoFlag == "0")
+                                //获取
+                                try
                                 {
-                                    //获取
-                                    try
+                                    var str = UsedWebAPI.PhoneInfoApi(mobile);
+                                    if (str != "error")
                                     {
-                                        var str = UsedWebAPI.PhoneInfoApi(mobile);
-                                        if (str != "error")
+                                        var status = str.Split(',')[0];
+                                        if (status == "0")
                                         {
-                                            var status = str.Split(',')[0];
-                                            if (status == "0")
-                                            {
-                                                cityT = str.Split(',')[1];
-                                                ispT = str.Split(',')[2];
-                                            }
-                                            else
-                                            {
-                                                var cuiApi = UsedWebAPI.PhoneTBInfo(mobile);
-                                                if (cuiApi != "error1" && cuiApi != "error2")
-                                                {
-                                                    cityT = cuiApi;
-                                                    ispT = "";
-                                                }
-                                                else
-                                                {
-                                                    cityT = status;
-                                                    ispT = "";
-                                                }
-
-                                            }
+                                            cityT = str.Split(',')[1];
+                                            ispT = str.Split(',')[2];
                                         }
                                         else
                                         {
@@ -181,68 +163,68 @@ namespace AldeRo
                                                 cityT = "";
                                                 ispT = "";
                                             }
+
                                         }
                                     }
-                                    catch
+                                    else
                                     {
-                                        cityT = "";
-                                        ispT = "";
+                                        var cuiApi = UsedWebAPI.PhoneTBInfo(mobile);
+                                        if (cuiApi != "error1" && cuiApi != "error2")
+                                        {
+                                            cityT = cuiApi;
+                                            ispT = "";
+                                        }
+                                        else
+                                        {
+                                            cityT = "";
+                                            ispT = "";
+                                        }
                                     }
                                 }
-                                else
+                                catch
                                 {
                                     cityT = "";
                                     ispT = "";
                                 }
-                                //获取的数据
-                                var userPhone = new[] { mobile, passwd, cuiWechat, photoFlag, cityT, ispT };
-                                if (cuiUser.Register(userPhone) == "cuiok")
-                                {
-                                    Toast.MakeText(ApplicationContext, "账号注册成功，请登录使用...", ToastLength.Short).Show();
-                                    DoFinish();
-                                }
-                                else
-                                {
-                                    Toast.MakeText(ApplicationContext, "账号注册失败，请重试...", ToastLength.Short).Show();
-                                }
                             }
                             else
                             {
-                                if (cuiQQ == smsCode)
+                                cityT = "";
+                                ispT = "";
+                            }
+                            //获取的数据
+                            var userPhone = new[] { mobile, passwd, cuiWechat, photoFlag, cityT, ispT };
+                            if (cuiUser.Register(userPhone) == "cuiok")
+                            {
+                                RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "账号注册成功，请登录使用...", ToastLength.Short).Show(); });
+                                RunOnUiThread(() => { DoFinish(); });
+                            }
+                            else
+                            {
+                                RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "账号注册失败，请重试...", ToastLength.Short).Show(); });
+                            }
+                        }
+                        else
+                        {
+                            if (cuiQQ == smsCode)
+                            {
+                                if (mobile == smsPhone)
                                 {
-                                    if (mobile == smsPhone)
+                                    var cityT = "";
+                                    var ispT = "";
+                                    if (photoFlag == "0")
                                     {
-                                        var cityT = "";
-                                        var ispT = "";
-                                        if (photoFlag == "0")
+                                        //获取
+                                        try
                                         {
-                                            //获取
-                                            try
+                                            var str = UsedWebAPI.PhoneInfoApi(mobile);
+                                            if (str != "error")
                                             {
-                                                var str = UsedWebAPI.PhoneInfoApi(mobile);
-                                                if (str != "error")
+                                                var status = str.Split(',')[0];
+                                                if (status == "0")
                                                 {
-                                                    var status = str.Split(',')[0];
-                                                    if (status == "0")
-                                                    {
-                                                        cityT = str.Split(',')[1];
-                                                        ispT = str.Split(',')[2];
-                                                    }
-                                                    else
-                                                    {
-                                                        var cuiApi = UsedWebAPI.PhoneTBInfo(mobile);
-                                                        if (cuiApi != "error1" && cuiApi != "error2")
-                                                        {
-                                                            cityT = cuiApi;
-                                                            ispT = "";
-                                                        }
-                                                        else
-                                                        {
-                                                            cityT = status;
-                                                            ispT = "";
-                                                        }
-
-                                                    }
+                                                    cityT = str.Split(',')[1];
+                                                    ispT = str.Split(',')[2];
                                                 }
                                                 else
                                                 {
@@ -257,61 +239,76 @@ namespace AldeRo
                                                         cityT = "";
                                                         ispT = "";
                                                     }
+
                                                 }
                                             }
-                                            catch
+                                            else
                                             {
-                                                cityT = "";
-                                                ispT = "";
+                                                var cuiApi = UsedWebAPI.PhoneTBInfo(mobile);
+                                                if (cuiApi != "error1" && cuiApi != "error2")
+                                                {
+                                                    cityT = cuiApi;
+                                                    ispT = "";
+                                                }
+                                                else
+                                                {
+                                                    cityT = "";
+                                                    ispT = "";
+                                                }
                                             }
                                         }
-                                        else
+                                        catch
                                         {
                                             cityT = "";
                                             ispT = "";
                                         }
-                                        //获取的数据
-                                        var userPhone = new[] { mobile, passwd, cuiWechat, photoFlag, cityT, ispT };
-                                        if (cuiUser.Register(userPhone) == "cuiok")
-                                        {
-                                            Toast.MakeText(ApplicationContext, "账号注册成功，请登录使用...", ToastLength.Short).Show();
-                                            DoFinish();
-                                        }
-                                        else
-                                        {
-                                            Toast.MakeText(ApplicationContext, "账号注册失败，请重试...", ToastLength.Short).Show();
-                                        }
                                     }
                                     else
                                     {
-                                        Toast.MakeText(ApplicationContext, "请用您获取短信验证码的手机号来注册...", ToastLength.Short).Show();
+                                        cityT = "";
+                                        ispT = "";
+                                    }
+                                    //获取的数据
+                                    var userPhone = new[] { mobile, passwd, cuiWechat, photoFlag, cityT, ispT };
+                                    if (cuiUser.Register(userPhone) == "cuiok")
+                                    {
+                                        RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "账号注册成功，请登录使用...", ToastLength.Short).Show(); });
+                                        RunOnUiThread(() => { DoFinish(); });
+                                    }
+                                    else
+                                    {
+                                        RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "账号注册失败，请重试...", ToastLength.Short).Show(); });
                                     }
                                 }
                                 else
                                 {
-                                    Toast.MakeText(ApplicationContext, "您输入的手机短信验证码错误...", ToastLength.Short).Show();
+                                    RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "请用您获取短信验证码的手机号来注册...", ToastLength.Short).Show(); });
                                 }
                             }
+                            else
+                            {
+                                RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "您输入的手机短信验证码错误...", ToastLength.Short).Show(); });
+                            }
                         }
-                        else if (cuiT == "cuiokuser")
-                        {
-                            Toast.MakeText(ApplicationContext, "该账号已注册...", ToastLength.Short).Show();
-                        }
-                        else
-                        {
-                            Toast.MakeText(ApplicationContext, "您输入账号有问题，请输入正确的账号...", ToastLength.Short).Show();
-                        }
+                    }
+                    else if (cuiT == "cuiokuser")
+                    {
+                        RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "该账号已注册...", ToastLength.Short).Show(); });
                     }
                     else
                     {
-                        Toast.MakeText(ApplicationContext, "输入的密码不合格，请重新确认...", ToastLength.Short).Show();
+                        RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "您输入账号有问题，请输入正确的账号...", ToastLength.Short).Show(); });
                     }
                 }
                 else
                 {
-                    Toast.MakeText(ApplicationContext, "请输入正确的手机号码...", ToastLength.Short).Show();
+                    RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "输入的密码不合格，请重新确认...", ToastLength.Short).Show(); });
                 }
-            });
+            }
+            else
+            {
+                RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "请输入正确的手机号码...", ToastLength.Short).Show(); });
+            }
         }
         /// <summary>
         /// 按钮功能
@@ -365,76 +362,73 @@ namespace AldeRo
         [Export]
         public void cuiSendSMS(string phonenum)
         {
-            RunOnUiThread(() =>
+            ISharedPreferences pre = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private);
+            var SmSMsg = pre.GetString("cuiTempSMS", "");
+            //验证码随机生成
+            smsCode = Convert.ToString(RandomNumberGenerator.GetInt32(1000, 9999));
+            //防止重复更改
+            if (smsCode == SmSMsg)
             {
-                ISharedPreferences pre = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private);
-                var SmSMsg = pre.GetString("cuiTempSMS", "");
-                //验证码随机生成
                 smsCode = Convert.ToString(RandomNumberGenerator.GetInt32(1000, 9999));
-                //防止重复更改
-                if (smsCode == SmSMsg)
+            }
+            //获取电话
+            smsPhone = phonenum;
+            //手机号判断
+            if (!string.IsNullOrWhiteSpace(smsPhone) && Regex.IsMatch(smsPhone.Trim(), @"^[1][3,4,5,6,7,8,9][0-9]{9}$"))
+            {
+                CuiUser cuiUser = new CuiUser();
+                var cuiT = cuiUser.CheckUserName(smsPhone);
+                if (cuiT == "cuinouser")
                 {
-                    smsCode = Convert.ToString(RandomNumberGenerator.GetInt32(1000, 9999));
+                    // 填写你的aliyun帐户的accesskey和accesssecret
+                    DefaultAcsClient client = new DefaultAcsClient(DefaultProfile.GetProfile("cn-hangzhou", "YOUR_ACCESS_KEY_ID", "YOUR_ACCESS_KEY_SECRET"));
+                    CommonRequest request = new CommonRequest
+                    {
+                        Method = MethodType.POST,
+                        Domain = "dysmsapi.aliyuncs.com",
+                        Version = "2017-05-25",
+                        Action = "SendSms"
+                    };
+                    //填写需要发送短信的手机号
+                    request.AddQueryParameters("PhoneNumbers", smsPhone);
+                    //自己的签名名称
+                    request.AddQueryParameters("SignName", "钢上好");
+                    request.AddQueryParameters("TemplateCode", "SMS_182675830");
+                    //替换成自己的参数名val
+                    request.AddQueryParameters("TemplateParam", "{\"code\":\"" + smsCode + "\"}");
+                    try
+                    {
+                        CommonResponse response = client.GetCommonResponse(request);
+                        //发送响应数据
+                        var rMsg = ((JObject)JsonConvert.DeserializeObject(Encoding.Default.GetString(response.HttpResponse.Content)))["Message"].ToString();
+                        if (rMsg == "OK" || rMsg == "ok")
+                        {
+                            RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "请及时查收短信验证码...", ToastLength.Short).Show(); });
+                            RunOnUiThread(() => { wvRegister.EvaluateJavascript("yanzhengmaroof()", null); });
+                        }
+                        else
+                        {
+                            RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "短信验证码发送失败...", ToastLength.Short).Show(); });
+                        }
+                    }
+                    catch
+                    {
+                        RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "短信验证码发送失败...", ToastLength.Short).Show(); });
+                    }
                 }
-                //获取电话
-                smsPhone = phonenum;
-                //手机号判断
-                if (!string.IsNullOrWhiteSpace(smsPhone) && Regex.IsMatch(smsPhone.Trim(), @"^[1][3,4,5,6,7,8,9][0-9]{9}$"))
+                else if (cuiT == "cuiokuser")
                 {
-                    CuiUser cuiUser = new CuiUser();
-                    var cuiT = cuiUser.CheckUserName(smsPhone);
-                    if (cuiT == "cuinouser")
-                    {
-                        // 填写你的aliyun帐户的accesskey和accesssecret
-                        DefaultAcsClient client = new DefaultAcsClient(DefaultProfile.GetProfile("cn-hangzhou", "YOUR_ACCESS_KEY_ID", "YOUR_ACCESS_KEY_SECRET"));
-                        CommonRequest request = new CommonRequest
-                        {
-                            Method = MethodType.POST,
-                            Domain = "dysmsapi.aliyuncs.com",
-                            Version = "2017-05-25",
-                            Action = "SendSms"
-                        };
-                        //填写需要发送短信的手机号
-                        request.AddQueryParameters("PhoneNumbers", smsPhone);
-                        //自己的签名名称
-                        request.AddQueryParameters("SignName", "钢上好");
-                        request.AddQueryParameters("TemplateCode", "SMS_182675830");
-                        //替换成自己的参数名val
-                        request.AddQueryParameters("TemplateParam", "{\"code\":\"" + smsCode + "\"}");
-                        try
-                        {
-                            CommonResponse response = client.GetCommonResponse(request);
-                            //发送响应数据
-                            var rMsg = ((JObject)JsonConvert.DeserializeObject(Encoding.Default.GetString(response.HttpResponse.Content)))["Message"].ToString();
-                            if (rMsg == "OK" || rMsg == "ok")
-                            {
-                                Toast.MakeText(ApplicationContext, "请及时查收短信验证码...", ToastLength.Short).Show();
-                                wvRegister.EvaluateJavascript("yanzhengmaroof()", null);
-                            }
-                            else
-                            {
-                                Toast.MakeText(ApplicationContext, "短信验证码发送失败...", ToastLength.Short).Show();
-                            }
-                        }
-                        catch
-                        {
-                            Toast.MakeText(ApplicationContext, "短信验证码发送失败...", ToastLength.Short).Show();
-                        }
-                    }
-                    else if (cuiT == "cuiokuser")
-                    {
-                        Toast.MakeText(ApplicationContext, "该账号已存在...", ToastLength.Short).Show();
-                    }
-                    else
-                    {
-                        Toast.MakeText(ApplicationContext, "您输入账号有问题，请输入正确的账号...", ToastLength.Short).Show();
-                    }
+                    RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "该账号已存在...", ToastLength.Short).Show(); });
                 }
                 else
                 {
-                    Toast.MakeText(ApplicationContext, "请输入正确的手机号码...", ToastLength.Short).Show();
+                    RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "您输入账号有问题，请输入正确的账号...", ToastLength.Short).Show(); });
                 }
-            });
+            }
+            else
+            {
+                RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "请输入正确的手机号码...", ToastLength.Short).Show(); });
+            }
         }
 
         /// <summary>

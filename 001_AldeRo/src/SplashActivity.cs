@@ -53,222 +53,216 @@ namespace AldeRo
         //初始化activity
         private void EvsanoActivityLoad()
         {
-            // The thread only hops back to the UI thread, so the network checks and web service
-            // calls below run on the UI thread.
+            // The network checks and web service calls below run on this thread; only the
+            // screen changes and toasts are posted to the UI thread.
             new Thread(CheckNetWorkAndType).Start();
         }
 
         //网络和系统预判断
         private void CheckNetWorkAndType()
         {
-            // Everything runs on the UI thread. Each retry posts a new thread that calls this
-            // method again, which is why connectionCount is an instance field and not a local.
-            RunOnUiThread(() =>
+            // Runs on a worker thread. Each retry posts a new thread that calls this method again,
+            // which is why connectionCount is an instance field and not a local.
+            InitNetWork evsanoInitNetWork = new InitNetWork();
+            // Returned codes are compared as strings: "4" and "3" take the first branch, "1"
+            // means no network, and any other code takes the last branch.
+            var evsanoNetWorkType = evsanoInitNetWork.CheckNetWorkAndType(this);
+            var sharedPref = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private);
+            var evsanoInfoEdit = sharedPref.Edit();
+            CuiUser evsanoUser = new CuiUser();
+            string evsanoUserName = sharedPref.GetString("cuiUserName", "");
+
+            //无线wifi
+            if (evsanoNetWorkType == "4" || evsanoNetWorkType == "3")
             {
-                InitNetWork evsanoInitNetWork = new InitNetWork();
-                // Returned codes are compared as strings: "4" and "3" take the first branch, "1"
-                // means no network, and any other code takes the last branch.
-                var evsanoNetWorkType = evsanoInitNetWork.CheckNetWorkAndType(this);
-                var sharedPref = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private);
-                var evsanoInfoEdit = sharedPref.Edit();
-                CuiUser evsanoUser = new CuiUser();
-                string evsanoUserName = sharedPref.GetString("cuiUserName", "");
+                // 初始化cuiWebService.asmx
+                InitWebService evsanoInitWebService = new InitWebService();
+                // This call's result is read back from the "aldeRoSystem" preference, so the
+                // check below must come after it.
+                evsanoInitWebService.DoInitEvsanoSystem(this, Resources.GetString(Resource.String.my_weburl));
 
-                //无线wifi
-                if (evsanoNetWorkType == "4" || evsanoNetWorkType == "3")
+                //returnResult
+                if (sharedPref.GetString("aldeRoSystem", "") == "cuiok")
                 {
-                    // 初始化cuiWebService.asmx
-                    InitWebService evsanoInitWebService = new InitWebService();
-                    // This call's result is read back from the "aldeRoSystem" preference, so the
-                    // check below must come after it.
-                    evsanoInitWebService.DoInitEvsanoSystem(this, Resources.GetString(Resource.String.my_weburl));
+                    CuiSystem evsanoSystem = new CuiSystem();
+                    var arrData = new[] { cwCode };
+                    // The service reports failure as the strings "cuinothing" and "cuierror";
+                    // any other non-blank text is treated as JSON and parsed.
+                    var aldeRoSystem = evsanoSystem.GetSystemSet(arrData);
 
-                    //returnResult
-                    if (sharedPref.GetString("aldeRoSystem", "") == "cuiok")
+                    //ok result
+                    if (!string.IsNullOrWhiteSpace(aldeRoSystem) && aldeRoSystem != "cuinothing" && aldeRoSystem != "cuierror")
                     {
-                        CuiSystem evsanoSystem = new CuiSystem();
-                        var arrData = new[] { cwCode };
-                        // The service reports failure as the strings "cuinothing" and "cuierror";
-                        // any other non-blank text is treated as JSON and parsed.
-                        var aldeRoSystem = evsanoSystem.GetSystemSet(arrData);
-
-                        //ok result
-                        if (!string.IsNullOrWhiteSpace(aldeRoSystem) && aldeRoSystem != "cuinothing" && aldeRoSystem != "cuierror")
+                        // System settings are written before the user profile. DoInitUserInfo
+                        // then overwrites cuiUserName with the value the server returns.
+                        DoInitSystemSet(aldeRoSystem);
+                        if (!string.IsNullOrWhiteSpace(evsanoUserName))
                         {
-                            // System settings are written before the user profile. DoInitUserInfo
-                            // then overwrites cuiUserName with the value the server returns.
-                            DoInitSystemSet(aldeRoSystem);
-                            if (!string.IsNullOrWhiteSpace(evsanoUserName))
+                            var arrUserData = new[] { cwCode, evsanoUserName };
+                            var aldeRoUserInfo = evsanoUser.GetUserInfo(arrUserData);
+
+                            // The user call has one more failure marker, "cuivalueerror". On
+                            // any failure the cached profile is kept and the launch still goes
+                            // on.
+                            if (!string.IsNullOrWhiteSpace(aldeRoUserInfo) && aldeRoUserInfo != "cuinothing" && aldeRoUserInfo != "cuivalueerror" && aldeRoUserInfo != "cuierror")
                             {
-                                var arrUserData = new[] { cwCode, evsanoUserName };
-                                var aldeRoUserInfo = evsanoUser.GetUserInfo(arrUserData);
+                                DoInitUserInfo(aldeRoUserInfo);
 
-                                // The user call has one more failure marker, "cuivalueerror". On
-                                // any failure the cached profile is kept and the launch still goes
-                                // on.
-                                if (!string.IsNullOrWhiteSpace(aldeRoUserInfo) && aldeRoUserInfo != "cuinothing" && aldeRoUserInfo != "cuivalueerror" && aldeRoUserInfo != "cuierror")
-                                {
-                                    DoInitUserInfo(aldeRoUserInfo);
+                                //异步更新用户刷新时间
+                                evsanoUser.UpdateNewUsedTime(evsanoUserName);
 
-                                    //异步更新用户刷新时间
-                                    evsanoUser.UpdateNewUsedTime(evsanoUserName);
+                                //添加log
+                                var evsanoPhoneCode = sharedPref.GetString("cuiPhoneCode", "");
+                                // "0" is sent as the logged-in flag for this startup visit
+                                // log.
+                                var evsanoInLogged = "0";
+                                var evsanoShowGuide = Resources.GetString(Resource.String.my_guidetext);
+                                var evsanoAndroidVersion = sharedPref.GetString("cuiAndroidVersion", "");
+                                var evsanoScreen = sharedPref.GetString("cuiScreen", "");
 
-                                    //添加log
-                                    var evsanoPhoneCode = sharedPref.GetString("cuiPhoneCode", "");
-                                    // "0" is sent as the logged-in flag for this startup visit
-                                    // log.
-                                    var evsanoInLogged = "0";
-                                    var evsanoShowGuide = Resources.GetString(Resource.String.my_guidetext);
-                                    var evsanoAndroidVersion = sharedPref.GetString("cuiAndroidVersion", "");
-                                    var evsanoScreen = sharedPref.GetString("cuiScreen", "");
-
-                                    // The field order in this array is the argument order
-                                    // InsertLogUsed receives; keep it when adding fields.
-                                    var arrLogData = new[] { evsanoUserName, evsanoPhoneCode, evsanoInLogged, evsanoShowGuide, evsanoAndroidVersion, evsanoScreen };
-                                    evsanoUser.InsertLogUsed(arrLogData);
-                                }
+                                // The field order in this array is the argument order
+                                // InsertLogUsed receives; keep it when adding fields.
+                                var arrLogData = new[] { evsanoUserName, evsanoPhoneCode, evsanoInLogged, evsanoShowGuide, evsanoAndroidVersion, evsanoScreen };
+                                evsanoUser.InsertLogUsed(arrLogData);
                             }
-
-                            // The connected flag and network type are written only after the
-                            // settings succeed, and Apply is called before DoSplash, which reads
-                            // the same preferences.
-                            evsanoInfoEdit.PutString("cuiIsConnected", "isok");
-                            evsanoInfoEdit.PutString("cuiNetWorkType", evsanoNetWorkType);
-                            evsanoInfoEdit.Apply();
-                            DoSplash();
                         }
-                        else
-                        {
-                            //toast
-                            Toast.MakeText(ApplicationContext, "当前网络不稳定，请重试...", ToastLength.Short).Show();
 
-                            evsanoInfoEdit.PutString("cuiIsConnected", "iserror");
-                            evsanoInfoEdit.PutString("cuiNetWorkType", evsanoNetWorkType);
-                            evsanoInfoEdit.Apply();
-                            DoFinish();
-                        }
+                        // The connected flag and network type are written only after the
+                        // settings succeed, and Apply is called before DoSplash, which reads
+                        // the same preferences.
+                        evsanoInfoEdit.PutString("cuiIsConnected", "isok");
+                        evsanoInfoEdit.PutString("cuiNetWorkType", evsanoNetWorkType);
+                        evsanoInfoEdit.Apply();
+                        RunOnUiThread(() => { DoSplash(); });
                     }
                     else
                     {
-                        //返回 预防出错
-                        if (connectionCount == 0 || connectionCount == 1)
-                        {
-                            connectionCount++;
-                            // The Handler is created on the UI thread, so after 1000 ms the new
-                            // thread starts from there and calls back into this method.
-                            new Handler().PostDelayed(() =>
-                            {
-                                new Thread(CheckNetWorkAndType).Start();
-                            }, 1000);
-                        }
-                        else
-                        {
-                            //toast
-                            Toast.MakeText(ApplicationContext, "当前网络不稳定，请重试...", ToastLength.Short).Show();
+                        //toast
+                        RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "当前网络不稳定，请重试...", ToastLength.Short).Show(); });
 
-                            evsanoInfoEdit.PutString("cuiIsConnected", "iserror");
-                            evsanoInfoEdit.PutString("cuiNetWorkType", evsanoNetWorkType);
-                            evsanoInfoEdit.Apply();
-                            DoFinish();
-                        }
+                        evsanoInfoEdit.PutString("cuiIsConnected", "iserror");
+                        evsanoInfoEdit.PutString("cuiNetWorkType", evsanoNetWorkType);
+                        evsanoInfoEdit.Apply();
+                        RunOnUiThread(() => { DoFinish(); });
                     }
-                }
-                else if (evsanoNetWorkType == "1")
-                {
-                    // With the network off there is no retry; the app closes after DoFinish's
-                    // delay.
-                    Toast.MakeText(ApplicationContext, "手机网络为关闭状态，请启动后使用...", ToastLength.Short).Show();
-
-                    evsanoInfoEdit.PutString("cuiIsConnected", "iserror");
-                    evsanoInfoEdit.PutString("cuiNetWorkType", evsanoNetWorkType);
-                    evsanoInfoEdit.Apply();
-                    DoFinish();
                 }
                 else
                 {
-                    //手机wifi
-                    InitWebService evsanoInitWebService = new InitWebService();
-                    // This branch mirrors the first one, but on success it stores "iserror" as the
-                    // network type instead of the measured code.
-                    evsanoInitWebService.DoInitEvsanoSystem(this, Resources.GetString(Resource.String.my_weburl));
-
-                    //returnResult
-                    if (sharedPref.GetString("aldeRoSystem", "") == "cuiok")
+                    //返回 预防出错
+                    if (connectionCount == 0 || connectionCount == 1)
                     {
-                        CuiSystem evsanoSystem = new CuiSystem();
-                        var arrData = new[] { cwCode };
-                        var aldeRoSystem = evsanoSystem.GetSystemSet(arrData);
-
-                        //ok result
-                        if (!string.IsNullOrWhiteSpace(aldeRoSystem) && aldeRoSystem != "cuinothing" && aldeRoSystem != "cuierror")
+                        connectionCount++;
+                        // The Handler posts to the UI thread, so after 1000 ms the new thread
+                        // starts from there and calls back into this method.
+                        new Handler(Looper.MainLooper).PostDelayed(() =>
                         {
-                            DoInitSystemSet(aldeRoSystem);
-                            if (!string.IsNullOrWhiteSpace(evsanoUserName))
-                            {
-                                var arrUserData = new[] { cwCode, evsanoUserName };
-                                var aldeRoUserInfo = evsanoUser.GetUserInfo(arrUserData);
-
-                                if (!string.IsNullOrWhiteSpace(aldeRoUserInfo) && aldeRoUserInfo != "cuinothing" && aldeRoUserInfo != "cuivalueerror" && aldeRoUserInfo != "cuierror")
-                                {
-                                    DoInitUserInfo(aldeRoUserInfo);
-
-                                    //异步更新用户刷新时间
-                                    evsanoUser.UpdateNewUsedTime(evsanoUserName);
-
-                                    //添加log
-                                    var evsanoPhoneCode = sharedPref.GetString("cuiPhoneCode", "");
-                                    var evsanoInLogged = "0";
-                                    var evsanoShowGuide = Resources.GetString(Resource.String.my_guidetext);
-                                    var evsanoAndroidVersion = sharedPref.GetString("cuiAndroidVersion", "");
-                                    var evsanoScreen = sharedPref.GetString("cuiScreen", "");
-
-                                    var arrLogData = new[] { evsanoUserName, evsanoPhoneCode, evsanoInLogged, evsanoShowGuide, evsanoAndroidVersion, evsanoScreen };
-                                    evsanoUser.InsertLogUsed(arrLogData);
-                                }
-                            }
-
-                            evsanoInfoEdit.PutString("cuiIsConnected", "isok");
-                            // Stored differently from the first branch: on success here the
-                            // network type is "iserror", not the code.
-                            evsanoInfoEdit.PutString("cuiNetWorkType", "iserror");
-                            evsanoInfoEdit.Apply();
-                            DoSplash();
-                        }
-                        else
-                        {
-                            Toast.MakeText(ApplicationContext, "当前网络不稳定，请重试...", ToastLength.Short).Show();
-
-                            evsanoInfoEdit.PutString("cuiIsConnected", "iserror");
-                            evsanoInfoEdit.PutString("cuiNetWorkType", evsanoNetWorkType);
-                            evsanoInfoEdit.Apply();
-                            DoFinish();
-                        }
+                            new Thread(CheckNetWorkAndType).Start();
+                        }, 1000);
                     }
                     else
                     {
-                        //返回 预防出错
-                        if (connectionCount == 0 || connectionCount == 1)
-                        {
-                            connectionCount++;
-                            new Handler().PostDelayed(() =>
-                            {
-                                new Thread(CheckNetWorkAndType).Start();
-                            }, 1000);
-                        }
-                        else
-                        {
-                            Toast.MakeText(ApplicationContext, "当前网络不稳定，请重试...", ToastLength.Short).Show();
+                        //toast
+                        RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "当前网络不稳定，请重试...", ToastLength.Short).Show(); });
 
-                            evsanoInfoEdit.PutString("cuiIsConnected", "iserror");
-                            // Unlike the first branch's final failure, this one stores "iserror"
-                            // as the type.
-                            evsanoInfoEdit.PutString("cuiNetWorkType", "iserror");
-                            evsanoInfoEdit.Apply();
-                            DoFinish();
-                        }
+                        evsanoInfoEdit.PutString("cuiIsConnected", "iserror");
+                        evsanoInfoEdit.PutString("cuiNetWorkType", evsanoNetWorkType);
+                        evsanoInfoEdit.Apply();
+                        RunOnUiThread(() => { DoFinish(); });
                     }
                 }
-            });
+            }
+            else if (evsanoNetWorkType == "1")
+            {
+                // With the network off there is no retry; the app closes after DoFinish's
+                // delay.
+                RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "手机网络为关闭状态，请启动后使用...", ToastLength.Short).Show(); });
+
+                evsanoInfoEdit.PutString("cuiIsConnected", "iserror");
+                evsanoInfoEdit.PutString("cuiNetWorkType", evsanoNetWorkType);
+                evsanoInfoEdit.Apply();
+                RunOnUiThread(() => { DoFinish(); });
+            }
+            else
+            {
+                //手机wifi
+                InitWebService evsanoInitWebService = new InitWebService();
+                // This branch mirrors the first one.
+                evsanoInitWebService.DoInitEvsanoSystem(this, Resources.GetString(Resource.String.my_weburl));
+
+                //returnResult
+                if (sharedPref.GetString("aldeRoSystem", "") == "cuiok")
+                {
+                    CuiSystem evsanoSystem = new CuiSystem();
+                    var arrData = new[] { cwCode };
+                    var aldeRoSystem = evsanoSystem.GetSystemSet(arrData);
+
+                    //ok result
+                    if (!string.IsNullOrWhiteSpace(aldeRoSystem) && aldeRoSystem != "cuinothing" && aldeRoSystem != "cuierror")
+                    {
+                        DoInitSystemSet(aldeRoSystem);
+                        if (!string.IsNullOrWhiteSpace(evsanoUserName))
+                        {
+                            var arrUserData = new[] { cwCode, evsanoUserName };
+                            var aldeRoUserInfo = evsanoUser.GetUserInfo(arrUserData);
+
+                            if (!string.IsNullOrWhiteSpace(aldeRoUserInfo) && aldeRoUserInfo != "cuinothing" && aldeRoUserInfo != "cuivalueerror" && aldeRoUserInfo != "cuierror")
+                            {
+                                DoInitUserInfo(aldeRoUserInfo);
+
+                                //异步更新用户刷新时间
+                                evsanoUser.UpdateNewUsedTime(evsanoUserName);
+
+                                //添加log
+                                var evsanoPhoneCode = sharedPref.GetString("cuiPhoneCode", "");
+                                var evsanoInLogged = "0";
+                                var evsanoShowGuide = Resources.GetString(Resource.String.my_guidetext);
+                                var evsanoAndroidVersion = sharedPref.GetString("cuiAndroidVersion", "");
+                                var evsanoScreen = sharedPref.GetString("cuiScreen", "");
+
+                                var arrLogData = new[] { evsanoUserName, evsanoPhoneCode, evsanoInLogged, evsanoShowGuide, evsanoAndroidVersion, evsanoScreen };
+                                evsanoUser.InsertLogUsed(arrLogData);
+                            }
+                        }
+
+                        evsanoInfoEdit.PutString("cuiIsConnected", "isok");
+                        evsanoInfoEdit.PutString("cuiNetWorkType", evsanoNetWorkType);
+                        evsanoInfoEdit.Apply();
+                        RunOnUiThread(() => { DoSplash(); });
+                    }
+                    else
+                    {
+                        RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "当前网络不稳定，请重试...", ToastLength.Short).Show(); });
+
+                        evsanoInfoEdit.PutString("cuiIsConnected", "iserror");
+                        evsanoInfoEdit.PutString("cuiNetWorkType", evsanoNetWorkType);
+                        evsanoInfoEdit.Apply();
+                        RunOnUiThread(() => { DoFinish(); });
+                    }
+                }
+                else
+                {
+                    //返回 预防出错
+                    if (connectionCount == 0 || connectionCount == 1)
+                    {
+                        connectionCount++;
+                        new Handler(Looper.MainLooper).PostDelayed(() =>
+                        {
+                            new Thread(CheckNetWorkAndType).Start();
+                        }, 1000);
+                    }
+                    else
+                    {
+                        RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "当前网络不稳定，请重试...", ToastLength.Short).Show(); });
+
+                        evsanoInfoEdit.PutString("cuiIsConnected", "iserror");
+                        // Unlike the first branch's final failure, this one stores "iserror"
+                        // as the type.
+                        evsanoInfoEdit.PutString("cuiNetWorkType", "iserror");
+                        evsanoInfoEdit.Apply();
+                        RunOnUiThread(() => { DoFinish(); });
+                    }
+                }
+            }
         }
 
         //写入本机配置信息

@@ -1,6 +1,7 @@
 // 安卓宿主的替身: Android.OS (主线程队列 Looper/Handler, Bundle, Build, Environment, Process)
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 
@@ -32,6 +33,51 @@ namespace Android.OS
 
         public bool IsUiThread => Thread.CurrentThread == uiThread;
 
+        /// <summary>后台线程的网络请求: 进行中的个数和最后一个结束的时刻 (经 HttpClient 的诊断事件)</summary>
+        static int httpInFlight;
+        static long httpLastStop;
+
+        static Looper()
+        {
+            DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(listener =>
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener")
+                {
+                    listener.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
+                    {
+                        if (e.Key == "System.Net.Http.HttpRequestOut.Start")
+                        {
+                            Interlocked.Increment(ref httpInFlight);
+                        }
+                        else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+                        {
+                            Interlocked.Exchange(ref httpLastStop, Stopwatch.GetTimestamp());
+                            Interlocked.Decrement(ref httpInFlight);
+                        }
+                    }));
+                }
+            }));
+        }
+
+        /// <summary>有网络请求在进行, 或刚结束不到 60 ms (线程可能还要把结果交回主线程或再发一个)</summary>
+        static bool NetworkBusy => httpInFlight > 0 || Stopwatch.GetElapsedTime(Interlocked.Read(ref httpLastStop)).TotalMilliseconds < 60;
+
+        sealed class Observer<T> : IObserver<T>
+        {
+            readonly Action<T> next;
+            public Observer(Action<T> next)
+            {
+                this.next = next;
+            }
+            public void OnNext(T value) => next(value);
+            public void OnError(Exception error)
+            {
+            }
+            public void OnCompleted()
+            {
+            }
+        }
+
         public void Post(Action action, long delayMillis = 0) => Post(action, delayMillis, Generation);
 
         public void Post(Action action, long delayMillis, int generation)
@@ -60,9 +106,14 @@ namespace Android.OS
                     var ready = queue.Where(q => q.due <= Now).OrderBy(q => q.due).ThenBy(q => q.seq).FirstOrDefault();
                     if (ready.action == null)
                     {
-                        // 给后台线程一点时间把工作交回主线程
-                        Monitor.Wait(gate, 60);
-                        ready = queue.Where(q => q.due <= Now).OrderBy(q => q.due).ThenBy(q => q.seq).FirstOrDefault();
+                        // 给后台线程一点时间把工作交回主线程; 它们的网络请求还在进行时, 等下去 (最多 15 s)
+                        var waited = Stopwatch.StartNew();
+                        do
+                        {
+                            Monitor.Wait(gate, 60);
+                            ready = queue.Where(q => q.due <= Now).OrderBy(q => q.due).ThenBy(q => q.seq).FirstOrDefault();
+                        }
+                        while (ready.action == null && NetworkBusy && waited.ElapsedMilliseconds < 15000);
                     }
                     if (ready.action == null)
                     {
@@ -91,6 +142,9 @@ namespace Android.OS
     {
         readonly int generation = Looper.MainLooper.Generation;
         public Handler()
+        {
+        }
+        public Handler(Looper looper)
         {
         }
         public bool PostDelayed(Action action, long delayMillis)

@@ -88,6 +88,10 @@ namespace AldeRo.Tests
         /// <summary>App 最后一次交给页面这个函数的脚本</summary>
         public static string LastJs(string function) => AndroidHost.Events.Last(e => e.StartsWith("js: " + function + "("));
 
+        /// <summary>脚本是 function('…') 一个完整的单引号字符串参数 (里面的单引号都已转义)</summary>
+        public static void AssertOneStringArgument(string function) =>
+            Assert.Matches(@"^js: " + function + @"\('(?:[^'\\]|\\.)*'\)$", LastJs(function));
+
         /// <summary>像看过引导、保存了账号的手机那样 (phone 为 null: 只看过引导)</summary>
         public void SavedUser(string phone)
         {

@@ -45,6 +45,26 @@ namespace AldeRo.Tests
         }
 
         [Fact]
+        public void AConversationThatSendsToLoginStopsItsPoll()
+        {
+            BuyerFollowsAgent();
+            host.Call("mainChatQuan", Agent + ",日照钢铁");
+            Assert.True(AldeRo.CuiClass.StaticClass.isDoMainChatCenterWhile);
+            // 服务不认识保存的账号: 发言转到登录, 轮询停止
+            Android.Content.SharedPreferencesStore.Get("AldeRoInfo").Edit().PutString("cuiUserName", "13900009999").Apply();
+            host.Call("mainchatMsgSend", "在吗");
+            Assert.Equal("LoginActivity", host.Screen);
+            Assert.False(AldeRo.CuiClass.StaticClass.isDoMainChatCenterWhile);
+
+            // 没有保存的账号时打开会话: 转到登录, 不开始轮询
+            host.LogIn(Buyer);
+            Android.Content.SharedPreferencesStore.Get("AldeRoInfo").Edit().PutString("cuiUserName", "").Apply();
+            host.Call("mainChatQuan", Agent + ",日照钢铁");
+            Assert.Equal("LoginActivity", host.Screen);
+            Assert.False(AldeRo.CuiClass.StaticClass.isDoMainChatCenterWhile);
+        }
+
+        [Fact]
         public void AQuotePublishedInTheCircleShowsInTheConversationAndOpensItsRecord()
         {
             BuyerFollowsAgent();

@@ -85,6 +85,7 @@ namespace AldeRo.Tests
         [Theory]
         [InlineData(false, Truck, "此物流暂无找车需求，请重新搜索后下单...")]
         [InlineData(true, "李四&鲁Q1&重型货车&13800000002&1&2&13&3000&备注", "请补充提交的车辆信息")]
+        [InlineData(true, "李四&鲁Q12345&重型货车&13800000002&&2&13&3000&备注", "请补充提交的车辆信息")]
         public void ATruckOrderIsRefusedWithoutGoodsOnTheRouteOrWithABadField(bool goods, string truck, string message)
         {
             if (goods)

@@ -36,8 +36,14 @@ namespace AldeRo.Tests
             host.Store.User(Me)["SalemanName"] = "王经理";
             host.LogIn(Me);
             Assert.Contains("13900000000,王经理", AppHost.LastJs("showMainMineMsg"));
+            // 用户信息被清空 (如在别的页面退出) 后, "我的" 重新加载转到登录, 不崩溃
+            Android.Content.SharedPreferencesStore.Get("AldeRoInfo").Edit().PutString("cuiUserName", "").PutString("cuiSalemanInfo", "").Apply();
+            host.Call("cuiMainMineLoadHtml");
+            Assert.Equal("LoginActivity", host.Screen);
+            host.LogIn(Me);
             host.Call("loginOut");
             Assert.Equal("LoginActivity", host.Screen);
+
             Assert.Null(host.Pref("cuiUserName"));
         }
 
@@ -179,6 +185,11 @@ namespace AldeRo.Tests
             host.Call("cuiToGetMoney", "500");
             Assert.Equal("MainMineAccountCashActivity", host.Screen);
             host.Call("cuiDoCashSure", "0&6");
+            Assert.Equal("您的账户暂有500钢镚，最多可提现5元", AndroidHost.Toasts.Last());
+            // 不是整数的金额, 和换成钢镚超出 Int32 的金额, 同样被拒绝
+            host.Call("cuiDoCashSure", "0&2.5");
+            Assert.Equal("您的账户暂有500钢镚，最多可提现5元", AndroidHost.Toasts.Last());
+            host.Call("cuiDoCashSure", "0&42949673");
             Assert.Equal("您的账户暂有500钢镚，最多可提现5元", AndroidHost.Toasts.Last());
             host.Call("cuiDoCashSure", "0&3");
             Assert.StartsWith("提现记录成功", AndroidHost.Toasts.Last());

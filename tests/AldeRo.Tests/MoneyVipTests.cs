@@ -10,7 +10,7 @@ namespace AldeRo.Tests
     public class MoneyVipTests : AppTests
     {
         const string Me = "13800000001", Other = "13800000002";
-        const string Bank = "张师傅&中国农业银行&62284800123456789&张三丰收款&13700000000&临沂&日照";
+        const string Bank = "张师傅&中国农业银行&张三丰收款&62284800123456789&13700000000&临沂&日照";
         public override System.Threading.Tasks.Task DisposeAsync()
         {
             WXAPIFactory.PayResultForTest = -2;

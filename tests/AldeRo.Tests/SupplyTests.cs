@@ -78,6 +78,19 @@ namespace AldeRo.Tests
         }
 
         [Fact]
+        public void AFactoryNameWithAQuoteStaysInsideTheScriptStringOfMyFactories()
+        {
+            host.LogIn(Agent, "1");
+            host.Store.Factories.Add(new System.Text.Json.Nodes.JsonObject { ["Guid"] = "f9", ["FactoryName"] = "O'Neal钢铁", ["Area"] = "山东临沂" });
+            new CuiUserAgent().DoFactoryCenterB(new[] { Agent, "O'Neal钢铁", "2026-12-14", Kinds, "0", "1" });
+            host.Call("mainFactoryMine");
+            AppHost.AssertOneStringArgument("showMainFactoryMineMsg");
+            Assert.Contains("O\\'Neal钢铁", AppHost.LastJs("showMainFactoryMineMsg"));
+            host.Call("cuiSearchFactory", "Neal");
+            AppHost.AssertOneStringArgument("showSearchFactoryMsg");
+        }
+
+        [Fact]
         public void AnAgentPublishesMaterialOfAMaintainedKindWithItsChatMessageAfterTheChecks()
         {
             host.RegisterUser(Agent, "secret1", "1");
