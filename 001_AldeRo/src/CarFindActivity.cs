@@ -28,9 +28,9 @@ namespace AldeRo
         CuiWebView cuiWebView = new CuiWebView();
         private WebView wvCarFind;
         /// <summary>
-        /// This is static, so every instance of this screen shares the enlarged-image state.
+        /// Each instance of this screen has its own enlarged-image state.
         /// </summary>
-        public static string bigImg = "0";
+        public string bigImg = "0";
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -94,12 +94,12 @@ namespace AldeRo
                 }
                 else
                 {
-                    ToLoginActivity();
+                ToLoginActivity();
+                return;
                 }
 
                 // After the name is pushed to the page, a default search runs with from-point "0"
-                // and the other five fields empty. It runs even when the name is empty and login
-                // has already been started.
+                // and the other five fields empty.
                 string returnMsg = "0,,,,,";
                 cuiCarFindSearch(returnMsg);
             });

@@ -28,10 +28,10 @@ namespace AldeRo
         private string cuiOrderGoods = "";
         private string cuiOrderCar = "";
         /// <summary>
-        /// This is static and separate from the list screen's flag, so it is shared by every
-        /// instance of this screen.
+        /// This is separate from the list screen's flag, and each instance of this screen has
+        /// its own.
         /// </summary>
-        public static string bigImg = "0";
+        public string bigImg = "0";
 
         protected override void OnCreate(Bundle savedInstanceState)
         {

@@ -65,6 +65,7 @@ namespace AldeRo
             else
             {
                 DoFinish();
+                return;
             }
             cuiWebView.SetWebView(this, wvCarFindOrder, cuiLoadUrl);
             // Exposes this activity to page script as "cui". Only methods marked with both
@@ -105,50 +106,48 @@ namespace AldeRo
         [Export]
         public void cuiCarFindOrderLoadHtml()
         {
-            // The page calls JavascriptInterface methods off the UI thread, and the WebView may
-            // only be touched on the UI thread, so all of this work is posted back to it.
-            RunOnUiThread(() =>
+            // The page calls JavascriptInterface methods off the UI thread, where the service
+            // calls run; the WebView may only be touched on the UI thread, so only the page
+            // updates and screen changes are posted back to it.
+            ISharedPreferences preferences = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private);
+            string cuiUserName = preferences.GetString("cuiUserName", "");
+            // A stored name must be an 11-digit number that starts with 1 and then 3 to 9,
+            // such as 13812345678. Anything else clears the login and goes to sign-in without
+            // calling the server.
+            if (string.IsNullOrWhiteSpace(cuiUserName) || !Regex.IsMatch(cuiUserName.Trim(), @"^[1][3,4,5,6,7,8,9][0-9]{9}$"))
             {
-                ISharedPreferences preferences = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private);
-                string cuiUserName = preferences.GetString("cuiUserName", "");
-                // A stored name must be an 11-digit number that starts with 1 and then 3 to 9,
-                // such as 13812345678. Anything else clears the login and goes to sign-in without
-                // calling the server.
-                if (string.IsNullOrWhiteSpace(cuiUserName) || !Regex.IsMatch(cuiUserName.Trim(), @"^[1][3,4,5,6,7,8,9][0-9]{9}$"))
-                {
-                    ToLoginActivity();
-                    return;
-                }
+                RunOnUiThread(() => { ToLoginActivity(); });
+                return;
+            }
 
-                CuiUser cuiUser = new CuiUser();
-                //检查用户是否可用
-                string returnMsg = cuiUser.CheckUserName(cuiUserName);
-                if (returnMsg == "cuiokuser")
+            CuiUser cuiUser = new CuiUser();
+            //检查用户是否可用
+            string returnMsg = cuiUser.CheckUserName(cuiUserName);
+            if (returnMsg == "cuiokuser")
+            {
+                string[] parms = new string[2] { cwCode, cuiUserName };
+                CuiCar cuiCar = new CuiCar();
+                string returnMsg2 = cuiCar.SelectOrderGoods(parms);
+                // A blank reply or any of the three marker replies is treated as "no data",
+                // and the page is shown the placeholder text instead.
+                if (!string.IsNullOrWhiteSpace(returnMsg2) && returnMsg2 != "cuinothing" && returnMsg2 != "cuivalueerror" && returnMsg2 != "cuierror")
                 {
-                    string[] parms = new string[2] { cwCode, cuiUserName };
-                    CuiCar cuiCar = new CuiCar();
-                    string returnMsg2 = cuiCar.SelectOrderGoods(parms);
-                    // A blank reply or any of the three marker replies is treated as "no data",
-                    // and the page is shown the placeholder text instead.
-                    if (!string.IsNullOrWhiteSpace(returnMsg2) && returnMsg2 != "cuinothing" && returnMsg2 != "cuivalueerror" && returnMsg2 != "cuierror")
-                    {
-                        wvCarFindOrder.EvaluateJavascript("showCarFindOrderMsg(" + ToJsString(returnMsg2) + ")", null);
-                    }
-                    else
-                    {
-                        returnMsg2 = "暂无信息";
-                        wvCarFindOrder.EvaluateJavascript("showCarFindOrderMsg(" + ToJsString(returnMsg2) + ")", null);
-                    }
-                }
-                else if (returnMsg == "cuinouser")
-                {
-                    ToLoginActivity();
+                    RunOnUiThread(() => { wvCarFindOrder.EvaluateJavascript("showCarFindOrderMsg(" + ToJsString(returnMsg2) + ")", null); });
                 }
                 else
                 {
-                    ToLoginActivity();
+                    returnMsg2 = "暂无信息";
+                    RunOnUiThread(() => { wvCarFindOrder.EvaluateJavascript("showCarFindOrderMsg(" + ToJsString(returnMsg2) + ")", null); });
                 }
-            });
+            }
+            else if (returnMsg == "cuinouser")
+            {
+                RunOnUiThread(() => { ToLoginActivity(); });
+            }
+            else
+            {
+                RunOnUiThread(() => { ToLoginActivity(); });
+            }
         }
 
         //检查用户登录
@@ -158,43 +157,40 @@ namespace AldeRo
         {
             // Works like cuiCarFindOrderLoadHtml, but fetches through SelectOrderGoodsNoMsg and
             // renders through showCarFindOrderCarUser.
-            RunOnUiThread(() =>
+            ISharedPreferences preferences = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private);
+            string cuiUserName = preferences.GetString("cuiUserName", "");
+            if (string.IsNullOrWhiteSpace(cuiUserName) || !Regex.IsMatch(cuiUserName.Trim(), @"^[1][3,4,5,6,7,8,9][0-9]{9}$"))
             {
-                ISharedPreferences preferences = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private);
-                string cuiUserName = preferences.GetString("cuiUserName", "");
-                if (string.IsNullOrWhiteSpace(cuiUserName) || !Regex.IsMatch(cuiUserName.Trim(), @"^[1][3,4,5,6,7,8,9][0-9]{9}$"))
-                {
-                    ToLoginActivity();
-                    return;
-                }
+                RunOnUiThread(() => { ToLoginActivity(); });
+                return;
+            }
 
-                CuiUser cuiUser = new CuiUser();
-                //检查用户是否可用
-                string returnMsg = cuiUser.CheckUserName(cuiUserName);
-                if (returnMsg == "cuiokuser")
+            CuiUser cuiUser = new CuiUser();
+            //检查用户是否可用
+            string returnMsg = cuiUser.CheckUserName(cuiUserName);
+            if (returnMsg == "cuiokuser")
+            {
+                string[] parms = new string[2] { cwCode, cuiUserName };
+                CuiCar cuiCar = new CuiCar();
+                string returnMsg2 = cuiCar.SelectOrderGoodsNoMsg(parms);
+                if (!string.IsNullOrWhiteSpace(returnMsg2) && returnMsg2 != "cuinothing" && returnMsg2 != "cuivalueerror" && returnMsg2 != "cuierror")
                 {
-                    string[] parms = new string[2] { cwCode, cuiUserName };
-                    CuiCar cuiCar = new CuiCar();
-                    string returnMsg2 = cuiCar.SelectOrderGoodsNoMsg(parms);
-                    if (!string.IsNullOrWhiteSpace(returnMsg2) && returnMsg2 != "cuinothing" && returnMsg2 != "cuivalueerror" && returnMsg2 != "cuierror")
-                    {
-                        wvCarFindOrder.EvaluateJavascript("showCarFindOrderCarUser(" + ToJsString(returnMsg2) + ")", null);
-                    }
-                    else
-                    {
-                        returnMsg2 = "暂无信息";
-                        wvCarFindOrder.EvaluateJavascript("showCarFindOrderCarUser(" + ToJsString(returnMsg2) + ")", null);
-                    }
-                }
-                else if (returnMsg == "cuinouser")
-                {
-                    ToLoginActivity();
+                    RunOnUiThread(() => { wvCarFindOrder.EvaluateJavascript("showCarFindOrderCarUser(" + ToJsString(returnMsg2) + ")", null); });
                 }
                 else
                 {
-                    ToLoginActivity();
+                    returnMsg2 = "暂无信息";
+                    RunOnUiThread(() => { wvCarFindOrder.EvaluateJavascript("showCarFindOrderCarUser(" + ToJsString(returnMsg2) + ")", null); });
                 }
-            });
+            }
+            else if (returnMsg == "cuinouser")
+            {
+                RunOnUiThread(() => { ToLoginActivity(); });
+            }
+            else
+            {
+                RunOnUiThread(() => { ToLoginActivity(); });
+            }
         }
 
         //检查用户登录
@@ -202,47 +198,44 @@ namespace AldeRo
         [Export]
         public void cuiOrderDoDel(string returnMsg)
         {
-            RunOnUiThread(() =>
+            ISharedPreferences preferences = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private);
+            string cuiUserName = preferences.GetString("cuiUserName", "");
+            if (string.IsNullOrWhiteSpace(cuiUserName) || !Regex.IsMatch(cuiUserName.Trim(), @"^[1][3,4,5,6,7,8,9][0-9]{9}$"))
             {
-                ISharedPreferences preferences = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private);
-                string cuiUserName = preferences.GetString("cuiUserName", "");
-                if (string.IsNullOrWhiteSpace(cuiUserName) || !Regex.IsMatch(cuiUserName.Trim(), @"^[1][3,4,5,6,7,8,9][0-9]{9}$"))
-                {
-                    ToLoginActivity();
-                    return;
-                }
+                RunOnUiThread(() => { ToLoginActivity(); });
+                return;
+            }
 
-                CuiUser cuiUser = new CuiUser();
-                //检查用户是否可用
-                string returnMsg2 = cuiUser.CheckUserName(cuiUserName);
-                if (returnMsg2 == "cuiokuser")
+            CuiUser cuiUser = new CuiUser();
+            //检查用户是否可用
+            string returnMsg2 = cuiUser.CheckUserName(cuiUserName);
+            if (returnMsg2 == "cuiokuser")
+            {
+                // All spaces, CR, LF and tabs are removed from the order id the page sends
+                // before it goes to the server.
+                string tid = returnMsg.Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
+                string[] parms = new string[3] { cwCode, cuiUserName, tid };
+                CuiCar cuiCar = new CuiCar();
+                string returnValue = cuiCar.DoOrderGoodsDel(parms);
+                if (!string.IsNullOrWhiteSpace(returnValue) && returnValue != "cuinothing" && returnValue != "cuivalueerror" && returnValue != "cuierror")
                 {
-                    // All spaces, CR, LF and tabs are removed from the order id the page sends
-                    // before it goes to the server.
-                    string tid = returnMsg.Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
-                    string[] parms = new string[3] { cwCode, cuiUserName, tid };
-                    CuiCar cuiCar = new CuiCar();
-                    string returnValue = cuiCar.DoOrderGoodsDel(parms);
-                    if (!string.IsNullOrWhiteSpace(returnValue) && returnValue != "cuinothing" && returnValue != "cuivalueerror" && returnValue != "cuierror")
-                    {
-                        // On success, the list is reloaded from the server so that the cancelled
-                        // order's new state is shown.
-                        cuiCarFindOrderLoadHtml();
-                    }
-                    else
-                    {
-                        Toast.MakeText(ApplicationContext, "取消订单失败...", ToastLength.Short).Show();
-                    }
-                }
-                else if (returnMsg2 == "cuinouser")
-                {
-                    ToLoginActivity();
+                    // On success, the list is reloaded from the server so that the cancelled
+                    // order's new state is shown.
+                    cuiCarFindOrderLoadHtml();
                 }
                 else
                 {
-                    ToLoginActivity();
+                    RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "取消订单失败...", ToastLength.Short).Show(); });
                 }
-            });
+            }
+            else if (returnMsg2 == "cuinouser")
+            {
+                RunOnUiThread(() => { ToLoginActivity(); });
+            }
+            else
+            {
+                RunOnUiThread(() => { ToLoginActivity(); });
+            }
         }
 
         //检查用户登录
@@ -250,47 +243,44 @@ namespace AldeRo
         [Export]
         public void cuiShowCarList(string returnMsg)
         {
-            RunOnUiThread(() =>
+            ISharedPreferences preferences = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private);
+            string cuiUserName = preferences.GetString("cuiUserName", "");
+            if (string.IsNullOrWhiteSpace(cuiUserName) || !Regex.IsMatch(cuiUserName.Trim(), @"^[1][3,4,5,6,7,8,9][0-9]{9}$"))
             {
-                ISharedPreferences preferences = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private);
-                string cuiUserName = preferences.GetString("cuiUserName", "");
-                if (string.IsNullOrWhiteSpace(cuiUserName) || !Regex.IsMatch(cuiUserName.Trim(), @"^[1][3,4,5,6,7,8,9][0-9]{9}$"))
-                {
-                    ToLoginActivity();
-                    return;
-                }
+                RunOnUiThread(() => { ToLoginActivity(); });
+                return;
+            }
 
-                CuiUser cuiUser = new CuiUser();
-                //检查用户是否可用
-                string returnMsg2 = cuiUser.CheckUserName(cuiUserName);
-                if (returnMsg2 == "cuiokuser")
+            CuiUser cuiUser = new CuiUser();
+            //检查用户是否可用
+            string returnMsg2 = cuiUser.CheckUserName(cuiUserName);
+            if (returnMsg2 == "cuiokuser")
+            {
+                string tid = returnMsg.Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
+                string[] parms = new string[3] { cwCode, cuiUserName, tid };
+                CuiCar cuiCar = new CuiCar();
+                string returnValue = cuiCar.SelectOrderGoodsGetCarList(parms);
+                if (!string.IsNullOrWhiteSpace(returnValue) && returnValue != "cuinothing" && returnValue != "cuivalueerror" && returnValue != "cuierror")
                 {
-                    string tid = returnMsg.Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
-                    string[] parms = new string[3] { cwCode, cuiUserName, tid };
-                    CuiCar cuiCar = new CuiCar();
-                    string returnValue = cuiCar.SelectOrderGoodsGetCarList(parms);
-                    if (!string.IsNullOrWhiteSpace(returnValue) && returnValue != "cuinothing" && returnValue != "cuivalueerror" && returnValue != "cuierror")
-                    {
-                        // The order id is put in front of the reply, joined with '&', so the page
-                        // can tell which order the car list belongs to. This happens even when the
-                        // reply is the placeholder.
-                        wvCarFindOrder.EvaluateJavascript("showCarListMsg(" + ToJsString(tid + "&" + returnValue) + ")", null);
-                    }
-                    else
-                    {
-                        returnValue = "暂无信息";
-                        wvCarFindOrder.EvaluateJavascript("showCarListMsg(" + ToJsString(tid + "&" + returnValue) + ")", null);
-                    }
-                }
-                else if (returnMsg2 == "cuinouser")
-                {
-                    ToLoginActivity();
+                    // The order id is put in front of the reply, joined with '&', so the page
+                    // can tell which order the car list belongs to. This happens even when the
+                    // reply is the placeholder.
+                    RunOnUiThread(() => { wvCarFindOrder.EvaluateJavascript("showCarListMsg(" + ToJsString(tid + "&" + returnValue) + ")", null); });
                 }
                 else
                 {
-                    ToLoginActivity();
+                    returnValue = "暂无信息";
+                    RunOnUiThread(() => { wvCarFindOrder.EvaluateJavascript("showCarListMsg(" + ToJsString(tid + "&" + returnValue) + ")", null); });
                 }
-            });
+            }
+            else if (returnMsg2 == "cuinouser")
+            {
+                RunOnUiThread(() => { ToLoginActivity(); });
+            }
+            else
+            {
+                RunOnUiThread(() => { ToLoginActivity(); });
+            }
 
         }
 
@@ -322,7 +312,7 @@ namespace AldeRo
                     // marker value.
                     if (data.GetStringExtra("cuiCarFindOrderValue") == "carfindordermsg")
                     {
-                        cuiCarFindOrderLoadHtml();
+                    new Thread(cuiCarFindOrderLoadHtml).Start();
                     }
                 }
             }
@@ -377,17 +367,14 @@ namespace AldeRo
         }
 
         /// <summary>
-        /// The worker thread only posts the reload back to the UI thread, so the reload itself runs
-        /// on the UI thread.
+        /// The worker thread runs the reload, which posts only its page update back to the UI
+        /// thread.
         /// </summary>
         private void DoCarFindOrderRefresh()
         {
             new Thread(new ThreadStart(() =>
             {
-                RunOnUiThread(() =>
-                {
-                    cuiCarFindOrderLoadHtml();
-                });
+                cuiCarFindOrderLoadHtml();
             })).Start();
         }
 

@@ -697,10 +697,9 @@ namespace AldeRo
         }
 
         /// <summary>
-        /// Static, so it is shared by all instances. "1" means the page is showing an enlarged
-        /// image.
+        /// Each instance has its own. "1" means the page is showing an enlarged image.
         /// </summary>
-        public static string bigImg = "0";
+        public string bigImg = "0";
 
         public void OnClick(View v)
         {

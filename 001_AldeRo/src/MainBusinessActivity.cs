@@ -217,7 +217,7 @@ namespace AldeRo
                 // CR, LF and tabs removed.
                 string cuiDoRentId = returnMsg.Split("??")[0].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
                 string cuiDoPriceVal = returnMsg.Split("??")[1].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
-                if (!string.IsNullOrWhiteSpace(cuiDoRentId) && !string.IsNullOrWhiteSpace(cuiDoPriceVal) && cuiDoPriceVal.Length<=8 && Convert.ToDouble(cuiDoPriceVal)>0)
+                if (!string.IsNullOrWhiteSpace(cuiDoRentId) && !string.IsNullOrWhiteSpace(cuiDoPriceVal) && cuiDoPriceVal.Length<=8 && double.TryParse(cuiDoPriceVal, out double cuiDoPrice) && cuiDoPrice>0)
                 {
                     string cuiDoPhoneNum = GetSharedPreferences("AldeRoInfo", FileCreationMode.Private).GetString("cuiUserName", "");
                     CuiUserSupplier cuiBusinessPayPrice = new CuiUserSupplier();

@@ -63,6 +63,7 @@ namespace AldeRo
             else
             {
                 DoFinish();
+                return;
             }
             //设置WebView
             cuiWebView.SetWebView(this, wvMainBusinessCenter, cuiLoadFileName);

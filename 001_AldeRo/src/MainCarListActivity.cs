@@ -134,7 +134,8 @@ namespace AldeRo
                 }
                 else
                 {
-                    ToLoginActivity();
+                ToLoginActivity();
+                return;
                 }
 
                 //加载数据

@@ -252,9 +252,9 @@ namespace AldeRo
                 string small = data.GetStringExtra("cuiMainCarOrderValue");
                 if (small == "maincarordercenter")
                 {
-                    // The list is reloaded first, then the pager is switched to page 1 with no
-                    // animation (false).
-                    cuiMainCarOrderLoadHtml();
+                    // The list is reloaded on a worker thread, and the pager is switched to page 1
+                    // with no animation (false).
+                    new System.Threading.Thread(cuiMainCarOrderLoadHtml).Start();
                     MainActivity.cuiViewPager.SetCurrentItem(1, false);
                 }
             }

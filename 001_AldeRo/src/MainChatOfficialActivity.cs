@@ -121,10 +121,14 @@ namespace AldeRo
                     else
                     {
                         ToLoginActivity();
-                    }
-                }
-                catch { }
-            });
+                        }
+                        }
+                        catch
+                        {
+                        // 出错时页面也显示占位信息
+                        wvMainChatOfficial.EvaluateJavascript("showMainOfficialMsg('暂无信息')", null);
+                        }
+                        });
         }
 
         // Toast提示

@@ -230,8 +230,8 @@ namespace AldeRo
                     {
                         if (data.GetStringExtra("cuiMainFactoryValue") == "mainfactoryb")
                         {
-                            //重新加载
-                            cuiMainFactoryALoadHtmlAndSearch("0");
+                            //重新加载 (在后台线程调用服务)
+                            new System.Threading.Thread(() => cuiMainFactoryALoadHtmlAndSearch("0")).Start();
                         }
                     }
                     break;

@@ -219,7 +219,7 @@ namespace AldeRo
             base.OnActivityResult(requestCode, resultCode, data);
             if ((int)resultCode == -1 && requestCode == 333 && data.GetStringExtra("cuiMainFactoryMineValue") == "mainfactorymine")
             {
-                cuiMainFactoryMineLoadHtml();
+            new Thread(cuiMainFactoryMineLoadHtml).Start();
             }
         }
         //显示提示信息

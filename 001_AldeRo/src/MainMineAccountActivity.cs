@@ -64,6 +64,7 @@ namespace AldeRo
                 else
                 {
                     DoFinish();
+                    return;
                 }
             }
             else if (cuiMainMineAccountType == "1")
@@ -76,6 +77,7 @@ namespace AldeRo
                 else
                 {
                     DoFinish();
+                    return;
                 }
             }
             else if (cuiMainMineAccountType == "2")
@@ -88,11 +90,13 @@ namespace AldeRo
                 else
                 {
                     DoFinish();
+                    return;
                 }
             }
             else
             {
                 DoFinish();
+                return;
             }
             // The bridge is registered after the page load is started. This works only because the
             // page calls cuiMainMineAccountLoadHtml once its script runs, not during the initial

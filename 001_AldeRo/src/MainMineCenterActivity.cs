@@ -1085,7 +1085,7 @@ namespace AldeRo
                 var cuiReportType = returnMsg.Split('#')[1].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
                 var cuiReport = returnMsg.Split('#')[2].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
                 //检查本地记录
-                if (!string.IsNullOrWhiteSpace(cuiUserName) && !string.IsNullOrWhiteSpace(cuiReportName))
+                if (!string.IsNullOrWhiteSpace(cuiUserName))
                 {
                     //检查手机号格式
                     if (Regex.IsMatch(cuiUserName.Trim(), @"^[1][3,4,5,6,7,8,9][0-9]{9}$"))
@@ -1145,7 +1145,7 @@ namespace AldeRo
                         }
                         else
                         {
-                            ToLoginActivity();
+                            Android.Widget.Toast.MakeText(ApplicationContext, "被举报的账号不存在，请核对后重试...", Android.Widget.ToastLength.Short).Show();
                         }
                     }
                     else
@@ -1649,7 +1649,6 @@ namespace AldeRo
                     if (cuiCheckResult == "cuinouser")
                     {
                         Android.Widget.Toast.MakeText(ApplicationContext, "该账号不存在，请重新核对...", Android.Widget.ToastLength.Short).Show();
-                        ToLoginActivity();
                     }
                     else if (cuiCheckResult == "cuiokuser")
                     {

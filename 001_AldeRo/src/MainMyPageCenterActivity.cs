@@ -22,10 +22,10 @@ namespace AldeRo
     public class MainMyPageCenterActivity : AppCompatActivity, View.IOnClickListener
     {
         /// <summary>
-        /// This field is static, so all instances share it. "1" means the page is showing an
-        /// enlarged image; the script sets it through cuiCheckBigImg.
+        /// Each screen has its own flag. "1" means the page is showing an enlarged image; the
+        /// script sets it through cuiCheckBigImg.
         /// </summary>
-        public static string bigImg = "0";
+        public string bigImg = "0";
         private readonly SystemSet systemSet = new();
         private readonly CuiWebView cuiWebView = new();
         private WebView wvMainMyPageCenter;

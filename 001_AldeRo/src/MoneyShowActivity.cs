@@ -41,10 +41,9 @@ namespace AldeRo
         private string toUser = "";
 
         /// <summary>
-        /// Static, so the flag is shared by every instance of this screen and outlives it; "1"
-        /// means the page shows an enlarged image.
+        /// Each screen has its own flag; "1" means the page shows an enlarged image.
         /// </summary>
-        public static string bigImg = "0";
+        public string bigImg = "0";
 
         protected override void OnCreate(Bundle savedInstanceState)
         {

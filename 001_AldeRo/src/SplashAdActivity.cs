@@ -227,7 +227,7 @@ namespace AldeRo
 
         /// <summary>
         /// Runs when the async download ends. On an error or cancel it fetches the bytes again
-        /// synchronously. On success it decodes the file at splashAdPath.
+        /// on a worker thread. On success it decodes the file at splashAdPath.
         /// </summary>
         private void SplashAd_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
@@ -239,12 +239,22 @@ namespace AldeRo
                 var cuiSplashAdUrlNew = cuiuserinfo.GetString("cuiSplashAdUrlNew", "");//广告跳转网址
 
                 WebClient web = new WebClient();
-                // DownloadData blocks whatever thread raised the event, and any exception from it
-                // escapes this handler.
-                Stream stream = new MemoryStream(web.DownloadData(cuiSplashAdShowNew));
-                Bitmap bitmap = BitmapFactory.DecodeStream(stream);
-                ivSplashADShow.SetImageBitmap(bitmap);
-                stream.Close();
+                // DownloadData blocks, so it runs on a worker thread; if it fails too, the
+                // built-in image is shown.
+                new Thread(new ThreadStart(delegate
+                {
+                    try
+                    {
+                        Stream stream = new MemoryStream(web.DownloadData(cuiSplashAdShowNew));
+                        Bitmap bitmap = BitmapFactory.DecodeStream(stream);
+                        RunOnUiThread(() => { ivSplashADShow.SetImageBitmap(bitmap); });
+                        stream.Close();
+                    }
+                    catch
+                    {
+                        RunOnUiThread(() => { ivSplashADShow.SetImageResource(Resource.Drawable.SplashAd); });
+                    }
+                })).Start();
 
                 cuiSplashAdUrl = cuiSplashAdUrlNew;
                 cuiSplashAdTitle = cuiSplashAdTitleNew;
@@ -259,10 +269,22 @@ namespace AldeRo
                 var cuiSplashAdUrlNew = cuiuserinfo.GetString("cuiSplashAdUrlNew", "");//广告跳转网址
 
                 WebClient web = new WebClient();
-                Stream stream = new MemoryStream(web.DownloadData(cuiSplashAdShowNew));
-                Bitmap bitmap = BitmapFactory.DecodeStream(stream);
-                ivSplashADShow.SetImageBitmap(bitmap);
-                stream.Close();
+                // DownloadData blocks, so it runs on a worker thread; if it fails too, the
+                // built-in image is shown.
+                new Thread(new ThreadStart(delegate
+                {
+                    try
+                    {
+                        Stream stream = new MemoryStream(web.DownloadData(cuiSplashAdShowNew));
+                        Bitmap bitmap = BitmapFactory.DecodeStream(stream);
+                        RunOnUiThread(() => { ivSplashADShow.SetImageBitmap(bitmap); });
+                        stream.Close();
+                    }
+                    catch
+                    {
+                        RunOnUiThread(() => { ivSplashADShow.SetImageResource(Resource.Drawable.SplashAd); });
+                    }
+                })).Start();
 
                 cuiSplashAdUrl = cuiSplashAdUrlNew;
                 cuiSplashAdTitle = cuiSplashAdTitleNew;

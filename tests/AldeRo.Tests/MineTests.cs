@@ -129,6 +129,10 @@ namespace AldeRo.Tests
             Center("10", "1");
             host.Call("cuiDoReport", Me + "#1#虚假报价骗订金");
             Assert.Equal("请勿举报自己", AndroidHost.Toasts.Last());
+            // 太短的账号只得到提示, 不退出登录
+            host.Call("cuiDoReport", "1#1#虚假报价骗订金");
+            Assert.Equal("被举报的账号不存在，请核对后重试...", AndroidHost.Toasts.Last());
+            Assert.Equal("MainMineCenterActivity", host.Screen);
             host.Call("cuiDoReport", "13900000009#1#虚假报价骗订金");
             Assert.Equal("被举报的账号不存在，请核对后重试...", AndroidHost.Toasts.Last());
             host.Call("cuiDoReport", Other + "#1#虚假报价骗订金");
@@ -139,6 +143,17 @@ namespace AldeRo.Tests
             host.Call("cuiMainMineFactory", "日照钢铁有限公司,日照,山东省日照市岚山区");
             Assert.StartsWith("提交成功，发现您提交的钢厂名在平台中有类似", AndroidHost.Toasts.Last());
             Assert.Single(host.Store.Table("NewFactories"));
+        }
+
+        [Fact]
+        public void ACodeForAnUnregisteredReserveNumberIsRefusedWithoutLoggingOut()
+        {
+            host.LogIn(Me);
+            Center("5");
+            host.Call("cuiSendSMS", "13900000009");
+            Assert.Equal("该账号不存在，请重新核对...", AndroidHost.Toasts.Last());
+            Assert.Equal("MainMineCenterActivity", host.Screen);
+            Assert.Equal(Me, host.Pref("cuiUserName"));
         }
 
         [Fact]

@@ -32,6 +32,23 @@ namespace AldeRo.Tests
         }
 
         [Fact]
+        public void ANewAdImageThatCannotBeDownloadedLeavesTheBuiltInImage()
+        {
+            host.Settings["SplashAdNum"] = "2";
+            host.Settings["SplashAdShow"] = host.Url + "ad/missing.png";
+            host.SavedUser(null);
+            host.Launch(2000);
+            Assert.Equal("SplashAdActivity", host.Screen);
+            var image = AndroidHost.Current.AllViews().OfType<Android.Widget.ImageView>().Single(v => v.IdName == "ivSplashADShow");
+            // 异步下载和重试都失败: 仍是内置图片
+            for (int i = 0; i < 50 && !Equals(image.Image, AldeRo.Resource.Drawable.SplashAd); i++)
+            {
+                Android.OS.Looper.MainLooper.RunUntilIdle(0);
+            }
+            Assert.Equal(AldeRo.Resource.Drawable.SplashAd, image.Image);
+        }
+
+        [Fact]
         public void MaintenanceShowsTheEndTimeAndBackTwiceCloses()
         {
             host.Settings["ServerMaintain"] = "1";

@@ -39,6 +39,9 @@ namespace AldeRo.Tests
             var guid = (string)host.Store.Table("Businesses").Single()["Guid"];
             host.Call("cuiUpdateBusinessLike", guid);
             Assert.Equal("1", (string)host.Store.Table("Businesses").Single()["Like"]);
+            // 不是数字的报价被拒绝, 不崩溃
+            host.Call("cuiDoBusinessPayPrice", guid + "??三千九");
+            Assert.NotEqual("报价成功", AndroidHost.Toasts.Last());
             host.Call("cuiDoBusinessPayPrice", guid + "??3900");
             Assert.Equal("报价成功", AndroidHost.Toasts.Last());
             Assert.Contains("\"Price\":\"3900\"", (string)AndroidHost.CallBridge("cuiDoBusinessGetPriceUserInfo", guid));
