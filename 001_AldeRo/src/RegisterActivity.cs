@@ -81,32 +81,29 @@ namespace AldeRo
         [Export]
         public void cuiRegisterToCheckUserName(string returnMsg)
         {
-            RunOnUiThread(() =>
+            var mobile = returnMsg.Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
+            //判断合法
+            if (!string.IsNullOrWhiteSpace(mobile) && Regex.IsMatch(mobile.Trim(), @"^[1][3,4,5,6,7,8,9][0-9]{9}$"))
             {
-                var mobile = returnMsg.Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
-                //判断合法
-                if (!string.IsNullOrWhiteSpace(mobile) && Regex.IsMatch(mobile.Trim(), @"^[1][3,4,5,6,7,8,9][0-9]{9}$"))
+                //获取WebAPI 服务
+                CuiUser cuiUser = new CuiUser();
+                var cuiT = cuiUser.CheckUserName(mobile);
+                if (cuiT == "cuinouser")
                 {
-                    //获取WebAPI 服务
-                    CuiUser cuiUser = new CuiUser();
-                    var cuiT = cuiUser.CheckUserName(mobile);
-                    if (cuiT == "cuinouser")
-                    {
-                    }
-                    else if (cuiT == "cuiokuser")
-                    {
-                        Toast.MakeText(ApplicationContext, "该账号已存在...", ToastLength.Short).Show();
-                    }
-                    else
-                    {
-                        Toast.MakeText(ApplicationContext, "您输入账号有问题，请输入正确的账号...", ToastLength.Short).Show();
-                    }
+                }
+                else if (cuiT == "cuiokuser")
+                {
+                    RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "该账号已存在...", ToastLength.Short).Show(); });
                 }
                 else
                 {
-                    Toast.MakeText(ApplicationContext, "请输入正确的手机号码...", ToastLength.Short).Show();
+                    RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "您输入账号有问题，请输入正确的账号...", ToastLength.Short).Show(); });
                 }
-            });
+            }
+            else
+            {
+                RunOnUiThread(() => { Toast.MakeText(ApplicationContext, "请输入正确的手机号码...", ToastLength.Short).Show(); });
+            }
         }
         /// <summary>
         /// 进入注册
