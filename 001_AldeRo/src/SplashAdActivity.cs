@@ -226,6 +226,29 @@ namespace AldeRo
 
 
         /// <summary>
+        /// Fetches the ad image again with DownloadData. It blocks, so it runs on a worker thread;
+        /// if it fails too, the built-in image is shown.
+        /// </summary>
+        private void DoSplashAdDownloadAgain(string cuiSplashAdShowNew)
+        {
+            new Thread(new ThreadStart(delegate
+            {
+                try
+                {
+                    WebClient web = new WebClient();
+                    Stream stream = new MemoryStream(web.DownloadData(cuiSplashAdShowNew));
+                    Bitmap bitmap = BitmapFactory.DecodeStream(stream);
+                    RunOnUiThread(() => { ivSplashADShow.SetImageBitmap(bitmap); });
+                    stream.Close();
+                }
+                catch
+                {
+                    RunOnUiThread(() => { ivSplashADShow.SetImageResource(Resource.Drawable.SplashAd); });
+                }
+            })).Start();
+        }
+
+        /// <summary>
         /// Runs when the async download ends. On an error or cancel it fetches the bytes again
         /// on a worker thread. On success it decodes the file at splashAdPath.
         /// </summary>
@@ -238,23 +261,7 @@ namespace AldeRo
                 var cuiSplashAdShowNew = cuiuserinfo.GetString("cuiSplashAdShowNew", "");//新广告图片
                 var cuiSplashAdUrlNew = cuiuserinfo.GetString("cuiSplashAdUrlNew", "");//广告跳转网址
 
-                WebClient web = new WebClient();
-                // DownloadData blocks, so it runs on a worker thread; if it fails too, the
-                // built-in image is shown.
-                new Thread(new ThreadStart(delegate
-                {
-                    try
-                    {
-                        Stream stream = new MemoryStream(web.DownloadData(cuiSplashAdShowNew));
-                        Bitmap bitmap = BitmapFactory.DecodeStream(stream);
-                        RunOnUiThread(() => { ivSplashADShow.SetImageBitmap(bitmap); });
-                        stream.Close();
-                    }
-                    catch
-                    {
-                        RunOnUiThread(() => { ivSplashADShow.SetImageResource(Resource.Drawable.SplashAd); });
-                    }
-                })).Start();
+                DoSplashAdDownloadAgain(cuiSplashAdShowNew);
 
                 cuiSplashAdUrl = cuiSplashAdUrlNew;
                 cuiSplashAdTitle = cuiSplashAdTitleNew;
@@ -268,23 +275,7 @@ namespace AldeRo
                 var cuiSplashAdShowNew = cuiuserinfo.GetString("cuiSplashAdShowNew", "");//新广告图片
                 var cuiSplashAdUrlNew = cuiuserinfo.GetString("cuiSplashAdUrlNew", "");//广告跳转网址
 
-                WebClient web = new WebClient();
-                // DownloadData blocks, so it runs on a worker thread; if it fails too, the
-                // built-in image is shown.
-                new Thread(new ThreadStart(delegate
-                {
-                    try
-                    {
-                        Stream stream = new MemoryStream(web.DownloadData(cuiSplashAdShowNew));
-                        Bitmap bitmap = BitmapFactory.DecodeStream(stream);
-                        RunOnUiThread(() => { ivSplashADShow.SetImageBitmap(bitmap); });
-                        stream.Close();
-                    }
-                    catch
-                    {
-                        RunOnUiThread(() => { ivSplashADShow.SetImageResource(Resource.Drawable.SplashAd); });
-                    }
-                })).Start();
+                DoSplashAdDownloadAgain(cuiSplashAdShowNew);
 
                 cuiSplashAdUrl = cuiSplashAdUrlNew;
                 cuiSplashAdTitle = cuiSplashAdTitleNew;
