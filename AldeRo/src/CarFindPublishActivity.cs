@@ -113,7 +113,7 @@ namespace AldeRo
         {
             try
             {
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
+                if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.M)
                 {
                     permissionList.Clear();
                     for (int i = 0; i < permissions.Length; i++)
@@ -153,9 +153,8 @@ namespace AldeRo
                 {
                     for (int i = 0; i < grantResults.Length; i++)
                     {
-                        // -1 is the value of Permission.Denied; one denied entry is enough to take
-                        // the handling path below.
-                        if (Convert.ToInt32(grantResults[i]) == -1)
+                        // One denied entry is enough to take the handling path below.
+                        if (grantResults[i] == Permission.Denied)
                         {
                             hasPermissionDismiss = true;
                             break;
@@ -179,12 +178,12 @@ namespace AldeRo
 
                         Intent intent = new Intent();
                         intent.AddFlags(ActivityFlags.NewTask);
-                        if ((int)Android.OS.Build.VERSION.SdkInt >= 9)
+                        if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Gingerbread)
                         {
                             intent = new Intent("android.settings.APPLICATION_DETAILS_SETTINGS");
                             intent.SetData(Android.Net.Uri.FromParts("package", PackageName, null));
                         }
-                        else if ((int)Android.OS.Build.VERSION.SdkInt <= 8)
+                        else if (Android.OS.Build.VERSION.SdkInt <= Android.OS.BuildVersionCodes.Froyo)
                         {
                             intent.SetAction(Intent.ActionView);
                             intent.SetClassName("com.android.settings", "com.android.settings.InstalledAppDetails");
@@ -199,12 +198,12 @@ namespace AldeRo
 
                         Intent intent = new Intent();
                         intent.AddFlags(ActivityFlags.NewTask);
-                        if ((int)Android.OS.Build.VERSION.SdkInt >= 9)
+                        if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Gingerbread)
                         {
                             intent = new Intent("android.settings.APPLICATION_DETAILS_SETTINGS");
                             intent.SetData(Android.Net.Uri.FromParts("package", PackageName, null));
                         }
-                        else if ((int)Android.OS.Build.VERSION.SdkInt <= 8)
+                        else if (Android.OS.Build.VERSION.SdkInt <= Android.OS.BuildVersionCodes.Froyo)
                         {
                             intent.SetAction(Intent.ActionView);
                             intent.SetClassName("com.android.settings", "com.android.settings.InstalledAppDetails");
@@ -419,7 +418,7 @@ namespace AldeRo
                     }
                     // Before API 21 the old callback takes the raw single Uri without shrinking.
                     Android.Net.Uri cuiResult = data == null ? null : data.Data;
-                    if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+                    if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
                     {
                         if (StaticClass.systemChooseFileNew != null)
                         {
@@ -455,7 +454,7 @@ namespace AldeRo
             {
                 // Cancel and failure also answer the callback with null, so the page can open the
                 // chooser again.
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+                if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
                 {
                     if (StaticClass.systemChooseFileNew != null)
                     {

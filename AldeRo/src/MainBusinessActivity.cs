@@ -260,7 +260,7 @@ namespace AldeRo
         {
             // Request code 111 comes from mainBusinessA and mainBusinessB. The page reloads only
             // when the returned extra is "mainbusinesscenter".
-            if ((int)resultCode == (int)Result.Ok)
+            if (resultCode == Result.Ok)
             {
                 if (requestCode == 111)
                 {

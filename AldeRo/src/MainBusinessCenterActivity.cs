@@ -87,7 +87,7 @@ namespace AldeRo
                     permissionList.Clear();
                     for (int i = 0; i < permissions.Length; i++)
                     {
-                        if (ContextCompat.CheckSelfPermission(this, permissions[i]) != (int)Permission.Granted)
+                        if (ContextCompat.CheckSelfPermission(this, permissions[i]) != Permission.Granted)
                         {
                             permissionList.Add(permissions[i]);
                         }
@@ -102,7 +102,7 @@ namespace AldeRo
             }
             catch
             {
-                Toast.MakeText(ApplicationContext, "需要授权后才可进行发布操作", 0).Show();
+                Toast.MakeText(ApplicationContext, "需要授权后才可进行发布操作", ToastLength.Short).Show();
                 DoFinish();
             }
         }
@@ -118,9 +118,8 @@ namespace AldeRo
                 {
                     for (int i = 0; i < grantResults.Length; i++)
                     {
-                        // A value of -1 is Permission.Denied, and the first one found stops the
-                        // scan.
-                        if (Convert.ToInt32(grantResults[i]) == -1)
+                        // The first denied entry found stops the scan.
+                        if (grantResults[i] == Permission.Denied)
                         {
                             hasPermissionDismiss = true;
                             break;
@@ -181,7 +180,7 @@ namespace AldeRo
             }
             catch
             {
-                Toast.MakeText(ApplicationContext, "需要授权后才可进行发布操作", 0).Show();
+                Toast.MakeText(ApplicationContext, "需要授权后才可进行发布操作", ToastLength.Short).Show();
                 DoFinish();
             }
         }
@@ -279,11 +278,11 @@ namespace AldeRo
                                 // the wording of the success toast.
                                 if (cuiChat == "cuiok")
                                 {
-                                    Toast.MakeText(ApplicationContext, "发布成功，已为您同步至您关注的群聊，祝生意兴隆！\r\n快去联系户头供货吧...", 0).Show();
+                                    Toast.MakeText(ApplicationContext, "发布成功，已为您同步至您关注的群聊，祝生意兴隆！\r\n快去联系户头供货吧...", ToastLength.Short).Show();
                                 }
                                 else
                                 {
-                                    Toast.MakeText(ApplicationContext, "发布成功，未能同到至您关注的群聊，祝生意兴隆！\r\n快去联系户头供货吧...", 0).Show();
+                                    Toast.MakeText(ApplicationContext, "发布成功，未能同到至您关注的群聊，祝生意兴隆！\r\n快去联系户头供货吧...", ToastLength.Short).Show();
                                 }
                                 //升级权限
                                 var cuiCallPhoneCountTemp = preferences.GetString("cuiCallPhoneCount", "");
@@ -306,11 +305,11 @@ namespace AldeRo
                             }
                             else if (cuiBusinessResult == "cuino")
                             {
-                                Toast.MakeText(ApplicationContext, "发布失败，请重试...", 0).Show();
+                                Toast.MakeText(ApplicationContext, "发布失败，请重试...", ToastLength.Short).Show();
                             }
                             else
                             {
-                                Toast.MakeText(ApplicationContext, "发布出错，请重试...", 0).Show();
+                                Toast.MakeText(ApplicationContext, "发布出错，请重试...", ToastLength.Short).Show();
                             }
                         }
                         else if (cuiLoginStatus == "cuinouser")
@@ -324,7 +323,7 @@ namespace AldeRo
                     }
                     else
                     {
-                        Toast.MakeText(ApplicationContext, "请补充提交的商圈信息", 0).Show();
+                        Toast.MakeText(ApplicationContext, "请补充提交的商圈信息", ToastLength.Short).Show();
                     }
                 }
                 else
@@ -495,11 +494,11 @@ namespace AldeRo
                         //clip不空
                         if (uriClipData.ItemCount < 1)
                         {
-                            Toast.MakeText(ApplicationContext, "请上传描述信息的图片", 0).Show();
+                            Toast.MakeText(ApplicationContext, "请上传描述信息的图片", ToastLength.Short).Show();
                         }
                         else if (uriClipData.ItemCount > 6)
                         {
-                            Toast.MakeText(ApplicationContext, "单次最多选择6张图片", 0).Show();
+                            Toast.MakeText(ApplicationContext, "单次最多选择6张图片", ToastLength.Short).Show();
                         }
                         else
                         {

@@ -319,8 +319,8 @@ namespace AldeRo
         /// <param name="data"></param>
         internal void HandleActivityResult(int requestCode, Result resultCode, Intent data)
         {
-            // -1 is Result.Ok. Only results carrying request code 888 trigger a reload.
-            if ((int)resultCode == -1 && requestCode == 888)//返回的代码是否可用
+            // Only results carrying request code 888 trigger a reload.
+            if (resultCode == Result.Ok && requestCode == 888)//返回的代码是否可用
             {
                 //判断来源及结果              
                 if (data.GetStringExtra("cuiCarFindPublishValue") == "carfindpublish")

@@ -276,9 +276,8 @@ namespace AldeRo
         /// <param name="data"></param>
         internal void HandleActivityResult(int requestCode, Result resultCode, Intent data)
         {
-            // -1 is Result.Ok. Only request code 666 with the maincarlistcenter marker reloads the
-            // page.
-            if ((int)resultCode == -1 && requestCode == 666)//返回的代码是否可用
+            // Only request code 666 with the maincarlistcenter marker reloads the page.
+            if (resultCode == Result.Ok && requestCode == 666)//返回的代码是否可用
             {
                 //判断来源及结果              
                 if (data.GetStringExtra("cuiMainCarListValue") == "maincarlistcenter")

@@ -109,7 +109,7 @@ namespace AldeRo
             {
                 // Runtime permissions exist only from API 23; older versions grant them at
                 // install.
-                if ((int)Build.VERSION.SdkInt >= 23)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
                 {
                     permissionList.Clear();
                     for (int i = 0; i < permissions.Length; i++)
@@ -147,7 +147,7 @@ namespace AldeRo
                 {
                     for (int i = 0; i < grantResults.Length; ++i)
                     {
-                        if (Convert.ToInt32(grantResults[i]) == (int)Android.Content.PM.Permission.Denied)
+                        if (grantResults[i] == Android.Content.PM.Permission.Denied)
                         {
                             hasPermissionDismiss = true;
                             break;
@@ -170,12 +170,12 @@ namespace AldeRo
                         Intent intent = new Intent();
                         intent.AddFlags(ActivityFlags.NewTask);
                         //9以后
-                        if ((int)Build.VERSION.SdkInt >= 9)
+                        if (Build.VERSION.SdkInt >= BuildVersionCodes.Gingerbread)
                         {
                             intent = new Intent("android.settings.APPLICATION_DETAILS_SETTINGS");
                             intent.SetData(Uri.FromParts("package", PackageName, null));
                         }
-                        else if ((int)Build.VERSION.SdkInt <= 8)
+                        else if (Build.VERSION.SdkInt <= BuildVersionCodes.Froyo)
                         {
                             //9以前
                             intent.SetAction(Intent.ActionView);
@@ -191,12 +191,12 @@ namespace AldeRo
                         Intent intent = new Intent();
                         intent.AddFlags(ActivityFlags.NewTask);
                         //9以后
-                        if ((int)Build.VERSION.SdkInt >= 9)
+                        if (Build.VERSION.SdkInt >= BuildVersionCodes.Gingerbread)
                         {
                             intent = new Intent("android.settings.APPLICATION_DETAILS_SETTINGS");
                             intent.SetData(Uri.FromParts("package", PackageName, null));
                         }
-                        else if ((int)Build.VERSION.SdkInt <= 8)
+                        else if (Build.VERSION.SdkInt <= BuildVersionCodes.Froyo)
                         {
                             //9以前
                             intent.SetAction(Intent.ActionView);
@@ -372,7 +372,7 @@ namespace AldeRo
                     Uri result = data == null ? null : data.Data;
                     // From API 21 the WebView uses the callback that takes an array of Uris; older
                     // versions use the single-Uri callback.
-                    if ((int)Build.VERSION.SdkInt >= 21)
+                    if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                     {
                         if (StaticClass.systemChooseFileNew != null) { OnActivityResultAboveL(data); }
                     }
@@ -387,7 +387,7 @@ namespace AldeRo
             {
                 // A cancelled chooser must still answer its callback with null, or the page cannot
                 // open the chooser again.
-                if ((int)Build.VERSION.SdkInt >= 21)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 {
                     if (StaticClass.systemChooseFileNew != null) { StaticClass.systemChooseFileNew.OnReceiveValue(null); StaticClass.systemChooseFileNew = null; }
                 }

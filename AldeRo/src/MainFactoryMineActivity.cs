@@ -217,7 +217,7 @@ namespace AldeRo
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
             base.OnActivityResult(requestCode, resultCode, data);
-            if ((int)resultCode == -1 && requestCode == 333 && data.GetStringExtra("cuiMainFactoryMineValue") == "mainfactorymine")
+            if (resultCode == Result.Ok && requestCode == 333 && data.GetStringExtra("cuiMainFactoryMineValue") == "mainfactorymine")
             {
             new Thread(cuiMainFactoryMineLoadHtml).Start();
             }

@@ -214,7 +214,7 @@ namespace AldeRo
         }
         internal void HandleActivityResult(int requestCode, Result resultCode, Intent data)
         {
-            if ((int)resultCode == -1 && requestCode == 222 && data.GetStringExtra("cuiMainMaterialValue") == "mainmaterialcenter")
+            if (resultCode == Result.Ok && requestCode == 222 && data.GetStringExtra("cuiMainMaterialValue") == "mainmaterialcenter")
             {
                 cuiMainMaterialLoadHtml();
             }

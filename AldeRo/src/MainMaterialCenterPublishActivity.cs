@@ -111,7 +111,7 @@ namespace AldeRo
             {
                 // Runtime permissions exist only from API 23. Below that, install-time grants
                 // apply and nothing is requested.
-                if ((int)Build.VERSION.SdkInt >= 23)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
                 {
                     permissionList.Clear();
                     for (int i = 0; i < permissions.Length; i++)
@@ -150,7 +150,7 @@ namespace AldeRo
                     {
                         // Any single denial among the returned results is enough to start the
                         // settings or retry flow.
-                        if (Convert.ToInt32(grantResults[i]) == (int)Permission.Denied)
+                        if (grantResults[i] == Permission.Denied)
                         {
                             needToSetting = true;
                             break;
@@ -170,12 +170,12 @@ namespace AldeRo
                         Toast.MakeText(ApplicationContext, "请手动授权“读写手机存储”权限\r\n以便进行料型图片处理操作", ToastLength.Long).Show();
                         Intent intent = new Intent();
                         intent.AddFlags(ActivityFlags.NewTask);
-                        if ((int)Build.VERSION.SdkInt >= 9)
+                        if (Build.VERSION.SdkInt >= BuildVersionCodes.Gingerbread)
                         {
                             intent = new Intent("android.settings.APPLICATION_DETAILS_SETTINGS");
                             intent.SetData(Uri.FromParts("package", PackageName, null));
                         }
-                        else if ((int)Build.VERSION.SdkInt <= 8)
+                        else if (Build.VERSION.SdkInt <= BuildVersionCodes.Froyo)
                         {
                             intent.SetAction(Intent.ActionView);
                             intent.SetClassName("com.android.settings", "com.android.settings.InstalledAppDetails");
@@ -193,12 +193,12 @@ namespace AldeRo
                             Toast.MakeText(ApplicationContext, "请手动授权“相机”权限\r\n以便进行料型图片选择操作", ToastLength.Long).Show();
                             Intent intent = new Intent();
                             intent.AddFlags(ActivityFlags.NewTask);
-                            if ((int)Build.VERSION.SdkInt >= 9)
+                            if (Build.VERSION.SdkInt >= BuildVersionCodes.Gingerbread)
                             {
                                 intent = new Intent("android.settings.APPLICATION_DETAILS_SETTINGS");
                                 intent.SetData(Uri.FromParts("package", PackageName, null));
                             }
-                            else if ((int)Build.VERSION.SdkInt <= 8)
+                            else if (Build.VERSION.SdkInt <= BuildVersionCodes.Froyo)
                             {
                                 intent.SetAction(Intent.ActionView);
                                 intent.SetClassName("com.android.settings", "com.android.settings.InstalledAppDetails");
@@ -417,7 +417,7 @@ namespace AldeRo
                     var result = data == null ? null : data.Data;
                     // From API 21 the WebView uses the multi-URI callback (systemChooseFileNew).
                     // Older versions use the single-URI callback.
-                    if ((int)Build.VERSION.SdkInt >= 21)
+                    if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                     {
                         if (StaticClass.systemChooseFileNew != null)
                         {
@@ -456,7 +456,7 @@ namespace AldeRo
             }
             else
             {
-                if ((int)Build.VERSION.SdkInt >= 21)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 {
                     if (StaticClass.systemChooseFileNew != null)
                     {

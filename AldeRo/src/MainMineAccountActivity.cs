@@ -207,7 +207,7 @@ namespace AldeRo
             // The extra key "cuiMainMineAccoutValue" is spelled to match exactly what
             // MainMineAccountCashActivity puts. Correcting the spelling on only one side stops the
             // reload.
-            if ((int)resultCode == (int)Android.App.Result.Ok)
+            if (resultCode == Android.App.Result.Ok)
             {
                 if (requestCode == 999)
                 {

@@ -261,7 +261,7 @@ namespace AldeRo
         }
         internal void HandleActivityResult(int requestCode, Android.App.Result resultCode, Intent data)
         {
-            if ((int)resultCode == (int)Android.App.Result.Ok)
+            if (resultCode == Android.App.Result.Ok)
             {
                 // Any of the three child results means profile data may have changed, so the page
                 // is rebuilt from preferences and the server.

@@ -54,7 +54,7 @@ namespace AldeRo
             cuiMainMineCenterType = msg.Split(',')[0];
             var cuiMainMineCenter = msg.Split(',')[1];
             var cuiMainMineCenterTitle = "";
-            var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+            var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
             var cuiUserName = cuiMyClassPrefer.GetString("cuiUserName", "");
 
             wvMainMineCenter = FindViewById<Android.Webkit.WebView>(Resource.Id.webviewCuiMainMineCenter);
@@ -310,7 +310,7 @@ namespace AldeRo
 
                     for (int i = 0; i < permissions.Length; i++)
                     {
-                        if (Convert.ToInt32(ContextCompat.CheckSelfPermission(this, permissions[i])) != (int)Android.Content.PM.Permission.Granted)
+                        if (ContextCompat.CheckSelfPermission(this, permissions[i]) != Android.Content.PM.Permission.Granted)
                         {
                             permissionList.Add(permissions[i]);
                         }
@@ -339,7 +339,7 @@ namespace AldeRo
                 {
                     for (int i = 0; i < grantResults.Length; i++)
                     {
-                        if (Convert.ToInt32(grantResults[i]) == (int)Android.Content.PM.Permission.Denied)
+                        if (grantResults[i] == Android.Content.PM.Permission.Denied)
                         {
                             isRefuse = true;
                             break;
@@ -421,7 +421,7 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                 var cuiUserName = cuiMyClassPrefer.GetString("cuiUserName", "");
                 var cuiUserNickName = cuiMyClassPrefer.GetString("cuiUserNickName", "");
                 //检查本地记录
@@ -444,7 +444,7 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                 var cuiUserName = cuiMyClassPrefer.GetString("cuiUserName", "");
                 var cuiUserNickNameOldMsg = cuiMyClassPrefer.GetString("cuiUserNickName", "");
                 var cuiUserNickName = returnMsg.Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
@@ -532,7 +532,7 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                 var cuiUserName = cuiMyClassPrefer.GetString("cuiUserName", "");
                 var cuiUserPwdOne = returnMsg.Split(',')[0].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
                 var cuiUserPwdTwo = returnMsg.Split(',')[1].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
@@ -605,7 +605,7 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                 var cuiUserName = cuiMyClassPrefer.GetString("cuiUserName", "");
                 wvMainMineCenter.EvaluateJavascript("showAvatarMsg(" + JsonConvert.ToString(cuiUserName) + ")", null);
             });
@@ -616,7 +616,7 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                 var cuiUserName = cuiMyClassPrefer.GetString("cuiUserName", "");
                 var cuiUserAvatar = returnMsg.Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
                 var lastIndex = cuiUserAvatar.LastIndexOf("/"); 
@@ -667,7 +667,7 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                 var cuiUserName = cuiMyClassPrefer.GetString("cuiUserName", "");
                 var cuiUserCallPhone = cuiMyClassPrefer.GetString("cuiUserCallPhone", "");
                 //检查本地记录
@@ -694,7 +694,7 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                 var cuiUserName = cuiMyClassPrefer.GetString("cuiUserName", "");
                 var cuiUserCallPhoneOld = cuiMyClassPrefer.GetString("cuiUserCallPhone", "");
                 var cuiUserCallPhonesMsg = returnMsg.Split(',')[0].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
@@ -784,7 +784,7 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                 var cuiUserName = cuiMyClassPrefer.GetString("cuiUserName", "");
 
                 CuiUserSupplier cuiBusiness = new CuiUserSupplier();
@@ -824,7 +824,7 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                 var cuiUserName = cuiMyClassPrefer.GetString("cuiUserName", "");
                 var cuiBusinessGuid = btnGuid.Replace("btnDel", "");
 
@@ -849,7 +849,7 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                 var cuiUserName = cuiMyClassPrefer.GetString("cuiUserName", "");
                 var cuiBusinessGuid = btnGuid.Replace("btnRef", "");
 
@@ -875,7 +875,7 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                 var cuiUserName = cuiMyClassPrefer.GetString("cuiUserName", "");
 
                 CuiMaterial cuiMaterial = new CuiMaterial();
@@ -898,7 +898,7 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                 var cuiUserName = cuiMyClassPrefer.GetString("cuiUserName", "");
                 var cuiBusinessGuid = btnGuid.Replace("btnDel", "");
 
@@ -924,7 +924,7 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                 var cuiUserName = cuiMyClassPrefer.GetString("cuiUserName", "");
                 var cuiUserAvatar = cuiMyClassPrefer.GetString("cuiUserAvatar", "");
                 wvMainMineCenter.EvaluateJavascript("showMainMineShareMsg(" + JsonConvert.ToString(cuiUserName + "," + cuiUserAvatar) + ")", null);
@@ -956,7 +956,7 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                 var cuiUserName = cuiMyClassPrefer.GetString("cuiUserName", "");
 
                 CuiUser cuiUser = new CuiUser();
@@ -981,7 +981,7 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                 var cuiUserName = cuiMyClassPrefer.GetString("cuiUserName", "");
                 var cuiFactoryName = returnMsg.Split(',')[0].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
                 var cuiFactoryNickName = returnMsg.Split(',')[1].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
@@ -1079,7 +1079,7 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                 var cuiUserName = cuiMyClassPrefer.GetString("cuiUserName", "");
                 var cuiReportName = returnMsg.Split('#')[0].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
                 var cuiReportType = returnMsg.Split('#')[1].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
@@ -1167,7 +1167,7 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                 var cuiUserName = cuiMyClassPrefer.GetString("cuiUserName", "");
                 var cuiProposeTitle = returnMsg.Split('#')[0].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
                 var cuiPropose = returnMsg.Split('#')[1].Replace(" ", "").Replace("\r", "").Replace("\n", "").Replace("\t", "");
@@ -1248,7 +1248,7 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                 var cuiNowVersionName = cuiMyClassPrefer.GetString("cuiNowVersionName", "");
                 var cuiNowVersion = cuiMyClassPrefer.GetString("cuiNowVersion", "");
 
@@ -1274,7 +1274,7 @@ namespace AldeRo
                 var cuiResult = cuiSystem.CheckUpdate(datesArray);
                 if (!string.IsNullOrWhiteSpace(cuiResult) && cuiResult != "cuinothing" && cuiResult != "cuierror")
                 {
-                    var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                    var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                     var cuiMyClassInfo = cuiMyClassPrefer.Edit();
 
                     JArray cuiMsg = (JArray)JsonConvert.DeserializeObject(cuiResult);
@@ -1317,7 +1317,7 @@ namespace AldeRo
             {
                 RunOnUiThread(() =>
                 {
-                    var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", 0);
+                    var cuiMyClassPrefer = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                     var cuiDownloadUrl = cuiMyClassPrefer.GetString("cuiDownloadUrl", "");
                     if (string.IsNullOrWhiteSpace(cuiDownloadUrl))
                     {
@@ -1573,7 +1573,7 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                var cuiMyClassPrefer2 = GetSharedPreferences("AldeRoInfo", 0);
+                var cuiMyClassPrefer2 = GetSharedPreferences("AldeRoInfo", Android.Content.FileCreationMode.Private);
                 var cuiUserName = cuiMyClassPrefer2.GetString("cuiUserName", "");
 
                 smsCode = NewSmsCode();

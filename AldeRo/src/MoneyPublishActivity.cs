@@ -120,7 +120,7 @@ namespace AldeRo
             {
                 // Runtime permission prompts exist only from API 23 onward. On older devices the
                 // install-time grant applies and nothing is asked.
-                if ((int)Build.VERSION.SdkInt >= 23)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
                 {
                     permissionList.Clear();
                     for (var i = 0; i < permissions.Length; i++)
@@ -158,7 +158,7 @@ namespace AldeRo
                 {
                     for (var i = 0; i < grantResults.Length; i++)
                     {
-                        if (System.Convert.ToInt32(grantResults[i]) == (int)Android.Content.PM.Permission.Denied)
+                        if (grantResults[i] == Android.Content.PM.Permission.Denied)
                         {
                             isPermissionOk = true;
                             break;
@@ -184,12 +184,12 @@ namespace AldeRo
 
                         // The application-details settings action needs API 9. The older branch
                         // opens the legacy settings screen by its class name instead.
-                        if ((int)Build.VERSION.SdkInt >= 9)
+                        if (Build.VERSION.SdkInt >= BuildVersionCodes.Gingerbread)
                         {
                             localIntent = new Intent("android.settings.APPLICATION_DETAILS_SETTINGS");
                             localIntent.SetData(Android.Net.Uri.FromParts("package", PackageName, null));
                         }
-                        else if ((int)Build.VERSION.SdkInt <= 8)
+                        else if (Build.VERSION.SdkInt <= BuildVersionCodes.Froyo)
                         {
                             localIntent.SetAction(Intent.ActionView);
                             localIntent.SetClassName("com.android.settings", "com.android.settings.InstalledAppDetails");
@@ -209,12 +209,12 @@ namespace AldeRo
                         Intent localIntent = new Intent();
                         localIntent.AddFlags(ActivityFlags.NewTask);
 
-                        if ((int)Build.VERSION.SdkInt >= 9)
+                        if (Build.VERSION.SdkInt >= BuildVersionCodes.Gingerbread)
                         {
                             localIntent = new Intent("android.settings.APPLICATION_DETAILS_SETTINGS");
                             localIntent.SetData(Android.Net.Uri.FromParts("package", PackageName, null));
                         }
-                        else if ((int)Build.VERSION.SdkInt <= 8)
+                        else if (Build.VERSION.SdkInt <= BuildVersionCodes.Froyo)
                         {
                             localIntent.SetAction(Intent.ActionView);
                             localIntent.SetClassName("com.android.settings", "com.android.settings.InstalledAppDetails");

@@ -87,7 +87,7 @@ namespace AldeRo
         {
             try
             {
-                if ((int)Build.VERSION.SdkInt >= 23)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
                 {
                     permissionList.Clear();
                     for (int i = 0; i < permissions.Length; i++)
@@ -125,7 +125,7 @@ namespace AldeRo
                 {
                     for (int i = 0; i < grantResults.Length; i++)
                     {
-                        if (Convert.ToInt32(grantResults[i]) == (int)Permission.Denied)
+                        if (grantResults[i] == Permission.Denied)
                         {
                             result = true;
                             break;
@@ -145,12 +145,12 @@ namespace AldeRo
                         Toast.MakeText(ApplicationContext, "请手动授权“读写手机存储”权限\r\n以便进行物流图片处理操作", ToastLength.Long).Show();
                         var intent = new Android.Content.Intent();
                         intent.AddFlags(ActivityFlags.NewTask);
-                        if ((int)Build.VERSION.SdkInt >= 9)
+                        if (Build.VERSION.SdkInt >= BuildVersionCodes.Gingerbread)
                         {
                             intent = new Android.Content.Intent("android.settings.APPLICATION_DETAILS_SETTINGS");
                             intent.SetData(Android.Net.Uri.FromParts("package", PackageName, null));
                         }
-                        else if ((int)Build.VERSION.SdkInt <= 8)
+                        else if (Build.VERSION.SdkInt <= BuildVersionCodes.Froyo)
                         {
                             intent.SetAction("android.intent.action.VIEW");
                             intent.SetClassName("com.android.settings", "com.android.settings.InstalledAppDetails");
@@ -164,12 +164,12 @@ namespace AldeRo
                         Toast.MakeText(ApplicationContext, "请手动授权“相机”权限\r\n以便进行物流图片选择操作", ToastLength.Long).Show();
                         var intent = new Android.Content.Intent();
                         intent.AddFlags(ActivityFlags.NewTask);
-                        if ((int)Build.VERSION.SdkInt >= 9)
+                        if (Build.VERSION.SdkInt >= BuildVersionCodes.Gingerbread)
                         {
                             intent = new Android.Content.Intent("android.settings.APPLICATION_DETAILS_SETTINGS");
                             intent.SetData(Android.Net.Uri.FromParts("package", PackageName, null));
                         }
-                        else if ((int)Build.VERSION.SdkInt <= 8)
+                        else if (Build.VERSION.SdkInt <= BuildVersionCodes.Froyo)
                         {
                             intent.SetAction("android.intent.action.VIEW");
                             intent.SetClassName("com.android.settings", "com.android.settings.InstalledAppDetails");
@@ -315,7 +315,7 @@ namespace AldeRo
                     var result = data == null ? null : data.Data;
                     // API 21 and up use the multi-URI callback; older versions use the single-URI
                     // one. Each branch only serves the callback that matches its version.
-                    if ((int)Build.VERSION.SdkInt >= 21)
+                    if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                     {
                         if (StaticClass.systemChooseFileNew != null)
                         {
@@ -343,7 +343,7 @@ namespace AldeRo
             {
                 // A cancelled or failed pick must still answer the pending callback with null and
                 // clear it, or the page's chooser stays stuck.
-                if ((int)Build.VERSION.SdkInt >= 21)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 {
                     if (StaticClass.systemChooseFileNew != null)
                     {

@@ -333,7 +333,7 @@ namespace AldeRo
             {
                 // Runtime permissions only exist from API 23 on. Older versions go straight to the
                 // network check.
-                if ((int)Build.VERSION.SdkInt >= 23)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
                 {
                     permissionList.Clear();
                     for (int i = 0; i < permissions.Length; i++)
@@ -384,7 +384,7 @@ namespace AldeRo
                 {
                     for (int i = 0; i < grantResults.Length; i++)
                     {
-                        if (Convert.ToInt32(grantResults[i]) == (int)Permission.Denied)
+                        if (grantResults[i] == Permission.Denied)
                         {
                             x = true; break;
                         }

@@ -165,12 +165,12 @@ namespace AldeRo
                 //设置下载的路径
                 request.SetDestinationInExternalFilesDir(ApplicationContext, Android.OS.Environment.DirectoryDownloads, strTilte);
 
-                if ((int)Build.VERSION.SdkInt >= 11)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
                 {
                     request.AllowScanningByMediaScanner();
                 }
 
-                if ((int)Build.VERSION.SdkInt >= 24)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
                 {
                     request.SetRequiresDeviceIdle(false);
                     request.SetRequiresCharging(false);
