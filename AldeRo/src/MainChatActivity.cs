@@ -164,25 +164,25 @@ namespace AldeRo
                 if (userType == "0")
                 {
                     string doorType = "0,10";  //没有descId的Type：0
-                    Intent mainmineAlterUserMsgActivity = new Intent(this, typeof(MainMineCenterActivity));
-                    mainmineAlterUserMsgActivity.PutExtra("cuiMainMineCenterValue", doorType);
-                    StartActivity(mainmineAlterUserMsgActivity);
+                    Intent mainMineCenterIntent = new Intent(this, typeof(MainMineCenterActivity));
+                    mainMineCenterIntent.PutExtra("cuiMainMineCenterValue", doorType);
+                    StartActivity(mainMineCenterIntent);
                     OverridePendingTransition(global::Android.Resource.Animation.FadeIn, global::Android.Resource.Animation.FadeOut);
                 }
                 else if (userType == "1")
                 {
                     string doorType = "1,11";  //没有descId的Type：1
-                    Intent mainmineAlterUserMsgActivity = new Intent(this, typeof(MainMineCenterActivity));
-                    mainmineAlterUserMsgActivity.PutExtra("cuiMainMineCenterValue", doorType);
-                    StartActivity(mainmineAlterUserMsgActivity);
+                    Intent mainMineCenterIntent = new Intent(this, typeof(MainMineCenterActivity));
+                    mainMineCenterIntent.PutExtra("cuiMainMineCenterValue", doorType);
+                    StartActivity(mainMineCenterIntent);
                     OverridePendingTransition(global::Android.Resource.Animation.FadeIn, global::Android.Resource.Animation.FadeOut);
                 }
                 else
                 {
                     string doorType = "2,9";  //没有descId的Type：2
-                    Intent mainmineAlterUserMsgActivity = new Intent(this, typeof(MainMineCenterActivity));
-                    mainmineAlterUserMsgActivity.PutExtra("cuiMainMineCenterValue", doorType);
-                    StartActivity(mainmineAlterUserMsgActivity);
+                    Intent mainMineCenterIntent = new Intent(this, typeof(MainMineCenterActivity));
+                    mainMineCenterIntent.PutExtra("cuiMainMineCenterValue", doorType);
+                    StartActivity(mainMineCenterIntent);
                     OverridePendingTransition(global::Android.Resource.Animation.FadeIn, global::Android.Resource.Animation.FadeOut);
                 }
             });
@@ -195,8 +195,8 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                Intent stuMain = new Intent(this, typeof(MainChatOfficialActivity));
-                StartActivity(stuMain);
+                Intent mainChatOfficialIntent = new Intent(this, typeof(MainChatOfficialActivity));
+                StartActivity(mainChatOfficialIntent);
                 OverridePendingTransition(global::Android.Resource.Animation.FadeIn, global::Android.Resource.Animation.FadeOut);
             });
         }
@@ -208,8 +208,8 @@ namespace AldeRo
         {
             RunOnUiThread(() =>
             {
-                Intent stuMain = new Intent(this, typeof(MoneyOrderActivity));
-                StartActivity(stuMain);
+                Intent moneyOrderIntent = new Intent(this, typeof(MoneyOrderActivity));
+                StartActivity(moneyOrderIntent);
                 OverridePendingTransition(global::Android.Resource.Animation.FadeIn, global::Android.Resource.Animation.FadeOut);
             });
         }
@@ -223,9 +223,9 @@ namespace AldeRo
             {
                 // The page's value is passed through to the chat center unchanged.
                 string doorType = mainchatHtmlReturn;  //没有descId的Type：0或1或2
-                Intent mainmineAlterUserMsgActivity = new Intent(this, typeof(MainChatCenterActivity));
-                mainmineAlterUserMsgActivity.PutExtra("cuiMainChatCenterValue", doorType);
-                StartActivity(mainmineAlterUserMsgActivity);
+                Intent mainChatCenterIntent = new Intent(this, typeof(MainChatCenterActivity));
+                mainChatCenterIntent.PutExtra("cuiMainChatCenterValue", doorType);
+                StartActivity(mainChatCenterIntent);
                 OverridePendingTransition(global::Android.Resource.Animation.FadeIn, global::Android.Resource.Animation.FadeOut);
             });
         }
@@ -285,9 +285,9 @@ namespace AldeRo
             {
                 // The value from the page is passed unchanged as the extra for the personal page.
                 string doorType = phoneNum;
-                Intent mainmineAlterUserMsgActivity = new Intent(this, typeof(MainMyPageActivity));
-                mainmineAlterUserMsgActivity.PutExtra("cuiMainMyPageValue", doorType);
-                StartActivity(mainmineAlterUserMsgActivity);
+                Intent mainMyPageIntent = new Intent(this, typeof(MainMyPageActivity));
+                mainMyPageIntent.PutExtra("cuiMainMyPageValue", doorType);
+                StartActivity(mainMyPageIntent);
                 OverridePendingTransition(global::Android.Resource.Animation.FadeIn, global::Android.Resource.Animation.FadeOut);
             });
         }

@@ -270,8 +270,8 @@ namespace AldeRo
             // 退出系统(清空缓存的用户信息)
             systemSet.ClearUserInfo(this);
             // 返回到"登录"界面
-            Intent mainActivity = new Intent(this, typeof(LoginActivity));
-            StartActivity(mainActivity);
+            Intent intentLogin = new Intent(this, typeof(LoginActivity));
+            StartActivity(intentLogin);
             OverridePendingTransition(Android.Resource.Animation.FadeIn, Android.Resource.Animation.FadeOut);
             // 关闭当前界面
             this.Finish();

@@ -394,8 +394,8 @@ namespace AldeRo
         private void ToLoginActivity()
         {
             systemSet.ClearUserInfo(this);
-            Intent welcomeActivityIntent = new Intent(this, typeof(LoginActivity));
-            StartActivity(welcomeActivityIntent);
+            Intent intentLogin = new Intent(this, typeof(LoginActivity));
+            StartActivity(intentLogin);
             OverridePendingTransition(Android.Resource.Animation.FadeIn, Android.Resource.Animation.FadeOut);
             DoFinish();
         }

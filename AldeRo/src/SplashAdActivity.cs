@@ -526,8 +526,8 @@ namespace AldeRo
                     {
                         new Handler().PostDelayed(() =>
                         {
-                            Intent cuiupdate = new Intent(this, typeof(SystemMaintainActivity));
-                            StartActivity(cuiupdate);
+                            Intent cuiMaintain = new Intent(this, typeof(SystemMaintainActivity));
+                            StartActivity(cuiMaintain);
                             OverridePendingTransition(Android.Resource.Animation.FadeIn, Android.Resource.Animation.FadeOut);
                             Finish();
                         }, 3000);
@@ -666,8 +666,8 @@ namespace AldeRo
                                     userEditors.PutString("cuiIsAccount", "1");
                                     userEditors.PutString("cuiAccountTypePrice", "0");
                                     userEditors.Apply();
-                                    Intent cuishow = new Intent(this, typeof(MainActivity));
-                                    StartActivity(cuishow);
+                                    Intent mainIntent = new Intent(this, typeof(MainActivity));
+                                    StartActivity(mainIntent);
                                     OverridePendingTransition(Android.Resource.Animation.FadeIn, Android.Resource.Animation.FadeOut);
                                     Finish();
                                 }
@@ -705,8 +705,8 @@ namespace AldeRo
                                             }
                                             userEditors.PutString("cuiAccountTypePrice", "0");
                                             userEditors.Apply();
-                                            Intent cuishow = new Intent(this, typeof(MainActivity));
-                                            StartActivity(cuishow);
+                                            Intent mainIntent = new Intent(this, typeof(MainActivity));
+                                            StartActivity(mainIntent);
                                             OverridePendingTransition(Android.Resource.Animation.FadeIn, Android.Resource.Animation.FadeOut);
                                             Finish();
                                         }
@@ -717,8 +717,8 @@ namespace AldeRo
                                             userEditors.PutString("cuiIsAccount", "0");
                                             userEditors.PutString("cuiAccountTypePrice", "0");
                                             userEditors.Apply();
-                                            Intent cuishow = new Intent(this, typeof(MainActivity));
-                                            StartActivity(cuishow);
+                                            Intent mainIntent = new Intent(this, typeof(MainActivity));
+                                            StartActivity(mainIntent);
                                             OverridePendingTransition(Android.Resource.Animation.FadeIn, Android.Resource.Animation.FadeOut);
                                             Finish();
                                         }
