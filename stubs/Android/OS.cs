@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Diagnostics.Tracing;
+using System.IO;
 using System.Linq;
 using System.Threading;
 
@@ -33,49 +35,75 @@ namespace Android.OS
 
         public bool IsUiThread => Thread.CurrentThread == uiThread;
 
-        /// <summary>后台线程的网络请求: 进行中的个数和最后一个结束的时刻 (经 HttpClient 的诊断事件)</summary>
+        /// <summary>进行中的网络请求个数: HttpClient 的 System.Net.Http 事件, 从 RequestStart 到读完回答后的 RequestStop</summary>
         static int httpInFlight;
-        static long httpLastStop;
+        static readonly HttpEvents httpEvents = new HttpEvents();
 
-        static Looper()
+        sealed class HttpEvents : EventListener
         {
-            DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(listener =>
+            protected override void OnEventSourceCreated(EventSource eventSource)
             {
-                if (listener.Name == "HttpHandlerDiagnosticListener")
+                if (eventSource.Name == "System.Net.Http")
                 {
-                    listener.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
-                    {
-                        if (e.Key == "System.Net.Http.HttpRequestOut.Start")
-                        {
-                            Interlocked.Increment(ref httpInFlight);
-                        }
-                        else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
-                        {
-                            Interlocked.Exchange(ref httpLastStop, Stopwatch.GetTimestamp());
-                            Interlocked.Decrement(ref httpInFlight);
-                        }
-                    }));
+                    EnableEvents(eventSource, EventLevel.Informational);
                 }
-            }));
+            }
+
+            protected override void OnEventWritten(EventWrittenEventArgs eventData)
+            {
+                if (eventData.EventName == "RequestStart")
+                {
+                    Interlocked.Increment(ref httpInFlight);
+                }
+                else if (eventData.EventName == "RequestStop")
+                {
+                    Interlocked.Decrement(ref httpInFlight);
+                }
+            }
         }
 
-        /// <summary>有网络请求在进行, 或刚结束不到 60 ms (线程可能还要把结果交回主线程或再发一个)</summary>
-        static bool NetworkBusy => httpInFlight > 0 || Stopwatch.GetElapsedTime(Interlocked.Read(ref httpLastStop)).TotalMilliseconds < 60;
+        /// <summary>当前线程在 Linux 上的线程号 (/proc/thread-self 指向 "进程号/task/线程号"); 没有 /proc 时为 null</summary>
+        static string OsThreadId() => Path.GetFileName(new FileInfo("/proc/thread-self").LinkTarget);
 
-        sealed class Observer<T> : IObserver<T>
+        /// <summary>本进程除主线程外每个线程的状态和运行统计 (/proc 的 stat 状态字母, schedstat 的运行时间和次数)</summary>
+        static Dictionary<string, string> ThreadSnapshot(string uiThreadId)
         {
-            readonly Action<T> next;
-            public Observer(Action<T> next)
+            var snapshot = new Dictionary<string, string>();
+            foreach (var task in Directory.EnumerateDirectories("/proc/self/task"))
             {
-                this.next = next;
+                var id = Path.GetFileName(task);
+                if (id == uiThreadId)
+                {
+                    continue;
+                }
+                try
+                {
+                    var stat = File.ReadAllText(Path.Combine(task, "stat"));
+                    snapshot[id] = stat[stat.LastIndexOf(')') + 2] + " " + File.ReadAllText(Path.Combine(task, "schedstat"));
+                }
+                catch (IOException)
+                {
+                    // 线程刚结束
+                }
             }
-            public void OnNext(T value) => next(value);
-            public void OnError(Exception error)
+            return snapshot;
+        }
+
+        /// <summary>
+        /// App 启动的线程是否还在为主线程干活: 本进程除主线程外有线程在运行、等着 CPU 或等着磁盘 (状态 R 或 D),
+        /// 或在先后两次查看之间运行过、出现或结束了。两次都只在睡眠或等待 (如页面的轮询) 才算空闲;
+        /// 等网络回答的线程由 httpInFlight 算
+        /// </summary>
+        static bool OtherThreadWorking(string uiThreadId)
+        {
+            if (uiThreadId == null)
             {
+                return false;
             }
-            public void OnCompleted()
-            {
-            }
+            var first = ThreadSnapshot(uiThreadId);
+            var second = ThreadSnapshot(uiThreadId);
+            return first.Count != second.Count
+                || first.Any(t => t.Value[0] == 'R' || t.Value[0] == 'D' || !second.TryGetValue(t.Key, out var again) || again != t.Value);
         }
 
         public void Post(Action action, long delayMillis = 0) => Post(action, delayMillis, Generation);
@@ -97,45 +125,59 @@ namespace Android.OS
         public void RunUntilIdle(long maxMillis = 20000)
         {
             uiThread = Thread.CurrentThread;
+            var uiThreadId = OsThreadId();
             long limit = Now + maxMillis;
+            var waited = Stopwatch.StartNew();
             while (!Runtime.AndroidHost.Exited)
             {
                 Action next = null;
                 lock (gate)
                 {
-                    var ready = queue.Where(q => q.due <= Now).OrderBy(q => q.due).ThenBy(q => q.seq).FirstOrDefault();
-                    if (ready.action == null)
+                    var ready = Ready();
+                    if (ready.action != null)
                     {
-                        // 给后台线程一点时间把工作交回主线程; 它们的网络请求还在进行时, 等下去 (最多 15 s)
-                        var waited = Stopwatch.StartNew();
-                        do
-                        {
-                            Monitor.Wait(gate, 60);
-                            ready = queue.Where(q => q.due <= Now).OrderBy(q => q.due).ThenBy(q => q.seq).FirstOrDefault();
-                        }
-                        while (ready.action == null && NetworkBusy && waited.ElapsedMilliseconds < 15000);
+                        queue.Remove(ready);
+                        next = ready.action;
                     }
-                    if (ready.action == null)
+                }
+                if (next != null)
+                {
+                    next();
+                    waited.Restart();
+                    continue;
+                }
+                // 在锁外看: 要交回工作的线程可能正等着这把锁。先看线程, 后看网络请求:
+                // 在两次查看之间发出请求再去等回答的线程, 查看后的计数里有它的请求
+                bool working = OtherThreadWorking(uiThreadId) || httpInFlight > 0;
+                lock (gate)
+                {
+                    if (Ready().action != null)
                     {
-                        if (queue.Count == 0)
-                        {
-                            return;
-                        }
-                        long due = queue.Min(q => q.due);
-                        if (due > limit)
-                        {
-                            Now = limit;
-                            return;
-                        }
-                        Now = due;
                         continue;
                     }
-                    queue.Remove(ready);
-                    next = ready.action;
+                    // 其他线程还在运行, 或网络请求还在进行: 等它们把工作交回主线程 (最多 15 s)
+                    if (working && waited.ElapsedMilliseconds < 15000)
+                    {
+                        Monitor.Wait(gate, 5);
+                        continue;
+                    }
+                    if (queue.Count == 0)
+                    {
+                        return;
+                    }
+                    long due = queue.Min(q => q.due);
+                    if (due > limit)
+                    {
+                        Now = limit;
+                        return;
+                    }
+                    Now = due;
                 }
-                next();
             }
         }
+
+        (long due, long seq, Action action, int generation) Ready() =>
+            queue.Where(q => q.due <= Now).OrderBy(q => q.due).ThenBy(q => q.seq).FirstOrDefault();
     }
 
     public class Handler

@@ -139,6 +139,7 @@ namespace AldeRo.Tests
             // 每个页面都有 App 调用的函数, 每个加载的页面都存在
             var errors = AndroidHost.Events.Where(e => e.StartsWith("js error") || e.StartsWith("page error")).ToList();
             await server.StopAsync();
+            await server.DisposeAsync();
             try
             {
                 Directory.Delete(FilesDir, true);
